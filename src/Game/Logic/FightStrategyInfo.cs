@@ -1,0 +1,20 @@
+namespace Game.Logic
+{
+    public class FightStrategyInfo
+    {
+        public FightStrategyInfo(FightUnitType unitType, FightStrategy stragegy)
+        {
+            UnitType = unitType;
+            Strategy = stragegy;
+            // Stop lasts 3 turns and all other strategies 5. AddStrategy's reset must use the same
+            // values.
+            Turns = stragegy == FightStrategy.Stop ? 3 : 5;
+        }
+
+        public FightUnitType UnitType { get; private set; }
+
+        public FightStrategy Strategy { get; private set; }
+
+        public int Turns { get; set; }
+    }
+}
