@@ -255,7 +255,7 @@ public static partial class AlleriaUnity
     #region unity
 
 
-    public static void SetTextNewLine(UnityEngine.UI.Text _text)
+    public static void SetTextNewLine(this UnityEngine.UI.Text _text)
     {
         _text.text = _text.text.Replace("\\n", "\n");
     }

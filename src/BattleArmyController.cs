@@ -88,7 +88,7 @@ public class BattleArmyController : MonoBehaviour
         // Minimap coordinates are the field position scaled by 0.17. For example, a local x of 500
         // maps to 85. The dead flag is always false here, because this method only runs for Active
         // armies.
-        BattleMiniMap.Instance.SetMiniMapHero(Army.Corps.Side == BattleSide.Defence ? BattleMiniMap.MapHeroType.Enermy : BattleMiniMap.MapHeroType.Ally,
+        BattleMiniMap.Instance.SetMiniMapHero(Army.Corps.Side == BattleSide.Defence ? BattleMiniMap.MapHeroType.ENEMY : BattleMiniMap.MapHeroType.USER,
                                                              Army.General.Name,
                                                             transform.localPosition * 0.17f,
                                                             Army.Status == ArmyStatus.Dead);

@@ -172,9 +172,9 @@ public class DominationController : MonoBehaviour
         }
 
         TargetCommand.CurrentStepIndex--;
-        // Steps at or past NonOperativeStepBegin cannot be shown again, so the decrement is undone
+        // Steps at or past SelectHandleResult cannot be shown again, so the decrement is undone
         // and the command stays where it was.
-        if (TargetCommand.CurrentStep >= CommandStep.NonOperativeStepBegin)
+        if (TargetCommand.CurrentStep >= CommandStep.SelectHandleResult)
             TargetCommand.CurrentStepIndex++;
         else
             _showCommandStep(TargetCommand.CurrentStep);

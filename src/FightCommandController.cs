@@ -38,9 +38,9 @@ public class FightCommandController : MonoBehaviour
         }
 
         _currentCommands = new Dictionary<FightUnitType, FightCommand>();
-        // Loops rely on FightUnitType values being contiguous from zhujiang to gongjianshou; a
+        // Loops rely on FightUnitType values being contiguous from zhujiang to qiangbing; a
         // type added outside that range gets no default command and no button row.
-        for (var type = FightUnitType.zhujiang; type <= FightUnitType.gongjianshou; type++)
+        for (var type = FightUnitType.zhujiang; type <= FightUnitType.qiangbing; type++)
         {
             _currentCommands[type] = Game.FightCommand.Wait;
         }
@@ -156,7 +156,7 @@ public class FightCommandController : MonoBehaviour
         var armyControl = transform.Find("ArmyControl");
         // Child indices are enum value minus 1, so both FightUnitType and FightCommand are assumed
         // to start at 1 and follow the hierarchy order of ArmyControl rows and their buttons.
-        for (var type = FightUnitType.zhujiang; type <= FightUnitType.gongjianshou; type++)
+        for (var type = FightUnitType.zhujiang; type <= FightUnitType.qiangbing; type++)
         {
             var unitAmount = FightArmyLogic.GetUnitAmountByType(FightLogic.CurrentFight.PlayerArmy, type);
             for (var command = FightCommand.Wait; command <= FightCommand.Flee; command++)
@@ -223,7 +223,7 @@ public class FightCommandController : MonoBehaviour
     /// </summary>
     private void _refreshArmyInfo(FightArmy army, Transform armyInfo)
     {
-        for (var type = FightUnitType.zhujiang; type <= FightUnitType.gongjianshou; type++)
+        for (var type = FightUnitType.zhujiang; type <= FightUnitType.qiangbing; type++)
         {
             var armyInfoByType = armyInfo.GetChild((int)type - 1);
             armyInfoByType.Find("Amount").GetComponent<Text>().text = FightArmyLogic.GetUnitAmountByType(army, type).ToString();

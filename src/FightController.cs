@@ -44,11 +44,11 @@ public class FightController : MonoBehaviour
 
         _aiCurrentCommand = FightCommand.None;
 
-        // A defender in a castle does not choose: CHANGSHE is picked and confirmed automatically
+        // A defender in a castle does not choose: Snake is picked and confirmed automatically
         // after a short delay.
         if (FightLogic.CurrentFight.PlayerSide == FightSide.Defender && FightLogic.CurrentFight.InCastle)
         {
-            SelectFormat((int)FightFormat.CHANGSHE);
+            SelectFormat((int)FightFormat.Snake);
             Invoke("ConfirmFormat", 0.1f);
         }
         else

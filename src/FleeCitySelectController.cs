@@ -44,7 +44,7 @@ public class FleeCitySelectController : MonoBehaviour
         var fromCity = army.General.GetCity();
         // Only cities next to the battle city that have no owner, or belong to the fleeing
         // general's kingdom, are offered.
-        City[] fleeCities = battle.TargetCity.GetConnectedCities().Where(c => c.KingdomId == KingdomType.None || c.KingdomId == fromCity.KingdomId).ToArray();
+        City[] fleeCities = battle.TargetCity.GetConnectedCities().Where(c => c.KingdomId == 0 || c.KingdomId == fromCity.KingdomId).ToArray();
 
         // With no city to choose, the callback gets null right away and nothing is shown.
         if (fleeCities.Length == 0)
@@ -97,6 +97,6 @@ public class FleeCitySelectController : MonoBehaviour
         short cityId = short.Parse(go.name.Substring(FLEE_CITY_NAME.Length));
 
         Hide();
-        _callback(cityId.GetCity());
+        _callback(GameData.GetCityById(cityId));
     }
 }

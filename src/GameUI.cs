@@ -164,17 +164,17 @@ public static class GameUI
     }
 
 
-    public static string FormatSuccess(object content)
+    public static string FormatSuccess(this object content)
     {
         return Format(FORMAT_SUCCESS, content);
     }
 
-    public static string FormatWarning(object content)
+    public static string FormatWarning(this object content)
     {
         return Format(FORMAT_WARNING, content);
     }
 
-    public static string FormatDanger(object content)
+    public static string FormatDanger(this object content)
     {
         return Format(FORMAT_DANGER, content);
     }

@@ -1,7 +1,7 @@
 namespace Game
 {
     /// <summary>
-    /// Numbered 1 to 5; zero matches no formation.
+    /// Numbered 1 to 7; zero matches no formation.
     /// </summary>
     public enum FightFormat
     {
@@ -10,5 +10,7 @@ namespace Game
         Taper = 3,
         Fish = 4,
         Castle = 5,
+        SwordMan = 6,
+        Gongbing = 7,
     }
 }

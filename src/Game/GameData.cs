@@ -138,7 +138,7 @@ namespace Game
             foreach (var city in cities)
             {
                 var gs = generals
-                    .Where(g => g.StartMothod != StartMothod.Default && g.CityId == city.Id)
+                    .Where(g => g.StartMothod != GeneralStartMethod.Any && g.CityId == city.Id)
                     .OrderBy(g => g.StartYear);
                 if (gs.Count() > 0)
                 {
@@ -157,7 +157,7 @@ namespace Game
             _gamePlay = GamePlay.StartPlay(scenario);
             string path = string.Format("Data/Scenario{0}/", scenario.Id);
 
-            _gamePlay.Difficulty = Game.Title.GameDifficultyCaChe;
+            _gamePlay.Difficulty = global::Title.GameDifficultyCaChe;
             _gamePlay.Cities = _getData(path + "City")
                 .Select(p => new City(p)).ToList();
             _gamePlay.Kingdoms = _getData(path + "Kingdom")

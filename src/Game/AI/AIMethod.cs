@@ -277,7 +277,7 @@ namespace Game.AI
                     return;
                 }
 
-                if (army.AICommand == BattleAICommand.None)
+                if (army.AICommand == BattleAICommand.Stop)
                 {
                     _AI_BattleArmyQueue.Dequeue();
                     return;
@@ -1398,7 +1398,7 @@ namespace Game.AI
             else
             {
                 // The upper bound of 4 sets which formats can be drawn.
-                return (FightFormat)GameMath.Rand((int)FightFormat.LongArrow, 4);
+                return (FightFormat)GameMath.Rand((int)FightFormat.Snake, 4);
             }
         }
         #endregion

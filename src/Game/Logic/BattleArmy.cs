@@ -18,7 +18,7 @@ namespace Game.Logic {
             // Troop count at the start of battle, kept so losses can be measured against it later.
             this.OriginalArmy = general.Army;
             // Leaders start on attack and every other army on defence.
-            this.AICommand = isLeader ? BattleAICommand.Attack : BattleAICommand.Defence;
+            this.AICommand = isLeader ? BattleAICommand.Forward : BattleAICommand.Defence;
         }
 
         #region Properties

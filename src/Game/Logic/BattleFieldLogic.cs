@@ -34,7 +34,7 @@ namespace Game.Logic {
         /// Excludes the centre cell and clips to the 32 by 20 map; the square loop is then trimmed
         /// by Point.Distance.
         /// </summary>
-        public static Point[] GetRangePoints(Point point, int range) {
+        public static Point[] GetRangePoints(this Point point, int range) {
             var rangePoints = new List<Point>();
             for (int x = -range; x <= range; x++) {
                 for (int y = -range; y <= range; y++) {

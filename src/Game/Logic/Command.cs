@@ -1,3 +1,5 @@
+using Game.Data;
+
 namespace Game.Logic {
     /// <summary>
     /// One order being carried out by one city: its definition, the step reached so far, the chosen
