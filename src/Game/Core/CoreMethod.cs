@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 using Game.Data;
@@ -15,7 +14,7 @@ namespace Game.Core {
         #region AI
 
         /// <summary>
-        /// AI 行动判定：概率按野心放大，野心 50 时即为原值，所以 1 以上必定成功
+        /// AI 行动判定：概率按野心缩放，野心 50 为原值，每高 10 点多一成
         /// </summary>
         public static bool AI_Kingdom_Posible(this Kingdom kingdom, float possibility) {
             return GameMath.Percentage(possibility * (0.5f + kingdom.Ambitious / 100f));
