@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -7,7 +8,7 @@ using UnityEngine.UI;
 /// on them and the few editor values their code needs. Everything else a script finds by path is
 /// scene content the engine makes as it is asked for.
 /// </summary>
-public static class SceneRoster
+public static partial class SceneRoster
 {
     [RuntimeInitializeOnLoadMethod]
     private static void Register()
@@ -22,8 +23,33 @@ public static class SceneRoster
             case "Title":
                 BuildTitle();
                 break;
+            case "Select":
+                BuildSelect();
+                break;
+            case "Main":
+                BuildMain();
+                break;
+            case "End":
+                BuildEnd();
+                break;
+            case "Battle":
+                BuildBattle();
+                break;
+            case "Fight":
+                BuildFight();
+                break;
+            case "Duel":
+                BuildDuel();
+                break;
         }
     }
+
+    static partial void BuildSelect();
+    static partial void BuildMain();
+    static partial void BuildEnd();
+    static partial void BuildBattle();
+    static partial void BuildFight();
+    static partial void BuildDuel();
 
     /// <summary>
     /// The scene's root canvas: tagged "Canvas", with a Canvas for the fades.
@@ -35,17 +61,41 @@ public static class SceneRoster
         return canvas;
     }
 
+    /// <summary>
+    /// The components T on the children named, in that order, as an editor array holds them.
+    /// </summary>
+    private static T[] Children<T>(Transform parent, params string[] names)
+    {
+        return names.Select(n => parent.Find(n).GetComponent<T>()).ToArray();
+    }
+
+    /// <summary>
+    /// A button or toggle with its label, a Text child, as the editor makes them.
+    /// </summary>
+    private static T Labelled<T>(Transform parent, string name)
+    {
+        var control = parent.Find(name);
+        control.Find("Text").GetComponent<Text>();
+        return control.GetComponent<T>();
+    }
+
     private static void BuildTitle()
     {
+        // First, so what goes wrong while the scene starts is reported too.
+        new GameObject("ExceptionHandler").AddComponent<ExceptionHandler>();
         var title = Canvas("Canvas").AddComponent<Title>();
         // The expiry text sits in a panel of its own, which the title shows and hides.
         title.ExpireTimeText = title.transform.Find("palExpireTime/ExpireTimeText").GetComponent<Text>();
+        var about = title.P_AboutShareMenu = title.transform.Find("palAboutShare").GetComponent<AboutShareMenu>();
+        about.ShareButton = Labelled<Button>(about.transform, "ShareButton");
+        about.WechatShareButton = Labelled<Button>(about.transform, "WechatShareButton");
+        about.ToggleBtn = Children<Toggle>(about.transform, "tglAbout", "tglMarker", "tglContact", "tglShare");
+        about.Panles = Children<Transform>(about.transform, "palAbout", "palMarker", "palContact", "palShare").Select(t => t.gameObject).ToArray();
         if (WechatShare.Instance == null)
         {
             var share = new GameObject("WechatShare");
             share.AddComponent<cn.sharesdk.unity3d.ShareSDK>();
             share.AddComponent<WechatShare>();
         }
-        new GameObject("ExceptionHandler").AddComponent<ExceptionHandler>();
     }
 }

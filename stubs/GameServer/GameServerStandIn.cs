@@ -24,6 +24,8 @@ namespace GameServer
         /// <summary>Test-only: when true, aibeiPayFinish answers payResult "1". No HTTP or command-line path sets it.</summary>
         public bool PayAnswerPaid { get; set; }
         public int Port { get; private set; }
+        /// <summary>One line per request served ("POST host/path cmd -> status"), as printed.</summary>
+        public readonly System.Collections.Concurrent.ConcurrentQueue<string> Requests = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
         private readonly Dictionary<string, string> uidByDevice = new Dictionary<string, string>();
         private long expireTime;
@@ -93,7 +95,9 @@ namespace GameServer
                     string cmd = "", reply = "";
                     if (path == "/gs")
                         status = request[0] == "POST" ? Command(Encoding.UTF8.GetString(body), out cmd, out reply) : 400;
-                    Console.WriteLine(request[0] + " " + host + path + " " + cmd + " -> " + status);
+                    string served = request[0] + " " + host + path + " " + cmd + " -> " + status;
+                    Console.WriteLine(served);
+                    Requests.Enqueue(served);
                     byte[] bytes = Encoding.UTF8.GetBytes(reply);
                     string head = "HTTP/1.1 " + status + (status == 200 ? " OK" : status == 404 ? " Not Found" : " Bad Request")
                         + "\r\nContent-Type: application/json; charset=utf-8\r\nContent-Length: " + bytes.Length + "\r\nConnection: close\r\n\r\n";
