@@ -86,6 +86,10 @@ public static partial class SceneRoster
         var title = Canvas("Canvas").AddComponent<Title>();
         // The expiry text sits in a panel of its own, which the title shows and hides.
         title.ExpireTimeText = title.transform.Find("palExpireTime/ExpireTimeText").GetComponent<Text>();
+        // The scenario list is part of the scene; it hides itself at load.
+        title.transform.Find("palScenario").GetComponent<ScenarioSelectController>();
+        // A scenario button's label.
+        Resources.Load<GameObject>("Title/btnSave").transform.Find("Text").GetComponent<Text>();
         var about = title.P_AboutShareMenu = title.transform.Find("palAboutShare").GetComponent<AboutShareMenu>();
         about.ShareButton = Labelled<Button>(about.transform, "ShareButton");
         about.WechatShareButton = Labelled<Button>(about.transform, "WechatShareButton");

@@ -174,13 +174,13 @@ namespace StandIn
 
         /// <summary>
         /// What a button wired in the editor does: calls the public method on the script named (a
-        /// type name) on the active object at path, or on its one live instance when path is null.
+        /// type name) on the active object at path, or on its one live instance (active or not) when path is null.
         /// A single argument is converted to the method's parameter type.
         /// </summary>
         public static object Call(string path, string script, string method, string argument)
         {
             var target = path == null
-                ? LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g._components).Single(c => c.GetType().Name == script)
+                ? LiveObjects().SelectMany(g => g._components).Single(c => c.GetType().Name == script)
                 : GameObject.Find(path)._components.Single(c => c.GetType().Name == script);
             var info = target.GetType().GetMethods().Single(m => m.Name == method && m.GetParameters().Length == (argument == null ? 0 : 1));
             var args = argument == null ? new object[0] : new[] { Convert(argument, info.GetParameters()[0].ParameterType) };
