@@ -27,13 +27,13 @@ public class GameMenuManage
     #endregion
 
     /// <summary>
-    /// Only one tip panel exists at a time, so a new tip while one is open reuses it and replaces
-    /// its text and callback.
+    /// Only one tip panel is shown at a time, so a new tip while one is open reuses it and replaces
+    /// its text and callback; a closed one is not reused.
     /// </summary>
     public void SetNewTip(string tipdata, string benname, Action callback, string cancelName = null)
     {
         GameObject Obj = AlleriaUnity.GetCanvas;
-        if (tipMenu != null)
+        if (tipMenu != null && tipMenu.gameObject.activeSelf)
         {
             tipMenu.Init(tipdata, benname, callback,cancelName);
         }

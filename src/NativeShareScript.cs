@@ -25,7 +25,7 @@ public class NativeShareScript : MonoBehaviour
 		isProcessing = true;
 
 		string destination = Application.persistentDataPath + "/ShareImage.png";
-		Debug.LogError("destination = " + destination);
+		Debug.Log("destination = " + destination);
 		// The bundled image is written to persistent storage once so the external app gets a real
 		// file path. Later shares reuse that file. If the resource is missing, no file is written.
 		if (!File.Exists(destination))

@@ -14,6 +14,24 @@ public static partial class SceneRoster
     private static void Register()
     {
         SceneManager.sceneLoaded += (scene, mode) => Build(scene.name);
+        DefineMenus();
+    }
+
+    /// <summary>
+    /// The menus any scene may open: the script on each and the parts its code finds as children.
+    /// </summary>
+    private static void DefineMenus()
+    {
+        var buy = Resources.Load<BuyMenu>("BuyTime/BuyMenu");
+        buy.BuyBtn = Labelled<Button>(buy.transform, "BuyBtn");
+        var expire = Resources.Load<TimeExpireMenu>("Common/Lacktime");
+        expire.GoPay = Labelled<Button>(expire.transform, "GoPay");
+        expire.GoShare = Labelled<Button>(expire.transform, "GoShare");
+        var cartoon = Resources.Load<GameObject>("Cartoon/Cartoon").AddComponent<CartoonManage>();
+        cartoon.Images = Children<Image>(cartoon.transform, "Image1", "Image2");
+        var setting = Resources.Load<GameObject>("Common/Setting").AddComponent<SettingController>();
+        // The fight speed toggles, slowest first.
+        Children<Toggle>(setting.transform.Find("Options/FightSpeed"), "Speed0", "Speed1", "Speed2");
     }
 
     private static void Build(string name)

@@ -47,22 +47,23 @@ public class TipMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// The callback runs before the panel is destroyed, so a callback that calls SetNewTip still
-    /// finds this instance in place.
+    /// The panel is closed before the callback runs, so a tip the callback raises gets a panel of
+    /// its own.
     /// </summary>
     void BtnClick()
     {
+        CancelClick();
         if (CallBack != null)
         {
             CallBack();
         }
-        CancelClick();
     }
 
     void CancelClick()
     {
         if (this.gameObject != null)
         {
+            this.gameObject.SetActive(false);
             Destroy(this.gameObject);
         }
     }

@@ -222,14 +222,15 @@ public class Title : MonoBehaviour
                 txtQQ.text = GameData.entryResult.qqGroup;
             }
             UpdateType updateType = (UpdateType)GameData.entryResult.updateType;
-            // Any update type other than NO shows a prompt whose confirm opens updateUrl.
+            // Any update type other than NO shows a prompt whose confirm opens updateUrl; a forced
+            // update then exits.
             if (updateType != UpdateType.NO)
             {
                 Action forceCallback = null;
                 if (updateType == UpdateType.FORCE)
                     forceCallback = ExitGame;
                 _installUrl = GameData.entryResult.updateUrl;
-                GameUI.ShowConfirmBox(string.Format(GameData.GetText(10349)), _showInstallPage, null, null, true);
+                GameUI.ShowConfirmBox(string.Format(GameData.GetText(10349)), (Action)_showInstallPage + forceCallback, null, null, true);
             }
 
             // On a forced update the loading screen stays, so the main buttons remain hidden.

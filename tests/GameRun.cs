@@ -27,11 +27,12 @@ public static class GameRun
     }
 
     /// <summary>
-    /// A fresh program: new data folder, nobody logged in, the scene loaded.
+    /// A fresh program: a new data folder (or the last one again), nobody logged in, the scene
+    /// loaded.
     /// </summary>
-    public static void Start(string scene = "Title")
+    public static void Start(string scene = "Title", bool sameData = false)
     {
-        var data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        var data = sameData ? Engine.DataPath : Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
         Directory.SetCurrentDirectory(data);
         GameData.entryResult = null;
@@ -62,9 +63,9 @@ public static class GameRun
     /// <summary>
     /// Title logged in: the login reply has been shown.
     /// </summary>
-    public static void StartLoggedIn()
+    public static void StartLoggedIn(bool sameData = false)
     {
-        Start();
+        Start("Title", sameData);
         if (!Until(() => Text("Canvas/UIDText").StartsWith("ID:"))) { throw new TimeoutException("no login"); }
         Wait(0.1f);
     }
@@ -90,4 +91,17 @@ public static class GameRun
     }
 
     public static bool Served(string request) { return Server.Requests.Any(r => r.Contains(request)); }
+
+    /// <summary>
+    /// What the game prints while the action runs.
+    /// </summary>
+    public static string Printed(Action action)
+    {
+        var console = Console.Out;
+        var printed = new StringWriter();
+        Console.SetOut(printed);
+        try { action(); }
+        finally { Console.SetOut(console); }
+        return printed.ToString();
+    }
 }

@@ -360,6 +360,23 @@ namespace StandIn
             }
         }
 
+        /// <summary>
+        /// A message from native code: the method on each script of the named object.
+        /// </summary>
+        internal static void SendMessage(string objectName, string method, object argument)
+        {
+            var target = GameObject.Find(objectName);
+            foreach (var mb in target._components.OfType<MonoBehaviour>().ToList()) { Send(mb, method, argument); }
+        }
+
+        /// <summary>
+        /// The application gains or loses the focus: OnApplicationFocus on every live script.
+        /// </summary>
+        internal static void Focus(bool focus)
+        {
+            foreach (var mb in _behaviours.Where(b => !b._destroyed).ToList()) { Send(mb, "OnApplicationFocus", focus); }
+        }
+
         internal static void Send(MonoBehaviour mb, string message, params object[] args)
         {
             var key = mb.GetType().FullName + "." + message;

@@ -419,7 +419,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// No device here: a Java object keeps what was made and answers calls with nothing.
+    /// No device here: a Java object keeps what was made and answers calls with nothing; the
+    /// player's current activity is GameActivity.
     /// </summary>
     public class AndroidJavaObject
     {
@@ -427,9 +428,12 @@ namespace UnityEngine
 
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
 
-        public FieldType GetStatic<FieldType>(string fieldName) { return Answer<FieldType>(fieldName); }
+        public FieldType GetStatic<FieldType>(string fieldName)
+        {
+            return fieldName == "currentActivity" ? (FieldType)(object)GameActivity.Current : Answer<FieldType>(fieldName);
+        }
 
-        public void Call(string methodName, params object[] args) { }
+        public virtual void Call(string methodName, params object[] args) { }
 
         public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Answer<ReturnType>(methodName); }
 
@@ -440,6 +444,38 @@ namespace UnityEngine
             if (typeof(T) == typeof(AndroidJavaObject)) { return (T)(object)new AndroidJavaObject(name); }
             if (typeof(T) == typeof(string)) { return (T)(object)name; }
             return default(T);
+        }
+    }
+
+    /// <summary>
+    /// Stands in for the game's Android activity, the native side of payment and sharing: it keeps
+    /// the name of the object that takes its callbacks; a pay call returns its result to that
+    /// object as native code does, and an activity it starts (the share chooser) takes the focus
+    /// and gives it back.
+    /// </summary>
+    internal class GameActivity : AndroidJavaObject
+    {
+        internal static readonly GameActivity Current = new GameActivity();
+
+        private string _callbackObject;
+
+        private GameActivity() : base("currentActivity") { }
+
+        public override void Call(string methodName, params object[] args)
+        {
+            switch (methodName)
+            {
+                case "SetUnityCallBack":
+                    _callbackObject = (string)args[0];
+                    break;
+                case "OnPay":
+                    Engine.SendMessage(_callbackObject, "AiBeiPayCallBack", args[0]);
+                    break;
+                case "startActivity":
+                    Engine.Focus(false);
+                    Engine.Focus(true);
+                    break;
+            }
         }
     }
 

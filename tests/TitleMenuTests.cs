@@ -1,0 +1,130 @@
+using System.IO;
+using Game;
+using UnityEngine;
+using Xunit;
+
+public class TitleMenuTests
+{
+    [Fact]
+    public void BuyingGoesToThePaymentAndEndsUnpaidUnlessTheServerSaysPaid()
+    {
+        GameRun.StartLoggedIn();
+        GameRun.Click("Canvas/BuyBtn");
+        Assert.True(GameRun.Until(() => GameRun.Find("Canvas/BuyMenu/0/BuyBtn") != null));
+        Assert.Equal(string.Format(GameData.GetText(TextConfigID.ShopItem_Txt_SYTS), 30).Replace("\\n", "\n"), GameRun.Text("Canvas/BuyMenu/0/ItemNameText"));
+
+        GameRun.Click("Canvas/BuyMenu/0/BuyBtn");
+        GameRun.Click("Canvas/BuyMenu/BuyBtn");
+        Assert.True(GameRun.Until(() => GameRun.Served("aibeiPayFinish")));
+        GameRun.Wait(6);
+        Assert.NotEqual(GameData.GetText(TextConfigID.Mune_Txt_PaySucces), GameRun.Text("Canvas/Tip/TipText"));
+
+        GameRun.Server.PayAnswerPaid = true;
+        try
+        {
+            Assert.True(GameRun.Until(() => GameRun.Text("Canvas/Tip/TipText") == GameData.GetText(TextConfigID.Mune_Txt_PaySucces)));
+            GameRun.Wait(0.1f);
+            GameRun.Click("Canvas/Tip/OkBtn");
+            // Still expired: the title asks to buy again.
+            GameRun.Wait(0.1f);
+            Assert.Equal(GameData.GetText(10385), GameRun.Text("Canvas/Tip/TipText"));
+        }
+        finally
+        {
+            GameRun.Server.PayAnswerPaid = false;
+        }
+    }
+
+    [Fact]
+    public void SharingReachesTheServerWhichRefusesTheReward()
+    {
+        GameRun.StartLoggedIn();
+        var expiry = GameData.entryResult.expireTime;
+        GameRun.Click("Canvas/AboutButton");
+        GameRun.Click("Canvas/palAboutShare/ShareButton");
+        Assert.True(GameRun.Until(() => GameRun.Text("Canvas/Tip/TipText") == GameData.GetText(TextConfigID.GameInvok_Txt_SFC)));
+        Assert.Equal(expiry, GameData.entryResult.expireTime);
+        GameRun.Wait(0.1f);
+        GameRun.Click("Canvas/Tip/OkBtn");
+        GameRun.Wait(0.1f);
+        Assert.Equal(GameData.GetText(10385), GameRun.Text("Canvas/Tip/TipText"));
+
+        GameRun.StartLoggedIn();
+        var shares = GameRun.Server.Requests.Count;
+        GameRun.Click("Canvas/AboutButton");
+        GameRun.Click("Canvas/palAboutShare/WechatShareButton");
+        Assert.True(GameRun.Until(() => GameRun.Text("Canvas/Tip/TipText") == GameData.GetText(TextConfigID.GameInvok_Txt_SFC)));
+        Assert.True(GameRun.Server.Requests.Count > shares);
+    }
+
+    [Fact]
+    public void AboutMenuSwitchesTabsOpensTheForumAndGoesBack()
+    {
+        GameRun.StartLoggedIn();
+        GameRun.Click("Canvas/AboutButton");
+        GameRun.Wait(0.1f);
+        Assert.NotNull(GameRun.Find("Canvas/palAboutShare/palAbout"));
+
+        GameRun.Click("Canvas/palAboutShare/tglContact");
+        Assert.NotNull(GameRun.Find("Canvas/palAboutShare/palContact"));
+        Assert.Null(GameRun.Find("Canvas/palAboutShare/palAbout"));
+        Assert.Contains("OpenURL: http", GameRun.Printed(() => GameRun.Click("Canvas/palAboutShare/OpenBaiDu")));
+
+        GameRun.Click("Canvas/palAboutShare/BackButton");
+        Assert.Null(GameRun.Find("Canvas/palAboutShare"));
+    }
+
+    [Fact]
+    public void SettingsAreKeptForTheNextStartAndItsButtonsWork()
+    {
+        GameRun.StartLoggedIn();
+        GameRun.Call("Title", "ShowSetting");
+        var music = GameInstance.Music;
+        GameRun.Click("Canvas/Setting/Options/Music");
+        GameRun.Click("Canvas/Setting/Options/FightSpeed/Speed1");
+        GameRun.Wait(0.1f);
+        GameRun.Call("SettingController", "Close");
+        GameRun.Wait(0.1f);
+        Assert.Null(GameRun.Find("Canvas/Setting"));
+
+        GameInstance.Music = music;
+        GameInstance.FightSpeed = 0;
+        GameRun.StartLoggedIn(sameData: true);
+        Assert.Equal(!music, GameInstance.Music);
+        GameRun.Call("Title", "ShowSetting");
+        Assert.Equal(1, GameInstance.FightSpeed);
+
+        GameRun.Call("SettingController", "LoadGame");
+        Assert.NotNull(GameRun.Find("Canvas/palSave"));
+        GameRun.Call("SettingController", "Restart");
+        Assert.True(GameRun.Until(() => GameRun.Find("Canvas/Setting") == null && GameRun.Find("Canvas/palSave") == null && GameRun.Find("Canvas/UIDText") != null));
+    }
+
+    [Fact]
+    public void TheServerCanOfferAnUpdateAndTheIntroCartoon()
+    {
+        GameRun.Server.UpdateType = 1;
+        GameRun.Server.Picture = 1;
+        try
+        {
+            GameRun.StartLoggedIn();
+        }
+        finally
+        {
+            GameRun.Server.UpdateType = 0;
+            GameRun.Server.Picture = 0;
+        }
+        Assert.Equal(GameData.GetText(10349), GameRun.Text("Canvas/ConfirmBox/Message"));
+        Assert.Contains("OpenURL: " + GameData.entryResult.updateUrl, GameRun.Printed(() => GameRun.Click("Canvas/ConfirmBox/Yes")));
+
+        Assert.True(GameRun.Until(() => GameRun.Find("Canvas/Cartoon/JumpButton") != null));
+        for (var page = 0; page < 10 && GameRun.Find("Canvas/Cartoon") != null; page++)
+        {
+            GameRun.Until(() => GameRun.Find("Canvas/Cartoon/JumpButton") != null);
+            GameRun.Click("Canvas/Cartoon/JumpButton");
+            GameRun.Wait(1.5f);
+        }
+        Assert.Null(GameRun.Find("Canvas/Cartoon"));
+        Assert.Equal(1, PlayerPrefs.GetInt("Cartoon"));
+    }
+}
