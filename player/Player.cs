@@ -1,7 +1,7 @@
 // The player: does the engine's part for the game's scripts. It starts the engine stand-in, loads
 // the first scene ("Title"), runs frames in real time and, while they run, turns lines typed on
 // standard input into what a player's mouse and keys would do:
-//   click PATH                        a click on the active object at PATH
+//   click PATH                        a click on the active object at PATH (NAME#N: the N-th of that name)
 //   call [PATH] Script.Method [ARG]   what a button wired in the editor does
 //   key NAME                          a key or mouse button (Escape, Mouse0, Mouse1) for one frame
 //   wait SECONDS                      let the game run before the next line
@@ -65,16 +65,17 @@ public static class Player
         switch (parts[0])
         {
             case "click":
-                var target = UnityEngine.GameObject.Find(rest);
+                var target = Engine.Find(rest);
                 if (target == null) { throw new ArgumentException("no active object at " + rest); }
                 Engine.Click(target);
                 return 0;
             case "call":
                 var words = rest.Split(' ');
-                var hasPath = !words[0].Contains(".");
-                var path = hasPath ? words[0] : null;
-                var method = words[hasPath ? 1 : 0].Split('.');
-                var argument = words.Length > (hasPath ? 2 : 1) ? string.Join(" ", words, hasPath ? 2 : 1, words.Length - (hasPath ? 2 : 1)) : null;
+                // Script.Method is the first word with a dot; the path before it may hold spaces.
+                var at = Array.FindIndex(words, w => w.Contains("."));
+                var path = at > 0 ? string.Join(" ", words, 0, at) : null;
+                var method = words[at].Split('.');
+                var argument = words.Length > at + 1 ? string.Join(" ", words, at + 1, words.Length - at - 1) : null;
                 var result = Engine.Call(path, method[0], method[1], argument);
                 if (result != null) { Console.WriteLine("> " + result); }
                 return 0;

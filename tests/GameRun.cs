@@ -69,17 +69,17 @@ public static class GameRun
         Wait(0.1f);
     }
 
-    public static GameObject Find(string path) { return GameObject.Find(path); }
+    public static GameObject Find(string path) { return Engine.Find(path); }
 
     public static string Text(string path)
     {
-        var go = GameObject.Find(path);
+        var go = Engine.Find(path);
         return go == null ? null : go.GetComponent<UnityEngine.UI.Text>().text;
     }
 
     public static void Click(string path)
     {
-        var go = GameObject.Find(path);
+        var go = Engine.Find(path);
         if (go == null) { throw new ArgumentException("no active object at " + path); }
         Engine.Click(go);
     }

@@ -181,10 +181,28 @@ namespace StandIn
         {
             var target = path == null
                 ? LiveObjects().SelectMany(g => g._components).Single(c => c.GetType().Name == script)
-                : GameObject.Find(path)._components.Single(c => c.GetType().Name == script);
+                : Find(path)._components.Single(c => c.GetType().Name == script);
             var info = target.GetType().GetMethods().Single(m => m.Name == method && m.GetParameters().Length == (argument == null ? 0 : 1));
             var args = argument == null ? new object[0] : new[] { Convert(argument, info.GetParameters()[0].ParameterType) };
             return info.Invoke(target, args);
+        }
+
+        /// <summary>
+        /// GameObject.Find for the player, where a part NAME#N of the path picks the N-th active
+        /// child of that name (from 1), as a click picks one of several buttons made from one prefab.
+        /// </summary>
+        public static GameObject Find(string path)
+        {
+            if (!path.Contains("#")) { return GameObject.Find(path); }
+            var parts = path.Split('/');
+            var current = GameObject.Find(parts[0]);
+            foreach (var part in parts.Skip(1))
+            {
+                var pick = part.Split('#');
+                current = current?.transform.Children.Where(c => c.name == pick[0] && c.gameObject.activeInHierarchy)
+                    .Select(c => c.gameObject).ElementAtOrDefault(pick.Length > 1 ? int.Parse(pick[1]) - 1 : 0);
+            }
+            return current;
         }
 
         private static object Convert(string value, Type type)
@@ -200,7 +218,7 @@ namespace StandIn
         {
             var roots = path == null
                 ? LiveObjects().Where(g => g.transform.parent == null && g.activeInHierarchy)
-                : new[] { GameObject.Find(path) }.Where(g => g != null);
+                : new[] { Find(path) }.Where(g => g != null);
             var lines = new List<string>();
             foreach (var root in roots) { Describe(root.transform, 0, lines); }
             return string.Join(Environment.NewLine, lines);

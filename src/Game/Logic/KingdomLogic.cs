@@ -41,9 +41,8 @@ namespace Game.Logic
         {
             kingdom.Status = KingdomStatus.Extinct;
 
-            // Every general flagged NotEmployed who started by joining is dismissed, whichever
-            // kingdom they belonged to.
-            var dismissGenerals = GameData.GetAllGenerals().Where(g => g.Status == GeneralStatus.NotEmployed && g.StartMothod == GeneralStartMethod.Join);
+            // Every general flagged NotEmployed who was waiting to join this kingdom is dismissed.
+            var dismissGenerals = GameData.GetAllGenerals().Where(g => g.Status == GeneralStatus.NotEmployed && g.StartMothod == GeneralStartMethod.Join && g.StartRelatedId == kingdom.Id);
             foreach (var general in dismissGenerals)
                 general.Dismiss();
         }
