@@ -113,6 +113,8 @@ public static partial class SceneRoster
         about.WechatShareButton = Labelled<Button>(about.transform, "WechatShareButton");
         about.ToggleBtn = Children<Toggle>(about.transform, "tglAbout", "tglMarker", "tglContact", "tglShare");
         about.Panles = Children<Transform>(about.transform, "palAbout", "palMarker", "palContact", "palShare").Select(t => t.gameObject).ToArray();
+        // Hidden until the about button opens it, after the texts have loaded.
+        about.gameObject.SetActive(false);
         if (WechatShare.Instance == null)
         {
             var share = new GameObject("WechatShare");

@@ -1,5 +1,6 @@
 using System.IO;
 using Game;
+using Game.Logic;
 using UnityEngine;
 using Xunit;
 
@@ -126,5 +127,28 @@ public class TitleMenuTests
         }
         Assert.Null(GameRun.Find("Canvas/Cartoon"));
         Assert.Equal(1, PlayerPrefs.GetInt("Cartoon"));
+    }
+
+    [Fact]
+    public void ASavedGameIsListedWithItsIndexAndResumesInMain()
+    {
+        GameRun.StartLoggedIn();
+        GameData.StartGamePlay(GameData.GetAllScenarios()[0]);
+        var play = GameData.GetGamePlay();
+        play.StartGame(GameData.GetAllKingdoms()[0]);
+        play.Month = 7;
+        GameData.SaveGamePlay(1);
+
+        GameRun.Call("Title", "ShowSetting");
+        GameRun.Call("SettingController", "LoadGame");
+        const string slot = "Canvas/palSave/Scroll View/Viewport/Content/save1";
+        Assert.Equal(string.Format(GameData.GetText(10344), play.Year, 7), GameRun.Text(slot + "/txtStroyDate"));
+        Assert.Equal(play.PlayerKingdom.Name, GameRun.Text(slot + "/txtGeneralName"));
+
+        GameData.StartGamePlay(GameData.GetAllScenarios()[0]);
+        GameRun.Click(slot);
+        Assert.True(GameRun.Until(() => GameRun.Find("Canvas") != null && GameRun.Find("Canvas").GetComponent<Main>() != null));
+        Assert.Equal(7, GameData.GetGamePlay().Month);
+        Assert.True(GameRun.Until(() => GameRun.Text("Canvas/imgHeader/txtMonth") == "7" + GameData.GetText(10320)));
     }
 }

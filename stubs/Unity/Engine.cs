@@ -287,7 +287,9 @@ namespace StandIn
         internal static void ComponentAdded(Component component)
         {
             var mb = component as MonoBehaviour;
-            if (mb != null && _loadingDepth == 0 && component.gameObject.activeInHierarchy) { Activate(mb); }
+            if (mb == null || _loadingDepth > 0 || component.gameObject.scene == null) { return; }
+            FillEditorFields(mb);
+            if (component.gameObject.activeInHierarchy) { Activate(mb); }
         }
 
         internal static void ActiveChanged(GameObject go, bool was)
@@ -314,9 +316,17 @@ namespace StandIn
             else { Disable(mb); }
         }
 
+        /// <summary>
+        /// Once a scene or a copy is in place: its scripts' editor fields, inactive ones too, then
+        /// Awake and OnEnable on the active ones.
+        /// </summary>
         internal static void ActivateTree(GameObject go)
         {
-            if (_loadingDepth > 0) { return; }
+            if (_loadingDepth > 0 || go.scene == null) { return; }
+            foreach (var mb in go.transform.SelfAndDescendants(true).SelectMany(t => t.gameObject._components.OfType<MonoBehaviour>()).ToList())
+            {
+                FillEditorFields(mb);
+            }
             foreach (var t in go.transform.SelfAndDescendants(false).ToList())
             {
                 foreach (var mb in t.gameObject._components.OfType<MonoBehaviour>().ToList())
@@ -333,7 +343,6 @@ namespace StandIn
             {
                 mb._awoken = true;
                 _behaviours.Add(mb);
-                FillEditorFields(mb);
                 Send(mb, "Awake");
             }
             if (mb.enabled && !mb._onEnabled && mb.gameObject.activeInHierarchy)
@@ -359,7 +368,8 @@ namespace StandIn
         /// </summary>
         private static void FillEditorFields(MonoBehaviour mb)
         {
-            if (mb.GetType().Assembly == typeof(Engine).Assembly) { return; }
+            if (mb._filled || mb.GetType().Assembly == typeof(Engine).Assembly) { return; }
+            mb._filled = true;
             foreach (var field in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
             {
                 var type = field.FieldType;

@@ -466,10 +466,11 @@ namespace UnityEngine
         internal bool _awoken;
         internal bool _started;
         internal bool _onEnabled;
+        internal bool _filled;
 
         internal override void ResetEngineState()
         {
-            _awoken = _started = _onEnabled = false;
+            _awoken = _started = _onEnabled = _filled = false;
         }
 
         public static void print(object message) { Debug.Log(message); }
