@@ -68,6 +68,7 @@ public static partial class SceneRoster
     static partial void BuildBattle();
     static partial void BuildFight();
     static partial void BuildDuel();
+    static partial void BuildOrderPanels(DominationController domination);
 
     /// <summary>
     /// The scene's root canvas: tagged "Canvas", with a Canvas for the fades.

@@ -15,6 +15,7 @@ public static partial class SceneRoster
         domination.transform.Find("imgAttorney").GetComponent<AttorneyController>();
         main.transform.Find("palResult/imgMessage/txtMessage").GetComponent<MessageController>();
         main.transform.Find("palResult").GetComponent<ResultController>();
+        BuildOrderPanels(domination);
         var cities = main.transform.Find("ScrollMap/Viewport/palCities").GetComponent<CitiesController>();
         cities._domination = domination;
         cities._main = main;
