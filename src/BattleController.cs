@@ -86,7 +86,7 @@ public class BattleController : MonoBehaviour {
     // A corps with no food left flees instead of acting; zero food counts as empty.
     if (currentCorps.Food <= 0) {
       string sideText = side == BattleSide.Attack ? GameData.GetText(10181) : GameData.GetText(10182);
-      BattleInstance.ShowEventResult(BattleEvent.DayOut, sideText + GameData.GetText(10183),
+      BattleInstance.ShowEventResult(BattleEvent.FoodOut, sideText + GameData.GetText(10183),
         delegate {
           currentCorps.Flee(null);
         });

@@ -128,12 +128,10 @@ namespace Game.Logic
                         }
 
                         // When there is nowhere to flee, the general is dismissed and the city's
-                        // gold and food are added back to the city itself. This happens once for
-                        // each such army.
+                        // gold and food stay in the city.
                         if (army.FleeCity == null)
                         {
                             GeneralLogic.Dismiss(army.General);
-                            CityLogic.AddResource(battle.TargetCity, resource);
                         }
                         else
                         {
