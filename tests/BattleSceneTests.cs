@@ -156,6 +156,64 @@ public class BattleSceneTests
         Assert.Equal(ArmyStatus.Flee, battle.AttackCorps.Leader.Status);
     }
 
+    [Fact]
+    public void AStrategyOnAnEnemyInRangeIsCastAndPaidFor()
+    {
+        var battle = StartAttack(1, 1, 3);
+        Deploy();
+        var leader = battle.AttackCorps.Leader;
+        var enemy = battle.DefendCorps.AllArmies.First(a => !a.IsLeader);
+        // The enemy has come within casting range, onto open ground.
+        enemy.Location = leader.Location.GetRangePoints(3).First(p => battle.BattleField.GetTerrainByPoint(p) == TerrainType.Plain && BattleFieldLogic.GetArmyByPoint(p) == null);
+        int points = battle.AttackCorps.ActionPoint;
+
+        Command("btnStrategy");
+        GameRun.Click(Root + "BattleStrategy/Strategy" + (int)BattleStrategy.Fire);
+        Assert.True(enemy.Marked);
+        ClickArmy(enemy);
+        Command("btnConfirm");
+        Assert.Equal(points - BattleStrategy.Fire.Battle_GetStrategyCost(), battle.AttackCorps.ActionPoint);
+        string success = string.Format(GameData.GetText(10221), BattleStrategy.Fire.GetDescription(), enemy.General.Name).Substring(0, 4);
+        string failure = string.Format(GameData.GetText(10222), BattleStrategy.Fire.GetDescription(), enemy.General.Name);
+        Assert.True(GameRun.Until(() => GameRun.Text(Root + "BattleMessage/txtMessage").StartsWith(success) || GameRun.Text(Root + "BattleMessage/txtMessage") == failure));
+        Assert.True(GameRun.Until(PlayerTurn));
+    }
+
+    [Fact]
+    public void TheShopHospitalAndSchoolTilesServeTheArmyOnThem()
+    {
+        var battle = StartAttack(2, 3, 1);
+        Deploy();
+        var corps = battle.AttackCorps;
+        var buyer = corps.Leader;
+        var student = corps.AllArmies.First(a => a.General.Intelligence >= 60 && a.General.Intelligence < 70);
+        var patient = corps.AllArmies.First(a => a != buyer && a != student);
+        // The armies have marched onto the weapon shop, the hospital and the school; one is wounded.
+        buyer.Location = new Point(20, 7);
+        patient.Location = new Point(20, 13);
+        student.Location = new Point(12, 7);
+        patient.General.CurrentStamina -= 30;
+        int gold = corps.Gold, intelligence = student.General.Intelligence;
+
+        ClickArmy(buyer);
+        Command("btnShop");
+        var item = GameRun.Find(Root + "EquipmentSelect/Scroll View/Viewport/Content").transform.Cast<Transform>()
+            .Select(t => GameData.GetEquipmentById(short.Parse(t.name.Substring("equipment".Length))))
+            .First(e => e.PlayerPrice <= gold && buyer.General.GetWeapon() != e && buyer.General.GetArmor() != e);
+        GameRun.Click(Root + "EquipmentSelect/Scroll View/Viewport/Content/equipment" + item.Id);
+        Command("btnConfirm");
+        Assert.True(GameRun.Until(() => corps.Gold == gold - item.PlayerPrice));
+        Assert.Contains(item.Id, new[] { buyer.General.WeaponId, buyer.General.ArmorId });
+
+        ClickArmy(patient);
+        Command("btnHospital", "btnConfirm");
+        Assert.True(GameRun.Until(() => patient.General.CurrentStamina == patient.General.Stamina));
+
+        ClickArmy(student);
+        Command("btnSchool", "btnConfirm");
+        Assert.True(GameRun.Until(() => student.General.Intelligence > intelligence));
+    }
+
     static Battle StartAttack(int kingdom, int from, int to)
     {
         NewGame(kingdom);
