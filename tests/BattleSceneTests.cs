@@ -173,7 +173,8 @@ public class BattleSceneTests
         ClickArmy(enemy);
         Command("btnConfirm");
         Assert.Equal(points - BattleStrategy.Fire.Battle_GetStrategyCost(), battle.AttackCorps.ActionPoint);
-        string success = string.Format(GameData.GetText(10221), BattleStrategy.Fire.GetDescription(), enemy.General.Name).Substring(0, 4);
+        // Whether it works or not, the result is told.
+        string success = string.Format(GameData.GetText(10221), BattleStrategy.Fire.GetDescription(), enemy.General.Name);
         string failure = string.Format(GameData.GetText(10222), BattleStrategy.Fire.GetDescription(), enemy.General.Name);
         Assert.True(GameRun.Until(() => GameRun.Text(Root + "BattleMessage/txtMessage").StartsWith(success) || GameRun.Text(Root + "BattleMessage/txtMessage") == failure));
         Assert.True(GameRun.Until(PlayerTurn));
