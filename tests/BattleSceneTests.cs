@@ -17,11 +17,14 @@ public class BattleSceneTests
 {
     const string Root = "BattleRoot/Battle/";
     const string Commands = Root + "BattleMessage/BattleCommand/";
+    const string Help = "Canvas/imgHelp/ImageHelp/TextHelp";
 
     [Fact]
     public void AttackDeploysMovesWaitsOutTheAITurnThenRetreatsToMain()
     {
         var battle = StartAttack(1, 1, 3);
+        // The attack order took one of the month's three commands.
+        GameData.GetGamePlay().CommandCount = 2;
         var source = battle.SourceCity;
         int gold = source.Gold + battle.AttackCorps.Gold, food = source.Food + battle.AttackCorps.Food;
         var army = battle.AttackCorps.AllArmies.First(a => !a.IsLeader);
@@ -54,6 +57,9 @@ public class BattleSceneTests
         Assert.Equal(GameData.GetText(10228), GameRun.Text(Root + "BattleResult/Attacker/Result/Text"));
         Assert.Equal(GameData.GetText(10227), GameRun.Text(Root + "BattleResult/Defender/Result/Text"));
         BackToMain();
+        // The player's turn goes on with the commands left.
+        Assert.True(GameRun.Until(() => GameRun.Text(Help) == GameData.GetText(10315)));
+        Assert.Equal(2, GameData.GetGamePlay().CommandCount);
         Assert.All(battle.AttackCorps.Generals, g => Assert.Equal(source.Id, g.CityId));
         Assert.Equal(gold, source.Gold);
         Assert.Equal(food - CoreMethod.Battle_DailyArmyFood(battle.AttackCorps.TotalArmy), source.Food);
@@ -76,10 +82,13 @@ public class BattleSceneTests
         Assert.True(GameRun.Until(() => GameRun.Text(Root + "BattleEventResult/txtEvent") == GameData.GetText(10181) + GameData.GetText(10183)));
         Assert.StartsWith("image" + (int)BattleEvent.FoodOut + "_", GameRun.Find(Root + "BattleEventResult").GetComponent<Image>().sprite.name);
         Assert.True(GameRun.Until(() => GameRun.Find(Root + "BattleResult") != null));
+        int kingdom = GameData.GetGamePlay().CurrentKingdomIndex;
         BackToMain();
         Assert.Equal(BattleSide.Defence, battle.WinSide);
         Assert.Equal(1, battle.TargetCity.KingdomId);
-        Assert.Equal(GameEventType.AttackFail, battle.GetBattleResultEvent().Type);
+        // Main tells the result, then the next kingdom's turn comes.
+        Assert.True(GameRun.Until(() => GameRun.Text(Help) == "<color=black>" + GameData.GetText(10127) + "</color>"));
+        Assert.True(GameRun.Until(() => GameData.GetGamePlay().CurrentKingdomIndex > kingdom || PassMessage(), 60));
     }
 
     [Fact]
@@ -278,6 +287,15 @@ public class BattleSceneTests
         GameRun.Click(Root + "BattleResult/Close");
         Assert.True(GameRun.Until(() => SceneManager.GetActiveScene().name == "Main"));
         Assert.Equal(GamePlayStatus.BattleToMain, GameData.GetGamePlay().Status);
+    }
+
+    /// <summary>
+    /// A click that hurries a message on; false, so the wait goes on.
+    /// </summary>
+    static bool PassMessage()
+    {
+        Engine.PressKey("Mouse0");
+        return false;
     }
 
     static bool PlayerTurn() { return GameRun.Find(Commands + "btnMove") != null; }
