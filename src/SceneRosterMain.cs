@@ -18,9 +18,6 @@ public static partial class SceneRoster
         var cities = main.transform.Find("ScrollMap/Viewport/palCities").GetComponent<CitiesController>();
         cities._domination = domination;
         cities._main = main;
-        // A city button's name, which its script colours.
-        var city = Resources.Load<GameObject>("Main/btnCity").transform;
-        city.GetComponent<CityController>().TxtName = city.Find("txtName").GetComponent<Text>();
         // The paid-time menu's buttons with their labels.
         var expire = Resources.Load<TimeExpireMenu>("Common/Lacktime");
         expire.GoPay = Labelled<Button>(expire.transform, "GoPay");

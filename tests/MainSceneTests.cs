@@ -6,7 +6,6 @@ using Game;
 using Game.Data;
 using Game.Logic;
 using StandIn;
-using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -29,7 +28,7 @@ public class MainSceneTests
     {
         ToSelect();
         Assert.Equal("190" + GameData.GetText(10319), GameRun.Text("Canvas/txtStartYear"));
-        Assert.Equal(GameData.GetAllCities().Select(c => c.Name), GameRun.Find("Canvas/MapMask").transform.Cast<Transform>().Skip(1).Select(t => t.Find("txtName").GetComponent<UnityEngine.UI.Text>().text));
+        Assert.All(GameData.GetAllCities(), c => Assert.Equal(c.Name, GameRun.Text("Canvas/MapMask/SmallCity" + c.Id + "/txtName")));
         Assert.Equal("林正远", GameRun.Text("Canvas/txtKingName"));
         GameRun.Call("Select", "BackToTitle");
         Assert.True(GameRun.Until(() => In<global::Title>() && GameRun.Text("Canvas/UIDText").StartsWith("ID:")));
@@ -65,20 +64,21 @@ public class MainSceneTests
         int gold = 0;
         while (play.Month < 4)
         {
-            for (int left = play.CommandCount; left > 0; left--) { Develop(); }
             gold = city.Gold;
+            for (int left = play.CommandCount; left > 0; left--) { Develop(); }
             seen = ClickUntilMyTurn();
             Assert.True(File.Exists(GameData.GetSaveFilePath(0)));
         }
         Assert.Contains(GameData.GetText(10313), seen);
         Assert.Contains("各城征收了今年的税金。", seen);
+        // The tax of month 4 outweighs the fees of month 3's orders.
         Assert.True(city.Gold > gold);
     }
 
     [Fact]
     public void ACityShowsItsDataItsGeneralsAndAGeneralsCard()
     {
-        var play = NewGame(1);
+        NewGame(1);
         ClickUntilMyTurn();
         var city = GameData.GetCityById(1);
 
@@ -188,19 +188,19 @@ public class MainSceneTests
     }
 
     /// <summary>
-    /// The messages and helps shown on the way to the player's turn.
+    /// The messages and helps shown on the way to the player's turn, when the orders are enabled.
     /// </summary>
     private List<string> ClickUntilMyTurn()
     {
         var seen = new List<string>();
-        var myTurn = new[] { GameData.GetText(10315), GameData.GetText(10279) };
+        var domination = Domination;
         ClickUntil(() =>
         {
             var help = GameRun.Text("Canvas/imgHelp/ImageHelp/TextHelp");
             var message = GameRun.Text("Canvas/palResult/imgMessage/txtMessage");
             foreach (var text in new[] { help, message }.Where(t => t != null && t != seen.LastOrDefault())) { seen.Add(text); }
             _turns.Add(GameData.GetGamePlay().CurrentKingdomIndex);
-            return myTurn.Contains(help);
+            return domination.Enabled;
         });
         return seen;
     }
@@ -217,6 +217,12 @@ public class MainSceneTests
         GameRun.Click("Canvas/palDomination/imgGeneralSelect/imgControl/ButtonYes");
         GameRun.Click("Canvas/palResult/btnOK");
         var left = GameData.GetGamePlay().CommandCount - 1;
-        ClickUntil(() => GameData.GetGamePlay().CommandCount == left && GameRun.Find(Orders + "order1") != null || left == 0);
+        var domination = Domination;
+        ClickUntil(() => GameData.GetGamePlay().CommandCount == left && (left > 0 ? GameRun.Find(Orders + "order1") != null : !domination.Enabled));
+    }
+
+    private static DominationController Domination
+    {
+        get { return GameRun.Find("Canvas").transform.Find("palDomination").GetComponent<DominationController>(); }
     }
 }
