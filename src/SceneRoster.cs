@@ -24,6 +24,7 @@ public static partial class SceneRoster
     {
         var buy = Resources.Load<BuyMenu>("BuyTime/BuyMenu");
         buy.BuyBtn = Labelled<Button>(buy.transform, "BuyBtn");
+        buy.P_ShopItem = buy.transform.Find("P_ShopItem").GetComponent<ShopItem>();
         var expire = Resources.Load<TimeExpireMenu>("Common/Lacktime");
         expire.GoPay = Labelled<Button>(expire.transform, "GoPay");
         expire.GoShare = Labelled<Button>(expire.transform, "GoShare");

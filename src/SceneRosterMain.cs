@@ -19,10 +19,6 @@ public static partial class SceneRoster
         var cities = main.transform.Find("ScrollMap/Viewport/palCities").GetComponent<CitiesController>();
         cities._domination = domination;
         cities._main = main;
-        // The paid-time menu's buttons with their labels.
-        var expire = Resources.Load<TimeExpireMenu>("Common/Lacktime");
-        expire.GoPay = Labelled<Button>(expire.transform, "GoPay");
-        expire.GoShare = Labelled<Button>(expire.transform, "GoShare");
         var details = domination.transform.Find("imgGeneralDetails").GetComponent<GeneralDetailsController>();
         details.TitleBtnToggle = Children<Toggle>(details.transform, "tglCity", "tglAllCities", "tglSearch");
     }

@@ -364,7 +364,9 @@ namespace StandIn
 
         /// <summary>
         /// Stands for what the editor set: each public field of a game script that holds an engine
-        /// object and is still null gets a placeholder named after the field.
+        /// object (GameObject, an engine component, Sprite, AudioClip) and is still null gets a
+        /// placeholder named after the field. A field that holds a game script is the roster's to
+        /// point at the scene's own, or stays empty as the editor left it.
         /// </summary>
         private static void FillEditorFields(MonoBehaviour mb)
         {
@@ -378,7 +380,7 @@ namespace StandIn
                 {
                     field.SetValue(mb, Resources.Load(field.Name, type));
                 }
-                else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+                else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(Engine).Assembly)
                 {
                     var placeholder = new GameObject(field.Name, null) { _placeholder = true };
                     placeholder.transform.Attach(mb.transform);
