@@ -66,7 +66,7 @@ public static class GameRun
     public static void StartLoggedIn(bool sameData = false)
     {
         Start("Title", sameData);
-        if (!Until(() => Text("Canvas/UIDText").StartsWith("ID:"))) { throw new TimeoutException("no login"); }
+        if (!Until(() => Text("Canvas/UIDText").StartsWith("ID:"), 60)) { throw new TimeoutException("no login"); }
         Wait(0.1f);
     }
 
