@@ -7,8 +7,10 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Runs the one-on-one duel scene, then offers the loser's special gear to the winner before going
-/// back to the battle.
+/// back to the battle. It starts after the generals' panels, whose Start hides the bubble the
+/// opening line is spoken in.
 /// </summary>
+[DefaultExecutionOrder(1)]
 public class DuelController : MonoBehaviour
 {
     public GameObject DuelCamera;

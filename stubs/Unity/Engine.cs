@@ -110,7 +110,7 @@ namespace StandIn
             FrameCount++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            var current = _behaviours.ToList();
+            var current = _behaviours.OrderBy(ExecutionOrder).ToList();
             foreach (var mb in current.Where(Running).Where(mb => !mb._started))
             {
                 mb._started = true;
@@ -260,6 +260,19 @@ namespace StandIn
         }
 
         #region Lifecycle
+
+        private static readonly Dictionary<Type, int> _executionOrders = new Dictionary<Type, int>();
+
+        private static int ExecutionOrder(MonoBehaviour mb)
+        {
+            int order;
+            if (!_executionOrders.TryGetValue(mb.GetType(), out order))
+            {
+                var attribute = (DefaultExecutionOrder)Attribute.GetCustomAttribute(mb.GetType(), typeof(DefaultExecutionOrder));
+                _executionOrders[mb.GetType()] = order = attribute == null ? 0 : attribute.order;
+            }
+            return order;
+        }
 
         private static bool Running(MonoBehaviour mb)
         {

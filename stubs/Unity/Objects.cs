@@ -492,6 +492,17 @@ namespace UnityEngine
     }
 
     /// <summary>
+    /// A script's place in the execution order: lower runs first, 0 is the default.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class DefaultExecutionOrder : Attribute
+    {
+        public DefaultExecutionOrder(int order) { this.order = order; }
+
+        public int order { get; private set; }
+    }
+
+    /// <summary>
     /// Marks a static method the engine calls once at start.
     /// </summary>
     [AttributeUsage(AttributeTargets.Method)]

@@ -1,0 +1,70 @@
+using Game;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class SceneRoster
+{
+    static partial void BuildFight()
+    {
+        var root = Canvas("FightRoot").transform;
+        var fight = root.Find("Fight");
+        fight.gameObject.AddComponent<FightController>().Confirm = root.Find("FightFormat/Confirm").GetComponent<Button>();
+        // The formations come up once the fight has started.
+        root.Find("FightFormat").gameObject.SetActive(false);
+        // The fight's base controller points at no battle panels: they sit on an object that is
+        // never shown, so none of them wakes here.
+        var panels = fight.Find("NoPanels");
+        panels.gameObject.SetActive(false);
+        var baseCtrl = fight.gameObject.AddComponent<GameBaseController>();
+        baseCtrl.P_BattleMiniMap = panels.GetComponent<BattleMiniMap>();
+        baseCtrl.P_BattleHeroInfoPanel = panels.GetComponent<BattleHeroInfoPanel>();
+        baseCtrl.P_BattleCommandController = panels.GetComponent<BattleCommandController>();
+        baseCtrl.P_BattleMessageController = panels.GetComponent<BattleMessageController>();
+        baseCtrl.P_FleeCitySelectController = panels.GetComponent<FleeCitySelectController>();
+
+        // The field's picture sets the scale of the unit positions; the units' sounds play above them.
+        var field = fight.Find("ScrollMap/Viewport/FightField");
+        field.GetComponent<Image>().sprite = Resources.Load<Sprite>("Fight/fightback1");
+        field.gameObject.AddComponent<AudioSource>();
+
+        var command = fight.Find("FightCommand").gameObject.AddComponent<FightCommandController>();
+        command.SpeedToggles = Children<Button>(command.transform, "Speed0", "Speed1", "Speed2");
+        foreach (var general in new[] { "GeneralLeft", "GeneralRight" })
+        {
+            command.transform.Find(general + "/Talk/Text").GetComponent<MessageController>();
+        }
+        // A row per troop type, in type order; the leader's row has Back for Flee.
+        foreach (var info in new[] { "ArmyInfoLeft", "ArmyInfoRight" })
+        {
+            Children<Transform>(command.transform.Find(info), "General", "Qibing", "Gongbing", "Qiangbing");
+        }
+        var control = command.transform.Find("ArmyControl");
+        Children<Transform>(control.Find("General"), "Wait", "Forward", "Back");
+        foreach (var row in new[] { "Qibing", "Gongbing", "Qiangbing" })
+        {
+            Children<Transform>(control.Find(row), "Wait", "Forward", "Flee");
+        }
+
+        // A unit's soldier count.
+        Resources.Load<GameObject>("Fight/FightUnit").transform.Find("AmountBack/Text").GetComponent<Text>();
+    }
+
+    static partial void BuildDuel()
+    {
+        var ui = Canvas("UI").transform;
+        var duel = ui.Find("Duel").gameObject.AddComponent<DuelController>();
+        // The left general's commands, Attack to Surround.
+        Children<Button>(duel.transform.Find("Skills"), "Attack", "Heavy", "Ctritical", "Induce", "Flee", "Surround");
+        foreach (var side in new[] { DuelSide.Left, DuelSide.Right })
+        {
+            var panel = duel.transform.Find(side + "General").gameObject.AddComponent<DuelGeneralUIController>();
+            panel.Side = side;
+            panel.transform.Find("Talk/Text").GetComponent<MessageController>();
+            var general = ui.Find("Generals/" + side + "General").gameObject.AddComponent<DuelGeneralController>();
+            general.Side = side;
+            // Each rides towards the other.
+            general.transform.localPosition = new Vector3(side == DuelSide.Left ? -3 : 3, 0, 0);
+            general.MoveOffset = side == DuelSide.Left ? 2.5f : -2.5f;
+        }
+    }
+}
