@@ -157,4 +157,37 @@ public class FightDuelTests
         Assert.Equal(FightStatus.End, fight.Status);
         Assert.Contains(GameRun.Text(Info), new[] { GameData.GetText(10111), GameData.GetText(10112) });
     }
+
+    [Fact]
+    public void TheAIChoosesByThePlayersGeneralAndChargesHarderWhenWornOut()
+    {
+        Battle battle = NewBattle();
+        BattleArmy player = battle.AttackCorps.Leader, ai = battle.DefendCorps.Leader;
+        player.General.Force = ai.General.Force = 100;
+
+        // Storming the castle the player holds, the AI reads the player's cavalry: a mountain
+        // army has few, a plain one many.
+        player.Location = battle.BattleField.CastleLocation;
+        FightLogic.CurrentFight = new Fight(ai, player);
+        player.General.ArmyType = ArmyType.Mountain;
+        ai.General.ArmyType = ArmyType.Plain;
+        Assert.Equal(FightFormat.SwordMan, AIMethod.Fight_AI_SelectFormat());
+        player.General.ArmyType = ArmyType.Plain;
+        ai.General.ArmyType = ArmyType.Mountain;
+        Assert.Equal(FightFormat.Gongbing, AIMethod.Fight_AI_SelectFormat());
+
+        // In a duel, an AI general below a third of his stamina charges so hard that even his
+        // lead of 25 in Force and stamina (which trades charging for fighting) leaves some of it.
+        Fight duel = new Fight(player, ai);
+        duel.PlayerArmy.GenerateUnits();
+        duel.AIArmy.GenerateUnits();
+        player.General.Force = 65;
+        player.General.Stamina = 10;
+        ai.General.Stamina = 100;
+        ai.General.Intelligence = player.General.Intelligence;
+        duel.PlayerArmy.Leader.Amount = 10;
+        duel.AIArmy.Leader.Amount = 20;
+        DuelCommand[] answers = Enumerable.Range(0, 2000).Select(i => AIMethod.Duel_Command(duel.AIArmy, duel.PlayerArmy)).ToArray();
+        Assert.Contains(DuelCommand.Ctritical, answers);
+    }
 }

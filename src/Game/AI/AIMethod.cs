@@ -1097,18 +1097,18 @@ namespace Game.AI
             int contract = 0;
 
             // When the leader's troops are below half of its stamina, the weight moves to
-            // charging.
-            if (ai.Leader.Amount < ai_General.Stamina / 2)
-            {
-                fight -= 10;
-                trick -= 10;
-                charge = 20;
-            }
-            else if (ai.Leader.Amount < ai_General.Stamina / 3)
+            // charging, more so below a third.
+            if (ai.Leader.Amount < ai_General.Stamina / 3)
             {
                 fight -= 20;
                 trick -= 10;
                 charge = 30;
+            }
+            else if (ai.Leader.Amount < ai_General.Stamina / 2)
+            {
+                fight -= 10;
+                trick -= 10;
+                charge = 20;
             }
 
             // Advantage in Force and troops takes up to the whole charge weight and gives it back
@@ -1391,7 +1391,7 @@ namespace Game.AI
                 }
                 else
                 {
-                    int playerQibing = CoreMethod.Fight_GetUnitCountByType(FightLogic.CurrentFight.AIArmy.BattleArmy.General, FightUnitType.qibing, false);
+                    int playerQibing = CoreMethod.Fight_GetUnitCountByType(FightLogic.CurrentFight.PlayerArmy.BattleArmy.General, FightUnitType.qibing, false);
                     return playerQibing < 4 ? FightFormat.SwordMan : FightFormat.Gongbing;
                 }
             }
