@@ -16,48 +16,57 @@ public class FightDuelTests
 {
     const string Info = "FightRoot/Fight/FightInfo/Title";
     const string Resume = "FightRoot/Fight/FightInfo/Resume";
+    const string Commands = "BattleRoot/Battle/BattleMessage/BattleCommand/";
 
     /// <summary>
-    /// Logged in, a new game as kingdom 1, an attack with gold for the arrows on a neighbouring
-    /// enemy city, the two leaders set out on the battle map.
+    /// Logged in, a new game as kingdom 1, and an attack (order 8) from city 1 on its neighbour 3
+    /// with food for the march and gold for the arrows.
     /// </summary>
-    static Battle NewBattle()
+    static Battle Attack()
     {
         GameRun.StartLoggedIn();
         Title.GameDifficultyCaChe = GameDifficulty.NORMAL;
         GameData.StartGamePlay(GameData.GetAllScenarios().Single(s => s.Available));
-        GamePlay play = GameData.GetGamePlay();
-        play.StartGame(GameData.GetKingdomById(1));
-        City source = play.PlayerKingdom.GetCities().First();
+        GameData.GetGamePlay().StartGame(GameData.GetKingdomById(1));
+        City source = GameData.GetCityById(1);
         Command attack = new Command(source, GameData.GetOrderById(8));
         attack.Init();
-        attack.TargetCity = source.GetConnectedCities().First(c => c.KingdomId > 1);
+        attack.TargetCity = GameData.GetCityById(3);
         attack.TargetGenerals = source.GetGenerals().Take(1).ToArray();
+        attack.NeedFood = 1000;
         attack.NeedGold = 500;
         attack.Perform();
-        Battle battle = BattleLogic.CurrentBattle;
-        battle.AttackCorps.Leader.Location = BattleFieldLogic.GetAttackLocations(battle.BattleField, source).First();
-        battle.DefendCorps.Leader.Location = battle.BattleField.DefendLocations.First(p => BattleFieldLogic.GetTerrainByPoint(battle.BattleField, p) != TerrainType.Castle);
-        return battle;
+        return BattleLogic.CurrentBattle;
     }
 
     /// <summary>
-    /// The leaders' fight, as BattleInstance.StartFight opens it; formation 3 chosen, the fight begun.
+    /// The battle map as Main opens it, deployed; the enemy general named has marched up beside the
+    /// player's leader, who attacks him: the Fight scene.
     /// </summary>
-    static Fight StartFight(Battle battle, bool begin = true)
+    static Fight AttackOnTheMap(Battle battle, short enemy)
     {
-        SceneHelper.ToScene("Battle");
-        GameRun.Wait(0.05f);
-        Fight fight = FightLogic.CurrentFight = new Fight(battle.AttackCorps.Leader, battle.DefendCorps.Leader);
-        SceneHelper.ToScene("Fight", false);
-        Assert.True(GameRun.Until(() => GameRun.Find("FightRoot/FightFormat") != null, 1));
-        if (begin)
-        {
-            GameRun.Call("FightController", "SelectFormat", "3");
-            GameRun.Call("FightController", "ConfirmFormat");
-            GameRun.Click(Resume);
-        }
-        return fight;
+        GameUI.FadeOut("Battle");
+        Assert.True(GameRun.Until(() => GameRun.Find(Commands + "btnDeployment") != null && GameRun.Find(Commands + "btnMove") == null));
+        GameRun.Click(Commands + "btnDeployment");
+        Assert.True(GameRun.Until(() => GameRun.Find(Commands + "btnMove") != null, 60));
+        BattleArmy leader = battle.AttackCorps.Leader;
+        battle.DefendCorps.AllArmies.Single(a => a.General.Id == enemy).Location =
+            leader.Location.GetAroundPoints(1).First(p => p != leader.Location && BattleFieldLogic.GetArmyByPoint(p) == null);
+        GameRun.Click(Commands + "btnAttack");
+        GameRun.Click(Commands + "btnConfirm");
+        Assert.True(GameRun.Until(() => GameRun.Find("FightRoot/FightFormat") != null));
+        Assert.Null(GameRun.Find("BattleRoot/Battle"));
+        return FightLogic.CurrentFight;
+    }
+
+    /// <summary>
+    /// Formation 3 chosen and confirmed, the fight begun.
+    /// </summary>
+    static void Begin()
+    {
+        GameRun.Call("FightController", "SelectFormat", "3");
+        GameRun.Call("FightController", "ConfirmFormat");
+        GameRun.Click(Resume);
     }
 
     static Button Speed(int i) { return FightScene.CommandCtrl.SpeedToggles[i]; }
@@ -65,13 +74,15 @@ public class FightDuelTests
     [Fact]
     public void FightRunsFromFormationToItsEndAndTheLossesStay()
     {
-        Battle battle = NewBattle();
-        // The fastest speed, as Settings saves its third toggle; a leader clever enough to bomb.
+        Battle battle = Attack();
+        // The fastest speed, as Settings saves its third toggle; a leader clever enough to bomb
+        // against a weak neighbour.
         GameInstance.FightSpeed = 2;
         GameInstance.SaveSetting();
-        General player = battle.AttackCorps.Leader.General, ai = battle.DefendCorps.Leader.General;
+        General player = battle.AttackCorps.Leader.General, ai = GameData.GetGeneralById(9);
         player.Intelligence = 93;
-        Fight fight = StartFight(battle, false);
+        Fight fight = AttackOnTheMap(battle, ai.Id);
+        int points = battle.AttackCorps.ActionPoint;
         Assert.False(Speed(2).interactable);
         Assert.Equal(2, GameInstance.FightSpeed);
 
@@ -83,11 +94,8 @@ public class FightDuelTests
         GameRun.Click(Resume);
         Assert.Equal(FightStatus.Fight, fight.Status);
 
-        // The cavalry charges; every order pauses until Resume.
-        GameRun.Call("FightCommandController", "SendCommand", "2:2");
-        Assert.Equal(FightStatus.Pause, fight.Status);
-        Assert.All(fight.PlayerArmy.Units.Where(u => u.Type == FightUnitType.qibing), u => Assert.Equal(FightCommand.Forward, u.Command));
-        GameRun.Click(Resume);
+        // The bomb, which takes the stratagem points; a pause; then every troop charges, each
+        // order pausing until Resume.
         GameRun.Call("FightCommandController", "SendCommand", "1:5");
         Assert.NotNull(GameRun.Find("FightRoot/Fight/Strategy"));
         GameRun.Call("FightCommandController", "SendStrategy", "6");
@@ -96,33 +104,47 @@ public class FightDuelTests
         GameRun.Click("FightRoot/Fight/ScrollMap/Viewport/FightField");
         Assert.Equal(GameData.GetText(10258), GameRun.Text(Info));
         GameRun.Click(Resume);
+        foreach (var type in new[] { "2", "3", "4" })
+        {
+            GameRun.Call("FightCommandController", "SendCommand", type + ":2");
+            Assert.Equal(FightStatus.Pause, fight.Status);
+            GameRun.Click(Resume);
+        }
+        Assert.All(fight.PlayerArmy.Units.Skip(1), u => Assert.Equal(FightCommand.Forward, u.Command));
         GameRun.Click("FightRoot/Fight/FightCommand/Speed1");
         Assert.Equal(1, PlayerPrefs.GetInt("FightSpeed"));
 
         int gold = battle.AttackCorps.Gold;
-        bool moved = false;
-        Assert.True(GameRun.Until(() => (moved |= fight.Attacker.Units.Concat(fight.Defender.Units).Any(u => u.Status == FightUnitStatus.Move)) && fight.Status == FightStatus.End, 300));
+        bool moved = false, aiSpoke = false;
+        Assert.True(GameRun.Until(() =>
+        {
+            moved |= fight.Attacker.Units.Concat(fight.Defender.Units).Any(u => u.Status == FightUnitStatus.Move);
+            aiSpoke |= !string.IsNullOrEmpty(GameRun.Text("FightRoot/Fight/FightCommand/GeneralRight/Talk/Text"));
+            return fight.Status == FightStatus.End;
+        }, 300));
+        Assert.True(moved && aiSpoke);
         Assert.True(gold > battle.AttackCorps.Gold);
-        Assert.False(string.IsNullOrEmpty(GameRun.Text("FightRoot/Fight/FightCommand/GeneralRight/Talk/Text")));
 
-        // Back to the battle map with what is left of both armies.
+        // Back to the battle map with what is left of both armies; the fight cost two points.
         int playerLeft = fight.PlayerArmy.GetArmyAmount(true), aiLeft = fight.AIArmy.GetArmyAmount(true);
         GameRun.Click(Resume);
-        Assert.True(GameRun.Until(() => GameRun.Find("FightRoot") == null, 1));
+        Assert.True(GameRun.Until(() => GameRun.Find("FightRoot") == null && GameRun.Find("BattleRoot/Battle") != null, 1));
         Assert.Equal(playerLeft, player.Army);
         Assert.Equal(aiLeft, ai.Army);
+        Assert.Equal(points - 2, battle.AttackCorps.ActionPoint);
     }
 
     [Fact]
     public void ChallengeOpensTheDuelAndTheWinnerTakesTheLosersWeapon()
     {
-        Battle battle = NewBattle();
+        Battle battle = Attack();
         General player = battle.AttackCorps.Leader.General, ai = battle.DefendCorps.Leader.General;
-        // A worn-out enemy with a weapon worth taking.
+        // A worn-out enemy leader with a weapon worth taking.
         ai.CurrentStamina = 5;
         Equipment spear = GameData.GetEquipmentsByType((EquipmentGainMethod)15).First(e => !e.isArmor && e.IsSpecial());
         ai.GainEquipment(spear);
-        Fight fight = StartFight(battle);
+        Fight fight = AttackOnTheMap(battle, ai.Id);
+        Begin();
 
         // Challenged until he takes it up.
         while (fight.Status != FightStatus.Duel)
@@ -161,14 +183,14 @@ public class FightDuelTests
     [Fact]
     public void TheAIChoosesByThePlayersGeneralAndChargesHarderWhenWornOut()
     {
-        Battle battle = NewBattle();
+        Battle battle = Attack();
         BattleArmy player = battle.AttackCorps.Leader, ai = battle.DefendCorps.Leader;
         player.General.Force = ai.General.Force = 100;
 
         // Storming the castle the player holds, the AI reads the player's cavalry: a mountain
         // army has few, a plain one many.
         player.Location = battle.BattleField.CastleLocation;
-        FightLogic.CurrentFight = new Fight(ai, player);
+        Fight fight = FightLogic.CurrentFight = new Fight(ai, player);
         player.General.ArmyType = ArmyType.Mountain;
         ai.General.ArmyType = ArmyType.Plain;
         Assert.Equal(FightFormat.SwordMan, AIMethod.Fight_AI_SelectFormat());
@@ -178,16 +200,15 @@ public class FightDuelTests
 
         // In a duel, an AI general below a third of his stamina charges so hard that even his
         // lead of 25 in Force and stamina (which trades charging for fighting) leaves some of it.
-        Fight duel = new Fight(player, ai);
-        duel.PlayerArmy.GenerateUnits();
-        duel.AIArmy.GenerateUnits();
+        fight.PlayerArmy.GenerateUnits();
+        fight.AIArmy.GenerateUnits();
         player.General.Force = 65;
         player.General.Stamina = 10;
         ai.General.Stamina = 100;
         ai.General.Intelligence = player.General.Intelligence;
-        duel.PlayerArmy.Leader.Amount = 10;
-        duel.AIArmy.Leader.Amount = 20;
-        DuelCommand[] answers = Enumerable.Range(0, 2000).Select(i => AIMethod.Duel_Command(duel.AIArmy, duel.PlayerArmy)).ToArray();
+        fight.PlayerArmy.Leader.Amount = 10;
+        fight.AIArmy.Leader.Amount = 20;
+        DuelCommand[] answers = Enumerable.Range(0, 2000).Select(i => AIMethod.Duel_Command(fight.AIArmy, fight.PlayerArmy)).ToArray();
         Assert.Contains(DuelCommand.Ctritical, answers);
     }
 }
