@@ -141,7 +141,7 @@ public class FightDuelTests
         General player = battle.AttackCorps.Leader.General, ai = battle.DefendCorps.Leader.General;
         // A worn-out enemy leader with a weapon worth taking.
         ai.CurrentStamina = 5;
-        Equipment spear = GameData.GetEquipmentsByType((EquipmentGainMethod)15).First(e => !e.isArmor && e.IsSpecial());
+        Equipment spear = GameData.GetEquipmentsByType(EquipmentGainMethod.City | EquipmentGainMethod.BattleField | EquipmentGainMethod.General | EquipmentGainMethod.Rand).First(e => !e.isArmor && e.IsSpecial());
         ai.GainEquipment(spear);
         Fight fight = AttackOnTheMap(battle, ai.Id);
         Begin();
