@@ -8,9 +8,18 @@ public static partial class SceneRoster
     {
         var root = Canvas("FightRoot").transform;
         var fight = root.Find("Fight");
-        fight.gameObject.AddComponent<FightController>().Confirm = root.Find("FightFormat/Confirm").GetComponent<Button>();
-        // The formations come up once the fight has started.
-        root.Find("FightFormat").gameObject.SetActive(false);
+        var fightCtrl = fight.gameObject.AddComponent<FightController>();
+        // The formations come up once the fight has started; a pick marks the button clicked and
+        // lets the choice be confirmed.
+        var formats = root.Find("FightFormat");
+        formats.gameObject.SetActive(false);
+        for (var f = FightFormat.Snake; f <= FightFormat.Fish; f++)
+        {
+            var format = (int)f;
+            formats.Find("Format" + format).GetComponent<Button>().onClick.AddListener(() => fightCtrl.SelectFormat(format));
+        }
+        fightCtrl.Confirm = formats.Find("Confirm").GetComponent<Button>();
+        fightCtrl.Confirm.interactable = false;
         // The fight's base controller points at no battle panels: they sit on an object that is
         // never shown, so none of them wakes here.
         var panels = fight.Find("NoPanels");

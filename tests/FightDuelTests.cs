@@ -60,11 +60,11 @@ public class FightDuelTests
     }
 
     /// <summary>
-    /// Formation 3 chosen and confirmed, the fight begun.
+    /// Formation 3 clicked and confirmed, the fight begun.
     /// </summary>
     static void Begin()
     {
-        GameRun.Call("FightController", "SelectFormat", "3");
+        GameRun.Click("FightRoot/FightFormat/Format3");
         GameRun.Call("FightController", "ConfirmFormat");
         GameRun.Click(Resume);
     }
@@ -86,7 +86,9 @@ public class FightDuelTests
         Assert.False(Speed(2).interactable);
         Assert.Equal(2, GameInstance.FightSpeed);
 
-        GameRun.Call("FightController", "SelectFormat", "3");
+        GameRun.Click("FightRoot/FightFormat/Format3");
+        Assert.False(GameRun.Find("FightRoot/FightFormat/Format3").GetComponent<Button>().interactable);
+        Assert.True(GameRun.Find("FightRoot/FightFormat/Confirm").GetComponent<Button>().interactable);
         Transform units = GameRun.Find("FightRoot/Fight/ScrollMap/Viewport/FightField/palFightUnit").transform;
         Assert.Equal(fight.PlayerArmy.Units.Count, units.childCount);
         GameRun.Call("FightController", "ConfirmFormat");
