@@ -68,6 +68,7 @@ public static partial class SceneRoster
     static partial void BuildBattle();
     static partial void BuildFight();
     static partial void BuildDuel();
+    static partial void BuildOrderPanels(DominationController domination);
 
     /// <summary>
     /// The scene's root canvas: tagged "Canvas", with a Canvas for the fades.
@@ -113,6 +114,8 @@ public static partial class SceneRoster
         about.WechatShareButton = Labelled<Button>(about.transform, "WechatShareButton");
         about.ToggleBtn = Children<Toggle>(about.transform, "tglAbout", "tglMarker", "tglContact", "tglShare");
         about.Panles = Children<Transform>(about.transform, "palAbout", "palMarker", "palContact", "palShare").Select(t => t.gameObject).ToArray();
+        // Hidden until the about button opens it, after the texts have loaded.
+        about.gameObject.SetActive(false);
         if (WechatShare.Instance == null)
         {
             var share = new GameObject("WechatShare");
