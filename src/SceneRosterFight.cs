@@ -20,16 +20,7 @@ public static partial class SceneRoster
         }
         fightCtrl.Confirm = formats.Find("Confirm").GetComponent<Button>();
         fightCtrl.Confirm.interactable = false;
-        // The fight's base controller points at no battle panels: they sit on an object that is
-        // never shown, so none of them wakes here.
-        var panels = fight.Find("NoPanels");
-        panels.gameObject.SetActive(false);
-        var baseCtrl = fight.gameObject.AddComponent<GameBaseController>();
-        baseCtrl.P_BattleMiniMap = panels.GetComponent<BattleMiniMap>();
-        baseCtrl.P_BattleHeroInfoPanel = panels.GetComponent<BattleHeroInfoPanel>();
-        baseCtrl.P_BattleCommandController = panels.GetComponent<BattleCommandController>();
-        baseCtrl.P_BattleMessageController = panels.GetComponent<BattleMessageController>();
-        baseCtrl.P_FleeCitySelectController = panels.GetComponent<FleeCitySelectController>();
+        fight.gameObject.AddComponent<GameBaseController>();
 
         // The field's picture sets the scale of the unit positions; the units' sounds play above them.
         var field = fight.Find("ScrollMap/Viewport/FightField");
