@@ -131,8 +131,12 @@ public class BattleSceneTests
         int gold = target.Gold + battle.AttackCorps.Gold, food = target.Food + battle.AttackCorps.Food;
         Deploy();
         var leader = battle.AttackCorps.Leader;
-        // The leader has marched up to the castle.
-        leader.Location = new Point(16, 7);
+        // The leader has marched up to a castle cell no defender holds.
+        var field = battle.BattleField;
+        leader.Location = Enumerable.Range(0, 32 * 20).Select(i => new Point(i % 32, i / 32))
+            .Where(p => field.GetTerrainByPoint(p) == TerrainType.Castle && BattleFieldLogic.GetArmyByPoint(p) == null)
+            .SelectMany(BattleFieldLogic.GetAroundPoints)
+            .First(p => field.GetTerrainByPoint(p) != TerrainType.Castle && BattleFieldLogic.GetArmyByPoint(p) == null);
         ClickArmy(leader);
         Assert.True(GameRun.Until(PlayerTurn));
         var castle = BattleFieldLogic.FindPathForRange(leader).Where(p => battle.BattleField.GetTerrainByPoint(p.SpotPoint) == TerrainType.Castle).OrderBy(p => p.Cost).First();
