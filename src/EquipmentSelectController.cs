@@ -62,9 +62,8 @@ public class EquipmentSelectController : MonoBehaviour
         gameObject.SetActive(true);
 
         _gain = gain;
-        // The type passed to Show is not used here. The list always starts on All, and the tabs
-        // narrow it.
-        _type = EquipmentType.All;
+        // The list starts on the type passed in; the tabs then switch it.
+        _type = type;
         _city = city;
         _general = general;
 

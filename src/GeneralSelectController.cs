@@ -215,11 +215,12 @@ public class GeneralSelectController : MonoBehaviour
 
     public void confirmSelect()
     {
-        // Ids are turned back into generals in the order they were selected.
+        // Ids are turned back into generals in the order they were selected. The panel hides
+        // first, so a next step may show it again.
         var generals = _selectGeneralIds.Select(GameData.GetGeneralById).ToArray();
+        Hide();
         if (_onSelect != null)
             _onSelect(generals);
-        Hide();
     }
 
     private void _clearAllButtons()

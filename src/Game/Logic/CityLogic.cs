@@ -90,8 +90,7 @@ namespace Game.Logic
             city.Gold -= fee;
             city.Rule += score >= 32 ? 2 : 1;
 
-            // Integer division here, unlike farm and commerce: scores under 20 add no morality.
-            CoreMethod.General_AddMorality(operater, score / 20);
+            CoreMethod.General_AddMorality(operater, score / 20f);
 
             return score;
         }

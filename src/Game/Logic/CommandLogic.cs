@@ -573,13 +573,13 @@ namespace Game.Logic {
                         {
                             command.Result = cost;
                             command.Description = string.Format(GameData.GetText(10090), GameUI.FormatSuccess(command.TargetKingdom.Name), GameUI.FormatDanger(cost));
+                            // Only an offer waits for a second pass; a refusal is final.
+                            command.Performed = false;
                         }
                         else
                         {
                             command.ResultDescription = GameData.GetText(10091);
                         }
-
-                        command.Performed = false;
                     }
                     else
                     {
