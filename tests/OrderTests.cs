@@ -1,11 +1,9 @@
-using System;
 using System.IO;
 using System.Linq;
 using Game;
 using Game.Data;
 using Game.Logic;
 using StandIn;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -22,6 +20,13 @@ public class OrderTests
     private const string Amounts = Domination + "imgResourceSelect/objResourceSelect";
     private const string Help = "Canvas/imgHelp/ImageHelp/TextHelp";
     private const string Message = "Canvas/palResult/imgMessage/txtMessage";
+    private const string OK = "Canvas/palResult/btnOK";
+
+    /// <summary>
+    /// The commands the saved turn has left: enough for the orders whose outcome is a matter of
+    /// chance to be tried again.
+    /// </summary>
+    private const int Commands = 20;
 
     private GamePlay _play;
 
@@ -36,12 +41,11 @@ public class OrderTests
         {
             Open(1, 1, order);
             Pick(2);
-            Confirm();
-            Result();
+            Perform();
         }
         Assert.All(new[] { city.Farm, city.Commerce, city.Population, city.AntiDisaster }.Zip(before, (a, b) => a > b), Assert.True);
         Assert.Equal(gold - 4 * Game.Core.CoreMethod.City_DevelopmentFee(GameData.GetGeneralById(2)), city.Gold);
-        Assert.Equal(6, _play.CommandCount);
+        Assert.Equal(Commands - 4, _play.CommandCount);
     }
 
     [Fact]
@@ -49,17 +53,15 @@ public class OrderTests
     {
         MyTurn();
         var free = GameData.GetGeneralById(14);
-        for (int tries = 0; free.Status != GeneralStatus.Employed && tries < 9; tries++)
+        for (int tries = 0; free.Status != GeneralStatus.Employed && tries < Commands; tries++)
         {
             Open(1, 1, 6);
             Pick(2);
             Confirm();
             // A find of a general asks whether to hire him; anything else is the result.
-            Assert.True(GameRun.Until(() => GameRun.Find("Canvas/palResult/btnOK") != null || Typed()));
-            if (GameRun.Find("Canvas/palResult/btnOK") != null)
+            if (Offered())
             {
-                Confirm();
-                Assert.Contains(free.Name, Result());
+                Assert.Contains(free.Name, Perform());
             }
             else
             {
@@ -83,8 +85,7 @@ public class OrderTests
         GameRun.Call("ResourceSelect", "Plus", null, Amounts);
         GameRun.Call("ResourceSelect", "Minus", null, Amounts);
         GameRun.Call("ResourceSelectController", "ConfirmSelect");
-        Confirm();
-        Result();
+        Perform();
         Assert.Equal(redif + 100, city.Redif);
         Assert.Equal(gold - 20, city.Gold);
     }
@@ -95,11 +96,12 @@ public class OrderTests
         MyTurn();
         Open(1, 7, 10);
         City(3);
+        GameRun.Wait(0.6f);
         Assert.Equal("北城", GameRun.Text(Domination + "imgCityData/txtCityName"));
         GameRun.Click("Canvas/imgHelp/btnCancel");
         GameRun.Click("Canvas/imgHelp/btnCancel");
         Assert.True(GameRun.Until(() => GameRun.Find(Orders + "order7") != null, 3));
-        Assert.Equal(10, _play.CommandCount);
+        Assert.Equal(Commands, _play.CommandCount);
     }
 
     [Fact]
@@ -108,16 +110,14 @@ public class OrderTests
         MyTurn();
         Open(2, 7, 11);
         Pick(5);
-        Confirm();
-        Result();
+        Perform();
         Assert.Equal(5, GameData.GetCityById(2).LeaderId);
 
         Open(1, 7, 12);
         Pick(3, 2);
         City(2);
-        Confirm();
-        Result();
-        Assert.Equal(2, GameData.GetGeneralById(3).CityId);
+        Perform();
+        Assert.Equal(new[] { 2, 3, 4, 5 }, GameData.GetCityById(2).GetGenerals().Select(g => (int)g.Id).OrderBy(i => i));
     }
 
     [Fact]
@@ -129,23 +129,17 @@ public class OrderTests
         var gold = to.Gold;
         Open(1, 13, 14);
         City(2);
-        Drag(1, 30);
-        Drag(2, 20);
-        Drag(3, 2);
-        GameRun.Call("ResourceSelectController", "ConfirmSelect");
-        Confirm();
-        Result();
+        Choose(30, 20, 2);
+        Perform();
         Assert.Equal(gold + 300, to.Gold);
         Assert.Equal(2000 + 200, to.Food);
         Assert.Equal(4, to.Treasure);
+        Assert.Equal(3, from.Treasure);
 
         var rule = from.Rule;
         Open(1, 13, 16);
-        Drag(1, 30);
-        Drag(2, 30);
-        GameRun.Call("ResourceSelectController", "ConfirmSelect");
-        Confirm();
-        Result();
+        Choose(30, 30);
+        Perform();
         Assert.True(from.Rule > rule);
     }
 
@@ -156,14 +150,13 @@ public class OrderTests
         var city = GameData.GetCityById(1);
         Open(1, 13, 17, 19);
         Assert.Equal("<color=black>" + GameData.GetText(10032) + "</color>", GameRun.Text(Help));
-        Assert.Equal(10, _play.CommandCount);
+        Assert.Equal(Commands, _play.CommandCount);
 
         var student = GameData.GetGeneralById(3);
         var intelligence = student.Intelligence;
         Open(1, 13, 17, 18);
         Pick(3);
-        Confirm();
-        Result();
+        Perform();
         Assert.True(student.Intelligence > intelligence);
 
         var patient = GameData.GetGeneralById(2);
@@ -171,8 +164,7 @@ public class OrderTests
         var gold = city.Gold;
         Open(1, 13, 17, 19);
         Pick(2);
-        Confirm();
-        Result();
+        Perform();
         Assert.Equal(patient.Stamina, patient.CurrentStamina);
         Assert.Equal(gold - 50, city.Gold);
     }
@@ -187,11 +179,14 @@ public class OrderTests
         Pick(3);
         const string list = Domination + "imgEquipmentSelect/Scroll View/Viewport/Content/";
         Assert.NotNull(GameRun.Find(list + "equipment1"));
-        Assert.Null(GameRun.Find(list + "equipment2"));
+        Assert.Null(GameRun.Find(list + "equipment4"));
+        GameRun.Click(Domination + "imgEquipmentSelect/btnTab4");
+        GameRun.Wait(0.05f);
+        Assert.Null(GameRun.Find(list + "equipment1"));
+        GameRun.Click(Domination + "imgEquipmentSelect/btnTab1");
         GameRun.Click(list + "equipment1");
         GameRun.Click(Domination + "imgEquipmentSelect/btnYes");
-        Confirm();
-        Result();
+        Perform();
         Assert.Equal(1, GameData.GetGeneralById(3).GetWeapon().Id);
         Assert.Equal(gold - 100, city.Gold);
     }
@@ -210,12 +205,10 @@ public class OrderTests
             GameRun.Click(Domination + "imgKingdomSelect/Scroll View/Viewport/Content/kingdom3");
             GameRun.Call("KingdomSelectController", "onSelectKingdomOk");
             Confirm();
-            Assert.True(GameRun.Until(() => GameRun.Find("Canvas/palResult/btnOK") != null || Typed()));
-            if (GameRun.Find("Canvas/palResult/btnOK") != null)
+            if (Offered())
             {
                 var gold = city.Gold;
-                Confirm();
-                Result();
+                Perform();
                 Assert.True(city.Gold < gold);
             }
             else
@@ -235,16 +228,15 @@ public class OrderTests
         var loyal = target.Loyal;
         for (int tries = 0; target.Loyal == loyal && tries < 5; tries++)
         {
-            Plot(24, target);
-            Assert.True(target.Loyal < loyal || Result() == GameData.GetText(10095));
+            var result = Plot(24, target);
+            Assert.Equal(target.Loyal < loyal ? string.Format(GameData.GetText(10094), target.Name.FormatSuccess(), (loyal - target.Loyal).FormatSuccess()) : GameData.GetText(10095), result);
         }
         Assert.True(target.Loyal < loyal);
-        Result();
 
         for (int tries = 0; target.CityId == 3 && tries < 12; tries++)
         {
-            Plot(25, target);
-            Assert.Equal(target.CityId == 1 ? string.Format(GameData.GetText(10096), target.Name.FormatSuccess()) : GameData.GetText(10097), Result());
+            var result = Plot(25, target);
+            Assert.Equal(target.CityId == 1 ? string.Format(GameData.GetText(10096), target.Name.FormatSuccess()) : GameData.GetText(10097), result);
         }
         Assert.Equal(1, target.CityId);
         Assert.Equal(0, target.Army);
@@ -259,19 +251,15 @@ public class OrderTests
         var gold = city.Gold;
         Open(1, 13, 15, 27);
         Pick(3);
-        Drag(1, 10);
-        GameRun.Call("ResourceSelectController", "ConfirmSelect");
-        Confirm();
-        Result();
+        Choose(10);
+        Perform();
         Assert.Equal(85 + 100 * (88 + 50) / 1500, general.Loyal);
         Assert.Equal(gold - 100, city.Gold);
 
         Open(1, 13, 15, 28);
         Pick(3);
-        Drag(1, 1);
-        GameRun.Call("ResourceSelectController", "ConfirmSelect");
-        Confirm();
-        Result();
+        Choose(1);
+        Perform();
         Assert.Equal(99, general.Loyal);
         Assert.Equal(4, city.Treasure);
     }
@@ -284,10 +272,8 @@ public class OrderTests
         foreach (var order in new[] { 29, 30, 31 })
         {
             Open(1, 13, 17, 20, order);
-            Drag(1, order == 31 ? 2 : 50);
-            GameRun.Call("ResourceSelectController", "ConfirmSelect");
-            Confirm();
-            Result();
+            Choose(order == 31 ? 2 : 50);
+            Perform();
         }
         Assert.Equal(1200 + 500 * 80 / 100 - 500 + 200, city.Gold);
         Assert.Equal(3000 - 500 + 500 * 120 / 100, city.Food);
@@ -306,10 +292,10 @@ public class OrderTests
         GameRun.Wait(0.1f);
         Assert.Equal(1, _play.Attornery.AntiDisasterCommand);
         GameRun.Click(Domination + "imgAttorney/Confirm");
-        Confirm();
-        Result();
+        Perform();
         Assert.True(city.Farm > farm && city.AntiDisaster > antiDisaster);
-        Assert.Equal(0, _play.CommandCount);
+        // The commands are all used, so the turn ends with the autosave.
+        Assert.True(File.Exists(GameData.GetSaveFilePath(0)));
     }
 
     [Fact]
@@ -322,7 +308,7 @@ public class OrderTests
         GameRun.Click(Domination + "palSave/Scroll View/Viewport/Content/save2");
         Assert.True(File.Exists(GameData.GetSaveFilePath(2)));
         Assert.True(GameRun.Until(() => GameRun.Find(Orders + "order26") != null && GameRun.Find(Domination + "palSave") == null, 3));
-        Assert.Equal(10, _play.CommandCount);
+        Assert.Equal(Commands, _play.CommandCount);
     }
 
     [Fact]
@@ -335,11 +321,8 @@ public class OrderTests
         // Neither is the king nor the city's leader, so the leader is asked for.
         Pick(3);
         City(5);
-        Drag(1, 20);
-        Drag(2, 50);
-        GameRun.Call("ResourceSelectController", "ConfirmSelect");
-        Confirm();
-        Result();
+        Choose(20, 50);
+        Perform();
         Assert.True(GameRun.Until(() => GameRun.Find(Orders + "order7") != null, 3));
         Assert.Equal(1, neutral.KingdomId);
         Assert.Equal(3, neutral.LeaderId);
@@ -348,11 +331,8 @@ public class OrderTests
         Open(1, 7, 8);
         Pick(1);
         City(3);
-        Drag(1, 20);
-        Drag(2, 50);
-        GameRun.Call("ResourceSelectController", "ConfirmSelect");
-        Confirm();
-        Result();
+        Choose(20, 50);
+        Perform();
         Assert.True(GameRun.Until(() => SceneManager.GetActiveScene().name == "Battle", 5));
         Assert.Equal(GameData.GetCityById(3), BattleLogic.CurrentBattle.TargetCity);
         Assert.Equal(GameData.GetGeneralById(1), BattleLogic.CurrentBattle.AttackCorps.Leader.General);
@@ -397,23 +377,31 @@ public class OrderTests
     }
 
     /// <summary>
-    /// A plot from city 1 on the general in city 3, up to its result.
+    /// A plot from city 1 on the general in city 3, and its result.
     /// </summary>
-    private static void Plot(int order, General target)
+    private static string Plot(int order, General target)
     {
         Open(1, 22, order);
         Pick(2);
         City(3);
         Pick(target.Id);
-        Confirm();
-        Assert.True(GameRun.Until(Typed));
+        return Perform();
     }
 
     private static bool Typed() { return GameRun.Find("Canvas/palResult/imgClick") != null; }
 
     /// <summary>
-    /// Kingdom 1 of the first scenario, saved in its turn with ten commands and loaded: Main
-    /// opens on the player's turn.
+    /// After the processing, an offer to confirm (true) or the result (false).
+    /// </summary>
+    private static bool Offered()
+    {
+        Assert.True(GameRun.Until(() => GameRun.Find(OK) != null || Typed()));
+        return GameRun.Find(OK) != null;
+    }
+
+    /// <summary>
+    /// Kingdom 1 of the first scenario, saved in its turn and loaded: Main opens on the player's
+    /// turn.
     /// </summary>
     private void MyTurn()
     {
@@ -421,7 +409,7 @@ public class OrderTests
         GameData.StartGamePlay(GameData.GetAllScenarios()[0]);
         var play = GameData.GetGamePlay();
         play.StartGame(GameData.GetKingdomById(1));
-        play.CommandCount = 10;
+        play.CommandCount = Commands;
         GameData.SaveGamePlay(1);
         GameRun.Call("Title", "ShowSetting");
         GameRun.Call("SettingController", "LoadGame");
@@ -430,8 +418,12 @@ public class OrderTests
         _play = GameData.GetGamePlay();
     }
 
+    /// <summary>
+    /// A city clicked at a player's pace, once the panels before have moved out.
+    /// </summary>
     private static void City(int id)
     {
+        GameRun.Wait(0.6f);
         GameRun.Click("Canvas/ScrollMap/Viewport/palCities/btnCity#" + id);
     }
 
@@ -451,12 +443,13 @@ public class OrderTests
     }
 
     /// <summary>
-    /// The n-th amount's slider dragged to so many steps.
+    /// The amounts' sliders dragged to so many steps each, then confirmed.
     /// </summary>
-    private static void Drag(int n, int steps)
+    private static void Choose(params int[] steps)
     {
         GameRun.Wait(0.05f);
-        GameRun.Find(Amounts + "#" + n + "/sliderInt").GetComponent<Slider>().value = steps;
+        for (int i = 0; i < steps.Length; i++) { GameRun.Find(Amounts + "#" + (i + 1) + "/sliderInt").GetComponent<Slider>().value = steps[i]; }
+        GameRun.Call("ResourceSelectController", "ConfirmSelect");
     }
 
     /// <summary>
@@ -464,8 +457,17 @@ public class OrderTests
     /// </summary>
     private static void Confirm()
     {
-        Assert.True(GameRun.Until(() => GameRun.Find("Canvas/palResult/btnOK") != null, 5), GameRun.Text(Help));
-        GameRun.Click("Canvas/palResult/btnOK");
+        Assert.True(GameRun.Until(() => GameRun.Find(OK) != null, 5), GameRun.Text(Help));
+        GameRun.Click(OK);
+    }
+
+    /// <summary>
+    /// The confirm box's OK, then the result.
+    /// </summary>
+    private static string Perform()
+    {
+        Confirm();
+        return Result();
     }
 
     /// <summary>
