@@ -50,7 +50,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) { return other is Vector2 && this == (Vector2)other; }
         public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2; }
-        public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
     }
 
     public struct Vector3
@@ -89,8 +88,6 @@ namespace UnityEngine
             if (distance <= maxDistanceDelta || distance == 0) { return target; }
             return current + delta * (maxDistanceDelta / distance);
         }
-
-        public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
     }
 
     /// <summary>

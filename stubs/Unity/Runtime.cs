@@ -486,8 +486,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-
         public void Play() { }
         public void PlayDelayed(float delay) { }
         public void PlayOneShot(AudioClip clip) { }
