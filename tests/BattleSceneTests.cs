@@ -255,9 +255,7 @@ public class BattleSceneTests
     static void NewGame(int kingdom)
     {
         GameRun.StartLoggedIn();
-        Title.GameDifficultyCaChe = GameDifficulty.NORMAL;
-        GameData.StartGamePlay(GameData.GetAllScenarios().Single(s => s.Available));
-        GameData.GetGamePlay().StartGame(GameData.GetKingdomById((short)kingdom));
+        GameRun.NewGamePlay((short)kingdom);
     }
 
     static Battle Load()

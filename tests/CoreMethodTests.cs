@@ -18,11 +18,7 @@ namespace Tests
     {
         static GamePlay NewGame()
         {
-            GameData.InitGame();
-            global::Title.GameDifficultyCaChe = GameDifficulty.NORMAL;
-            GameData.StartGamePlay(GameData.GetAllScenarios().Single(s => s.Available));
-            GamePlay play = GameData.GetGamePlay();
-            play.StartGame(GameData.GetKingdomById(1));
+            GamePlay play = GameRun.NewGamePlay();
             play.CommandCount = 99;
             return play;
         }

@@ -25,9 +25,7 @@ public class FightDuelTests
     static Battle Attack()
     {
         GameRun.StartLoggedIn();
-        Title.GameDifficultyCaChe = GameDifficulty.NORMAL;
-        GameData.StartGamePlay(GameData.GetAllScenarios().Single(s => s.Available));
-        GameData.GetGamePlay().StartGame(GameData.GetKingdomById(1));
+        GameRun.NewGamePlay();
         City source = GameData.GetCityById(1);
         Command attack = new Command(source, GameData.GetOrderById(8));
         attack.Init();

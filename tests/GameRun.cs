@@ -5,6 +5,8 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using Game;
+using Game.Data;
+using Game.Logic;
 using GameServer;
 using StandIn;
 using UnityEngine;
@@ -68,6 +70,19 @@ public static class GameRun
         Start("Title", sameData);
         if (!Until(() => Text("Canvas/UIDText").StartsWith("ID:"), 60)) { throw new TimeoutException("no login"); }
         Wait(0.1f);
+    }
+
+    /// <summary>
+    /// A new game of the scenario with the kingdom given, started by the game's own code.
+    /// </summary>
+    public static GamePlay NewGamePlay(short kingdom = 1)
+    {
+        GameData.InitGame();
+        global::Title.GameDifficultyCaChe = GameDifficulty.NORMAL;
+        GameData.StartGamePlay(GameData.GetAllScenarios()[0]);
+        var play = GameData.GetGamePlay();
+        play.StartGame(GameData.GetKingdomById(kingdom));
+        return play;
     }
 
     public static GameObject Find(string path) { return Engine.Find(path); }

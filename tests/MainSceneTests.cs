@@ -134,10 +134,7 @@ public class MainSceneTests
     [Fact]
     public void AFallenKingdomFreesOnlyTheGeneralsWaitingForIt()
     {
-        GameData.InitGame();
-        GameData.StartGamePlay(GameData.GetAllScenarios()[0]);
-        var play = GameData.GetGamePlay();
-        play.StartGame(GameData.GetKingdomById(1));
+        var play = GameRun.NewGamePlay();
         play.Year = 191;
         GamePlayLogic.StartMonth(play);
         var waiting = GameData.GetAllGenerals().Single(g => g.StartMothod == GeneralStartMethod.Join);

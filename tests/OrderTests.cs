@@ -344,10 +344,7 @@ public class OrderTests
     [Fact]
     public void ARefusedAllianceIsAskedOnceAndCostsOneCommand()
     {
-        GameData.InitGame();
-        GameData.StartGamePlay(GameData.GetAllScenarios()[0]);
-        var play = GameData.GetGamePlay();
-        play.StartGame(GameData.GetKingdomById(1));
+        var play = GameRun.NewGamePlay();
         Command command;
         do
         {
@@ -406,9 +403,7 @@ public class OrderTests
     private void MyTurn()
     {
         GameRun.StartLoggedIn();
-        GameData.StartGamePlay(GameData.GetAllScenarios()[0]);
-        var play = GameData.GetGamePlay();
-        play.StartGame(GameData.GetKingdomById(1));
+        var play = GameRun.NewGamePlay();
         play.CommandCount = Commands;
         GameData.SaveGamePlay(1);
         GameRun.Call("Title", "ShowSetting");

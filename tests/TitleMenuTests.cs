@@ -133,9 +133,7 @@ public class TitleMenuTests
     public void ASavedGameIsListedWithItsIndexAndResumesInMain()
     {
         GameRun.StartLoggedIn();
-        GameData.StartGamePlay(GameData.GetAllScenarios()[0]);
-        var play = GameData.GetGamePlay();
-        play.StartGame(GameData.GetAllKingdoms()[0]);
+        var play = GameRun.NewGamePlay();
         play.Month = 7;
         GameData.SaveGamePlay(1);
 
