@@ -41,7 +41,8 @@ public class BuyMenu : MonoBehaviour
         BuyConfirmMenuBgBtn.onClick.RemoveAllListeners();
         BuyConfirmMenuBgBtn.onClick.AddListener(HideBuyConfirm);
 
-        BuyBtn.GetComponentInChildren<Text>().text = GameData.GetText(TextConfigID.Mune_GoBuy);
+        // The button sits in the confirm panel hidden above.
+        BuyBtn.GetComponentInChildren<Text>(true).text = GameData.GetText(TextConfigID.Mune_GoBuy);
 
         // An expiry of zero or less never counts as expired here, so a player with no expiry set
         // sees the plain title.

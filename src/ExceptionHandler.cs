@@ -31,7 +31,7 @@ public class ExceptionHandler : MonoBehaviour
 				Message = logString,
 				StatckTrace = stackTrace,
 				Platform = Application.platform.ToString (),
-				ReportTime = System.DateTime.Now.ToString ("yyyy-MM-dd hh:mm:ss"),
+				ReportTime = System.DateTime.Now.ToString ("yyyy-MM-dd HH:mm:ss"),
 				Version = Application.version,
 				DeviceIdentity = SystemInfo.deviceUniqueIdentifier,
 				DeviceModel = SystemInfo.deviceModel,

@@ -20,6 +20,7 @@ public static partial class SceneRoster
         }
         fightCtrl.Confirm = formats.Find("Confirm").GetComponent<Button>();
         fightCtrl.Confirm.interactable = false;
+        fightCtrl.Confirm.onClick.AddListener(fightCtrl.ConfirmFormat);
         fight.gameObject.AddComponent<GameBaseController>();
 
         // The field's picture sets the scale of the unit positions; the units' sounds play above them.

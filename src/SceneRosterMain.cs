@@ -21,5 +21,8 @@ public static partial class SceneRoster
         cities._main = main;
         var details = domination.transform.Find("imgGeneralDetails").GetComponent<GeneralDetailsController>();
         details.TitleBtnToggle = Children<Toggle>(details.transform, "tglCity", "tglAllCities", "tglSearch");
+        // One tab at a time, the own city's first.
+        Grouped(details.transform, details.TitleBtnToggle);
+        details.TitleBtnToggle[0].isOn = true;
     }
 }

@@ -63,7 +63,7 @@ public class FightDuelTests
     static void Begin()
     {
         GameRun.Click("FightRoot/FightFormat/Format3");
-        GameRun.Call("FightController", "ConfirmFormat");
+        GameRun.Click("FightRoot/FightFormat/Confirm");
         GameRun.Click(Resume);
     }
 
@@ -89,7 +89,7 @@ public class FightDuelTests
         Assert.True(GameRun.Find("FightRoot/FightFormat/Confirm").GetComponent<Button>().interactable);
         Transform units = GameRun.Find("FightRoot/Fight/ScrollMap/Viewport/FightField/palFightUnit").transform;
         Assert.Equal(fight.PlayerArmy.Units.Count, units.childCount);
-        GameRun.Call("FightController", "ConfirmFormat");
+        GameRun.Click("FightRoot/FightFormat/Confirm");
         Assert.Equal(GameData.GetText(10260), GameRun.Text(Info));
         GameRun.Click(Resume);
         Assert.Equal(FightStatus.Fight, fight.Status);

@@ -34,7 +34,7 @@ public class MainSceneTests
         Assert.True(GameRun.Until(() => In<global::Title>() && GameRun.Text("Canvas/UIDText").StartsWith("ID:")));
 
         ToSelect();
-        GameRun.Call("KingdomController", "SelectKingdom", null, Kingdoms + "#3");
+        GameRun.Click(Kingdoms + "#3");
         Assert.Equal("孙伯安", GameRun.Text("Canvas/txtKingName"));
         Assert.Equal("1", GameRun.Text("Canvas/txtCityNum"));
         Assert.NotNull(GameRun.Find("Canvas/palDifficulty/Star4"));
@@ -96,6 +96,7 @@ public class MainSceneTests
         Assert.Equal(GameData.GetText(10304), GameRun.Text(Details + "HelpText"));
 
         GameRun.Click(Details + "tglCity");
+        Assert.Equal(string.Format(GameData.GetText(10302), city.Name), GameRun.Text(Details + "HelpText"));
         GameRun.Wait(0.1f);
         var general = city.GetGenerals()[1];
         GameRun.Click(Details + "Scroll View/Viewport/Content/objGeneralDetail#2/general" + general.Id);
@@ -165,7 +166,7 @@ public class MainSceneTests
     private static GamePlay NewGame(int kingdom)
     {
         ToSelect();
-        GameRun.Call("KingdomController", "SelectKingdom", null, Kingdoms + "#" + kingdom);
+        GameRun.Click(Kingdoms + "#" + kingdom);
         GameRun.Call("Select", "StartGame");
         Assert.True(GameRun.Until(() => In<Main>()));
         return GameData.GetGamePlay();

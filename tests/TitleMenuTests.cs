@@ -14,8 +14,9 @@ public class TitleMenuTests
         Assert.True(GameRun.Until(() => GameRun.Find("Canvas/BuyMenu/0/BuyBtn") != null));
         Assert.Equal(string.Format(GameData.GetText(TextConfigID.ShopItem_Txt_SYTS), 30).Replace("\\n", "\n"), GameRun.Text("Canvas/BuyMenu/0/ItemNameText"));
 
+        Assert.Null(GameRun.Find("Canvas/BuyMenu/BuyConfirmMenu"));
         GameRun.Click("Canvas/BuyMenu/0/BuyBtn");
-        GameRun.Click("Canvas/BuyMenu/BuyBtn");
+        GameRun.Click("Canvas/BuyMenu/BuyConfirmMenu/BuyBtn");
         Assert.True(GameRun.Until(() => GameRun.Served("aibeiPayFinish")));
         GameRun.Wait(6);
         Assert.NotEqual(GameData.GetText(TextConfigID.Mune_Txt_PaySucces), GameRun.Text("Canvas/Tip/TipText"));
@@ -66,9 +67,13 @@ public class TitleMenuTests
         GameRun.Wait(0.1f);
         Assert.NotNull(GameRun.Find("Canvas/palAboutShare/palAbout"));
 
+        GameRun.Click("Canvas/palAboutShare/tglMarker");
         GameRun.Click("Canvas/palAboutShare/tglContact");
         Assert.NotNull(GameRun.Find("Canvas/palAboutShare/palContact"));
         Assert.Null(GameRun.Find("Canvas/palAboutShare/palAbout"));
+        GameRun.Click("Canvas/palAboutShare/tglMarker");
+        Assert.NotNull(GameRun.Find("Canvas/palAboutShare/palMarker"));
+        Assert.Null(GameRun.Find("Canvas/palAboutShare/palContact"));
         Assert.Contains("OpenURL: http", GameRun.Printed(() => GameRun.Click("Canvas/palAboutShare/OpenBaiDu")));
 
         GameRun.Click("Canvas/palAboutShare/BackButton");
@@ -82,6 +87,7 @@ public class TitleMenuTests
         GameRun.Call("Title", "ShowSetting");
         var music = GameInstance.Music;
         GameRun.Click("Canvas/Setting/Options/Music");
+        GameRun.Click("Canvas/Setting/Options/FightSpeed/Speed2");
         GameRun.Click("Canvas/Setting/Options/FightSpeed/Speed1");
         GameRun.Wait(0.1f);
         GameRun.Call("SettingController", "Close");
@@ -96,7 +102,8 @@ public class TitleMenuTests
         Assert.Equal(1, GameInstance.FightSpeed);
 
         GameRun.Call("SettingController", "LoadGame");
-        Assert.NotNull(GameRun.Find("Canvas/palSave"));
+        GameRun.Click("Canvas/palSave/btnBack");
+        Assert.True(GameRun.Until(() => GameRun.Find("Canvas/palSave") == null));
         GameRun.Call("SettingController", "Restart");
         Assert.True(GameRun.Until(() => GameRun.Find("Canvas/Setting") == null && GameRun.Find("Canvas/palSave") == null && GameRun.Find("Canvas/UIDText") != null));
     }

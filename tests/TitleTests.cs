@@ -7,7 +7,9 @@ public class TitleTests
     [Fact]
     public void StartLogsInAndShowsTheAccount()
     {
-        GameRun.StartLoggedIn();
+        GameRun.Start();
+        Assert.Null(GameRun.Find("Canvas/BtnsPanel"));
+        Assert.True(GameRun.Until(() => GameRun.Text("Canvas/UIDText").StartsWith("ID:"), 60));
 
         Assert.True(GameRun.Served("/iplookup/iplookup.php  -> 404"));
         Assert.True(GameRun.Served("userLogin -> 200"));

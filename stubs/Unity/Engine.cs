@@ -151,19 +151,26 @@ namespace StandIn
 
         /// <summary>
         /// A click on an active object: it becomes the selected object while its Button, Toggle or
-        /// EventTrigger runs.
+        /// EventTrigger runs. What a handler throws is logged as an exception, as the event system does.
         /// </summary>
         public static void Click(GameObject target)
         {
             EventSystem.current.currentSelectedGameObject = target;
-            var button = target._components.OfType<Button>().FirstOrDefault();
-            if (button != null && button.interactable) { button.onClick.Invoke(); }
-            var toggle = target._components.OfType<Toggle>().FirstOrDefault();
-            if (toggle != null && toggle.interactable) { toggle.isOn = !toggle.isOn; }
-            var trigger = target._components.OfType<EventTrigger>().FirstOrDefault();
-            if (trigger != null)
+            try
             {
-                foreach (var entry in trigger.triggers.ToList()) { entry.callback.Invoke(null); }
+                var button = target._components.OfType<Button>().FirstOrDefault();
+                if (button != null && button.interactable) { button.onClick.Invoke(); }
+                var toggle = target._components.OfType<Toggle>().FirstOrDefault();
+                if (toggle != null && toggle.interactable) { toggle.isOn = !toggle.isOn; }
+                var trigger = target._components.OfType<EventTrigger>().FirstOrDefault();
+                if (trigger != null)
+                {
+                    foreach (var entry in trigger.triggers.ToList()) { entry.callback.Invoke(null); }
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
             }
         }
 
@@ -184,7 +191,15 @@ namespace StandIn
                 : Find(path)._components.Single(c => c.GetType().Name == script);
             var info = target.GetType().GetMethods().Single(m => m.Name == method && m.GetParameters().Length == (argument == null ? 0 : 1));
             var args = argument == null ? new object[0] : new[] { Convert(argument, info.GetParameters()[0].ParameterType) };
-            return info.Invoke(target, args);
+            try
+            {
+                return info.Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException);
+                return null;
+            }
         }
 
         /// <summary>

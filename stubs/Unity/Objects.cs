@@ -70,7 +70,7 @@ namespace UnityEngine
                 copy = source.CloneInto(map, null);
                 foreach (var pair in map.ToList())
                 {
-                    (pair.Value as Component)?.RemapFields(map);
+                    (pair.Value as Component)?.RemapFields(map, source.scene == null);
                 }
             }
             Engine.ActivateTree(copy);
@@ -171,7 +171,7 @@ namespace UnityEngine
             return component;
         }
 
-        public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(false); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -250,7 +250,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
 
-        public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return transform.GetComponentInChildren<T>(includeInactive); }
 
         public T GetComponentInParent<T>()
         {
@@ -268,9 +268,10 @@ namespace UnityEngine
 
         /// <summary>
         /// After a copy, fields that pointed into the source hierarchy point into the copy, and
-        /// events get fresh listener lists, as the engine copies only what the editor set.
+        /// events get fresh listener lists, as the engine copies only what the editor set: a
+        /// prefab's wiring is kept.
         /// </summary>
-        internal void RemapFields(Dictionary<Object, Object> map)
+        internal void RemapFields(Dictionary<Object, Object> map, bool prefab)
         {
             for (var type = GetType(); type != typeof(Component); type = type.BaseType)
             {
@@ -293,7 +294,7 @@ namespace UnityEngine
                     }
                     else if (value is Events.UnityEventBase)
                     {
-                        field.SetValue(this, Activator.CreateInstance(value.GetType()));
+                        field.SetValue(this, prefab ? ((Events.UnityEventBase)value).CopyFor(map) : Activator.CreateInstance(value.GetType()));
                     }
                 }
             }
@@ -419,9 +420,9 @@ namespace UnityEngine
             }
         }
 
-        internal T GetComponentInChildren<T>()
+        internal T GetComponentInChildren<T>(bool includeInactive)
         {
-            return SelfAndDescendants(false).SelectMany(t => t.gameObject._components.OfType<T>()).FirstOrDefault();
+            return SelfAndDescendants(includeInactive).SelectMany(t => t.gameObject._components.OfType<T>()).FirstOrDefault();
         }
     }
 

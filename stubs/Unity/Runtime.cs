@@ -310,11 +310,11 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A silent clip of length 0.
+    /// A silent clip with a short nominal length, as long as a spoken line, for what waits on it.
     /// </summary>
     public class AudioClip : Object
     {
-        public float length { get { return 0; } }
+        public float length { get { return 1.5f; } }
     }
 
     /// <summary>

@@ -81,11 +81,37 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         public abstract void RemoveAllListeners();
+
+        internal abstract IEnumerable<Delegate> Listeners { get; }
+
+        internal abstract void Add(Delegate call);
+
+        /// <summary>
+        /// The event for a copy of a prefab: a listener on a script of the prefab calls that
+        /// script's copy, as the editor's wiring does.
+        /// </summary>
+        internal UnityEventBase CopyFor(Dictionary<Object, Object> map)
+        {
+            var copy = (UnityEventBase)Activator.CreateInstance(GetType());
+            foreach (var call in Listeners)
+            {
+                Object target;
+                if (call.Target is Object && map.TryGetValue((Object)call.Target, out target))
+                {
+                    copy.Add(Delegate.CreateDelegate(call.GetType(), target, call.Method));
+                }
+            }
+            return copy;
+        }
     }
 
     public class UnityEvent : UnityEventBase
     {
         private readonly List<UnityAction> _listeners = new List<UnityAction>();
+
+        internal override IEnumerable<Delegate> Listeners { get { return _listeners; } }
+
+        internal override void Add(Delegate call) { _listeners.Add((UnityAction)call); }
 
         public void AddListener(UnityAction call) { _listeners.Add(call); }
 
@@ -100,6 +126,10 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         private readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+
+        internal override IEnumerable<Delegate> Listeners { get { return _listeners; } }
+
+        internal override void Add(Delegate call) { _listeners.Add((UnityAction<T0>)call); }
 
         public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
 
@@ -203,18 +233,39 @@ namespace UnityEngine.UI
 
         public ToggleEvent onValueChanged { get; private set; } = new ToggleEvent();
 
+        public ToggleGroup group { get; set; }
+
         /// <summary>
-        /// A change fires onValueChanged.
+        /// A change fires onValueChanged. In a group, the toggle turned on turns the others off,
+        /// and the one that is on stays on unless the group allows switching off.
         /// </summary>
         public bool isOn
         {
             get { return _isOn; }
             set
             {
+                if (!value && group != null && !group.allowSwitchOff && !group.Toggles.Any(t => t != this && t.isOn)) { return; }
                 if (_isOn == value) { return; }
                 _isOn = value;
+                if (value && group != null)
+                {
+                    foreach (var other in group.Toggles.Where(t => t != this)) { other.isOn = false; }
+                }
                 onValueChanged.Invoke(value);
             }
+        }
+    }
+
+    /// <summary>
+    /// The toggles whose group it is; at most one of them is on.
+    /// </summary>
+    public class ToggleGroup : MonoBehaviour
+    {
+        public bool allowSwitchOff;
+
+        internal IEnumerable<Toggle> Toggles
+        {
+            get { return Engine.LiveObjects().SelectMany(g => g._components.OfType<Toggle>()).Where(t => t.group == this).ToList(); }
         }
     }
 
