@@ -237,14 +237,14 @@ namespace UnityEngine.UI
 
         /// <summary>
         /// A change fires onValueChanged. In a group, the toggle turned on turns the others off,
-        /// and the one that is on stays on unless the group allows switching off.
+        /// and the one that is on stays on.
         /// </summary>
         public bool isOn
         {
             get { return _isOn; }
             set
             {
-                if (!value && group != null && !group.allowSwitchOff && !group.Toggles.Any(t => t != this && t.isOn)) { return; }
+                if (!value && group != null && !group.Toggles.Any(t => t != this && t.isOn)) { return; }
                 if (_isOn == value) { return; }
                 _isOn = value;
                 if (value && group != null)
@@ -261,8 +261,6 @@ namespace UnityEngine.UI
     /// </summary>
     public class ToggleGroup : MonoBehaviour
     {
-        public bool allowSwitchOff;
-
         internal IEnumerable<Toggle> Toggles
         {
             get { return Engine.LiveObjects().SelectMany(g => g._components.OfType<Toggle>()).Where(t => t.group == this).ToList(); }
