@@ -90,6 +90,10 @@ namespace Tests
                 GeneralResource found = search.Result as GeneralResource;
                 Assert.True(found == null || found.General == free);
             }
+
+            // The weighted pick behind what a search finds gives equal weights equal chances.
+            int firsts = Enumerable.Range(0, 4000).Count(i => GameMath.Possibility(1, 1) == 0);
+            Assert.InRange(firsts, 1800, 2200);
         }
 
         [Fact]
@@ -168,6 +172,10 @@ namespace Tests
             Assert.Equal(5, CoreMethod.Battle_StrategySuccessRate(d, a, BattleStrategy.Fire));
             Assert.Equal(16, CoreMethod.Battle_GetStrategiesByGeneral(caster).Length);
             Assert.InRange(caster.Battle_GetStrategyCastRange(), 6, 8);
+            // Fire arrows burn no more food than the corps has.
+            caster.Army = GameParams.GENERAL_MAX_ARMY;
+            battle.DefendCorps.Food = 5;
+            Assert.Equal(5, BattleStrategyLogic.CalculateStrategyDamage(a, d, BattleStrategy.FireArrow).Single().FoodReduce);
 
             Assert.Equal(30, CoreMethod.Battle_ActionPoint(25, 10000));
             Assert.True(CoreMethod.Battle_MonthlyArmyFood(GameParams.BATTLE_MAX_GENERAL * GameParams.GENERAL_MAX_ARMY) <= 9999);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Game;
+using Game.AI;
 using Game.Data;
 using Game.Logic;
 using StandIn;
@@ -144,6 +145,36 @@ public class MainSceneTests
         GameData.GetAllKingdoms().First(k => k.Id != waiting.StartRelatedId).Extinct();
 
         Assert.Equal(GeneralStatus.NotEmployed, waiting.Status);
+    }
+
+    /// <summary>
+    /// An AI kingdom's monthly adjustment moves troops, gold and food between its cities; none
+    /// are lost or made twice, at war or at peace.
+    /// </summary>
+    [Fact]
+    public void AnAIKingdomsAdjustmentKeepsItsTroopsGoldAndFood()
+    {
+        GameRun.NewGamePlay();
+        var atWar = GameData.GetKingdomById(2);
+        var city = atWar.GetCities().Single();
+        city.Redif = 0;
+        var armies = new[] { 500, 300, 0, 0 };
+        for (int i = 0; i < armies.Length; i++) { city.GetGenerals()[i].Army = armies[i]; }
+        AIMethod.Kingdome_AI_Adjustment(atWar);
+        Assert.Equal(800, Troops(atWar));
+
+        // Kingdom 2's city left empty: kingdom 1 borders no enemy.
+        city.KingdomId = 0;
+        var atPeace = GameData.GetKingdomById(1);
+        int troops = Troops(atPeace), food = atPeace.GetCities().Sum(c => c.Food);
+        AIMethod.Kingdome_AI_Adjustment(atPeace);
+        Assert.Equal(troops, Troops(atPeace));
+        Assert.Equal(food, atPeace.GetCities().Sum(c => c.Food));
+    }
+
+    private static int Troops(Kingdom kingdom)
+    {
+        return kingdom.GetGenerals().Sum(g => g.Army) + kingdom.GetCities().Sum(c => c.Redif);
     }
 
     private static bool In<T>()

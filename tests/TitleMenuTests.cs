@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Game;
 using Game.Logic;
 using UnityEngine;
@@ -155,5 +158,11 @@ public class TitleMenuTests
         Assert.True(GameRun.Until(() => GameRun.Find("Canvas") != null && GameRun.Find("Canvas").GetComponent<Main>() != null));
         Assert.Equal(7, GameData.GetGamePlay().Month);
         Assert.True(GameRun.Until(() => GameRun.Text("Canvas/imgHeader/txtMonth") == "7" + GameData.GetText(10320)));
+
+        // A save file that holds anything but the game's own data is refused as it is read.
+        var other = new MemoryStream();
+        new BinaryFormatter().Serialize(other, new Dictionary<string, string>());
+        File.WriteAllBytes(GameData.GetSaveFilePath(2), other.ToArray());
+        Assert.Throws<SerializationException>(() => GameData.LoadGamePlay(2));
     }
 }

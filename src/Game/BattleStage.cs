@@ -8,7 +8,7 @@ namespace Game
 		Deployment=1,
 		AttackTurn=2,
 		DefenceTurn=3,
-		PrepareDefenceTurn=5,
+		PrepareDefenceTurn=6,
 		Finalize=4,
 		End=5,
 	}

@@ -336,8 +336,39 @@ namespace Game
 			}
             MemoryStream ms = new MemoryStream(bytes);
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SaveBinder();
             GamePlay play = (GamePlay)bf.Deserialize(ms);
             return play;
+        }
+
+        /// <summary>
+        /// A save holds only the game's own data types and the lists and primitives they keep, so
+        /// any other type in the file stops the load.
+        /// </summary>
+        private sealed class SaveBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !_isSaveType(type))
+                {
+                    throw new System.Runtime.Serialization.SerializationException("not a save type: " + typeName);
+                }
+                return type;
+            }
+
+            private static bool _isSaveType(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return _isSaveType(type.GetElementType());
+                }
+                if (type.IsGenericType)
+                {
+                    return type.GetGenericTypeDefinition() == typeof(List<>) && type.GetGenericArguments().All(_isSaveType);
+                }
+                return type.Assembly == typeof(GamePlay).Assembly || type.IsPrimitive || type == typeof(string);
+            }
         }
         #endregion
 

@@ -114,16 +114,15 @@ namespace Game {
         }
 
         /// <summary>
-        /// Picks an index with chance proportional to its weight. Because the roll includes the
-        /// total itself, a roll equal to the sum matches no slot and falls through to the last
-        /// index. Negative weights are zeroed in the caller's array, but only after the sum was
+        /// Picks an index with chance proportional to its weight: the roll runs from 0 to the total
+        /// less one. Negative weights are zeroed in the caller's array, but only after the sum was
         /// taken with them.
         /// </summary>
         public static int Possibility(params int[] rates) {
             int count = rates.Sum();
             int result = rates.Length - 1;
             int currentSum = 0;
-            int rand = Rand(0, count);
+            int rand = Rand(0, count - 1);
             for (int i = 0; i < rates.Length; i++) {
                 if (rates[i] < 0) {
                     rates[i] = 0;

@@ -480,6 +480,8 @@ namespace Game.AI
         internal static void Kingdom_AdjustArmy(Kingdom kingdom)
         {
             var stableCities = kingdom.GetCities().Where(c => c.EnemyForceScore == 0).ToArray();
+            // With no war city there is nowhere to hand pooled troops, so they stay where they are.
+            if (stableCities.Length == kingdom.GetCities().Length) return;
             int generalArmy = 0;
             foreach(var city in kingdom.GetCities())
             {
@@ -501,23 +503,19 @@ namespace Game.AI
                 int gArmy = generals.Sum(g => g.Army) + generalArmy;
                 foreach(var general in generals)
                 {
-                    // Each general is filled to at most 1000 troops. Whatever is left over moves
-                    // on to the next war city.
+                    // Each general is filled to at most 1000 troops, and those after the pool
+                    // runs out are left with none. Whatever is left over moves on to the next war
+                    // city.
                     int rArmy = GameMath.Min(1000, gArmy);
                     general.Army = rArmy;
                     gArmy -= rArmy;
-                    if(gArmy == 0)
-                    {
-                        break;
-                    }
                 }
                 generalArmy = gArmy;
             }
 
             if (warCities.Length > 0)
             {
-                // The leftover pool is parked as reserve in the most threatened war city. With no
-                // war cities, the pooled troops are not placed anywhere.
+                // The leftover pool is parked as reserve in the most threatened war city.
                 warCities.First().Redif = generalArmy;
             }
         }
@@ -600,6 +598,8 @@ namespace Game.AI
             
             foreach (var city in stableCities)
             {
+                // With no war city to hand them to, stable cities keep their gold and food.
+                if (warCities.Length == 0) break;
                 // A stable city keeps 200 gold, or half of its gold if that is more, and gives up
                 // all of its food.
                 CityResource remove = new CityResource()

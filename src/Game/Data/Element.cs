@@ -59,7 +59,8 @@ namespace Game.Data
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			// Built from what Equals compares, so equal elements share a hash code.
+			return GetType().GetHashCode() ^ Id;
 		}
 
 		public override bool Equals(object obj)

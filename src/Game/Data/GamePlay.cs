@@ -136,7 +136,7 @@ namespace Game.Data
         public List<short> CurrentMonthAttackCityIDs
 		{
             get { return _currentMonthAttackCityIDs; }
-            set { _currentMonthAttackCityIDs = new List<short>();}
+            set { _currentMonthAttackCityIDs = value; }
 		}
 
         /// <summary>

@@ -74,7 +74,8 @@ namespace Game.Data
 			if(status == 0)
                 status = (GeneralStatus)Int32.Parse(data[14]);
 			
-			if(avatarId == 0)
+			// Column 20 is optional too; a shorter row keeps avatar 0.
+			if(avatarId == 0 && data.Length > 20)
 				avatarId = Int16.Parse(data[20]);
 			
 			// Level 0 loads both level and experience. The row stores experience in hundreds, so 5

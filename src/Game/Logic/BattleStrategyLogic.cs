@@ -212,9 +212,9 @@ namespace Game.Logic
                 }
                 if (strategy == BattleStrategy.FireArrow)
                 {
-                    // FoodReduce is not clamped. Example: Food 1000, roll 12, Intelligence 50
-                    // gives 120 + 10 = 130.
-                    damage.FoodReduce = (damage.Reciever.Corps.Food * GameMath.Rand(10, 14) / 100) + (caster.General.Intelligence / 5);
+                    // Cut limits the burnt food to what the corps has. Example: Food 1000, roll 12,
+                    // Intelligence 50 gives 120 + 10 = 130.
+                    damage.FoodReduce = GameMath.Cut(damage.Reciever.Corps.Food, (damage.Reciever.Corps.Food * GameMath.Rand(10, 14) / 100) + (caster.General.Intelligence / 5), 0);
                 }
                 if (strategy == BattleStrategy.False)
                 {

@@ -222,6 +222,7 @@ namespace Game.Logic
             if (source.GetGenerals().Length == 0)
             {
                 source.KingdomId = 0;
+                source.LeaderId = 0;
             }
             else if (corps.Generals.Contains(source.GetLeader()))
             {

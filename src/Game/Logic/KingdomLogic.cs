@@ -75,7 +75,8 @@ namespace Game.Logic
             // kingdom.
             if (newKing != null && newKing != king && newKing.Status == GeneralStatus.Employed && newKing.GetKingdom() == kingdom)
             {
-                king.Loyal /= 2;
+                if (king != null)
+                    king.Loyal /= 2;
                 newKing.Loyal = 100;
                 kingdom.KingGeneralId = newKing.Id;
                 kingdom.Name = newKing.Name + GameData.GetText(10018);
