@@ -49,7 +49,7 @@ public class NativeShareScript : MonoBehaviour
 		AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
 		AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("parse", "file://" + destination);
 
-		intentObject.Call<AndroidJavaObject>("setType", "image/jpeg");
+		intentObject.Call<AndroidJavaObject>("setType", "image/png");
 		intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
 		intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), Game.GameData.GetText(10401));
 
@@ -57,10 +57,11 @@ public class NativeShareScript : MonoBehaviour
 		AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
 
 		AndroidJavaObject chooser = intentClass.CallStatic<AndroidJavaObject>("createChooser", intentObject, Game.GameData.GetText(10399));
+		// The chooser takes focus away, maybe a few frames later. Focus is counted as gone from
+		// the launch, so only its return marks the share as done before the callback runs.
+		isFocus = false;
 		currentActivity.Call("startActivity", chooser);
 
-		// The chooser takes focus away. Waiting for focus to come back marks the share as done
-		// before the callback runs.
 		yield return new WaitUntil(() => isFocus);
 		isProcessing = false;
 

@@ -146,12 +146,11 @@ public static class NetworkHelper
             if (waittime > 5)//5s Time Out
             {
                 waittime = 0;
-                // On timeout the callback gets an empty string, and the error branch below calls
-                // it a second time because download is null.
+                // On timeout the callback gets an empty string, once: the request ends here.
                 if (callback != null)
                     callback(string.Empty);
                 download = null;
-                yield return null;
+                yield break;
             }
             yield return new WaitForSeconds(.1f);
         }

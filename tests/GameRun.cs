@@ -13,7 +13,8 @@ using UnityEngine;
 
 /// <summary>
 /// Runs the game as the player does: the engine stand-in with the scene roster, and the server
-/// stand-in, hosted here on a free port and reached through the proxy setting.
+/// stand-in, hosted here on a free port and reached through the proxy setting (a test's own
+/// server on this machine is reached directly).
 /// </summary>
 public static class GameRun
 {
@@ -22,7 +23,7 @@ public static class GameRun
     static GameRun()
     {
         Server.Start(0);
-        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + Server.Port);
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + Server.Port, true);
         // The first request sets up the HTTP stack; made here, it does not eat into the game's
         // own request timeouts, which run on game time.
         new HttpClient().GetAsync("http://warm.up/").Wait();

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using Game;
 using StandIn;
 using Xunit;
@@ -19,6 +21,15 @@ public class TitleTests
         Assert.NotNull(GameRun.Find("Canvas/BtnsPanel"));
         Assert.Null(GameRun.Find("Canvas/LoadingImage"));
         Assert.True(GameRun.Until(() => GameRun.Served("keepOnline -> 200"), 70));
+
+        // A lookup still unanswered after five seconds gives its answer, empty, once.
+        var silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
+        int answers = 0;
+        GameInvok.Instance.StartCoroutine(NetworkHelper.GetHttp("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/", s => answers++));
+        GameRun.Wait(8);
+        silent.Stop();
+        Assert.Equal(1, answers);
     }
 
     [Fact]
