@@ -32,8 +32,12 @@ public class BattleArmyController : MonoBehaviour
             }
             else
             {
-                // An army that is no longer Active hides its own marker. Update then stops
-                // running, so the marker is not refreshed again.
+                // An army that is no longer Active hides its own marker, and a dead one takes its
+                // minimap marker away. Update then stops running, so the marker is not refreshed
+                // again.
+                if (Army.Status == ArmyStatus.Dead)
+                    BattleMiniMap.Instance.SetMiniMapHero(Army.Corps.Side == BattleSide.Defence ? BattleMiniMap.MapHeroType.ENEMY : BattleMiniMap.MapHeroType.USER,
+                                                          Army.General.Name, Vector2.zero, true);
                 gameObject.SetActive(false);
             }
         }

@@ -434,13 +434,13 @@ internal static class BattleInstance
                 textMessage += string.Format(GameData.GetText(10213), _stragtegyDamages.Length);
             int armorReduced = _stragtegyDamages.Sum(d => d.ArmyReduce);
             int armorCurrent = _stragtegyDamages.Sum(d => d.Reciever.General.Army);
-            if (armorReduced >= 0)
+            if (armorReduced > 0)
                 textMessage += string.Format(GameData.GetText(10214), GameUI.FormatDanger(armorReduced), GameUI.FormatWarning(armorCurrent));
             int staminaReduced = _stragtegyDamages.Sum(d => d.StaminaReduce);
-            if (staminaReduced >= 0)
+            if (staminaReduced > 0)
                 textMessage += string.Format(GameData.GetText(10215), GameUI.FormatDanger(staminaReduced), GameUI.FormatWarning(mainTargetArmy.General.CurrentStamina));
             int foodReduced = _stragtegyDamages.Sum(d => d.FoodReduce);
-            if (foodReduced >= 0)
+            if (foodReduced > 0)
                 textMessage += string.Format(GameData.GetText(10216), GameUI.FormatDanger(foodReduced), GameUI.FormatWarning(mainTargetArmy.Corps.Food));
             // Betrayal takes precedence in the message; the turn-stop text is added only when no
             // entry betrayed.

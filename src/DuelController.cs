@@ -37,11 +37,8 @@ public class DuelController : MonoBehaviour
         _normalFieldOfView = _camera.fieldOfView;
         _camera.fieldOfView = 180; 
 
-        // The flag is cleared right away, so the zoom-in in Update never runs and the opening line
-        // starts the duel at once; the view is left at 180.
+        // Update zooms in to the normal view, then the opening line starts the duel.
         _showingDual = true;
-        _showingDual = false;
-        DuelScene.LeftGeneralUI.Talk(GameData.GetText(10231), DuelScene.StartDuel, 1.5f);
     }
 
     void Update()

@@ -177,8 +177,8 @@ public class FightCommandController : MonoBehaviour
             }
         }
 
-        // The retreat button can only become more restricted: it stays disabled once disabled, and
-        // needs at least turn 6 to be enabled.
+        // The loop above has just set the retreat button from the current order; it stays enabled
+        // only from turn 6.
         SetButton(armyControl.Find("General/Back").GetComponent<Button>(), armyControl.Find("General/Back").GetComponent<Button>().interactable && FightLogic.CurrentFight.Turn >= 6, GeryBtnBg);
 
         _strategy.Find("TotalPoint").GetComponent<Text>().text = GameData.GetText(10253) + FightLogic.CurrentFight.PlayerArmy.StrategyPoint;

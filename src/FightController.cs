@@ -211,7 +211,8 @@ public class FightController : MonoBehaviour
         SceneHelper.Unload("Fight");
         // BattleInstance.EndFight is called only when a Battle scene with a root named BattleRoot
         // is loaded.
-        foreach (var go in SceneManager.GetSceneByName("Battle").GetRootGameObjects())
+        var battleScene = SceneManager.GetSceneByName("Battle");
+        foreach (var go in battleScene.isLoaded ? battleScene.GetRootGameObjects() : new GameObject[0])
         {
             if (go.name == "BattleRoot")
             {

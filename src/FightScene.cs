@@ -35,8 +35,8 @@ public static class FightScene
         CommandCtrl = FightCommand.GetComponent<FightCommandController>();
         BaseCtrl = Fight.GetComponent<GameBaseController>();
 
-        // Adds a handler on every Init with no matching removal, so each battle entered subscribes
-        // the handler again.
+        // Removed first, so a later fight's Init leaves the handler subscribed once.
+        FightArmyLogic.OnUseStragegy -= FightArmyLogic_OnUseStragegy;
         FightArmyLogic.OnUseStragegy += FightArmyLogic_OnUseStragegy;
     }
 
@@ -109,7 +109,7 @@ public static class FightScene
         var imgSizeHeight = FightField.GetComponent<Image>().sprite.textureRect.size.y;
         var ratio = canvasScaleHeight / imgSizeHeight;
         // Inverse of GetFightFieldPosition without the half-tile offset, so any point inside a
-        // tile maps back to that tile.
-        return new Point(GameMath.Int((fieldPoint.x + 320f)/40/ratio), GameMath.Int((200f - fieldPoint.y)/40/ratio));
+        // tile maps back to that tile; the ratio is taken off before the offset.
+        return new Point(GameMath.Int((fieldPoint.x / ratio + 320f)/40), GameMath.Int((200f - fieldPoint.y / ratio)/40));
     }
 }

@@ -18,6 +18,7 @@ internal class GameInstance {
     public static int FightSpeed;
     public static bool GeneralNeverDie = false;
     public static bool SpecialGeneral = false;
+    public static bool ArrowNeedGold = true;
 
     /// <summary>
     /// Keys that are absent leave the field at its initializer, so a first run keeps the defaults
@@ -44,6 +45,9 @@ internal class GameInstance {
         if (PlayerPrefs.HasKey("SpecialGeneral")) {
             SpecialGeneral = bool.Parse(PlayerPrefs.GetString("SpecialGeneral"));
         }
+        if (PlayerPrefs.HasKey("ArrowNeedGold")) {
+            ArrowNeedGold = bool.Parse(PlayerPrefs.GetString("ArrowNeedGold"));
+        }
     }
 
     /// <summary>
@@ -57,5 +61,6 @@ internal class GameInstance {
         PlayerPrefs.SetInt("FightSpeed", FightSpeed);
         PlayerPrefs.SetString("GeneralNeverDie", GeneralNeverDie.ToString());
         PlayerPrefs.SetString("SpecialGeneral", SpecialGeneral.ToString());
+        PlayerPrefs.SetString("ArrowNeedGold", ArrowNeedGold.ToString());
     }
 }

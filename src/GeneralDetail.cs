@@ -101,7 +101,9 @@ public class GeneralDetail : MonoBehaviour
         ArmyMaxProgress.fillAmount = 1f;
 
         WeaponName.text = weapon.Name;
+        WeaponIcon.sprite = GameUI.GetEquipmentImage(weapon);
         ArmorName.text = armor.Name;
+        ArmorIcon.sprite = GameUI.GetEquipmentImage(armor);
 
         // The card scales up from zero to its normal size over 0.6 seconds with a cubic ease out.
         iTweenHelper.ScaleFrom(InfoRoot, Vector3.zero, 0.6f, 0, false, iTween.EaseType.easeOutCubic);

@@ -4,6 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using Game;
 using Game.Data;
+using System.Linq;
 using System.Text;
 using Game.Core;
 
@@ -198,9 +199,8 @@ public class GeneralDetailsController : MonoBehaviour {
         SetHelpText();
         _clearAllButtons();
         int i = 0;
-        // Every commander of the city is laid out here whatever the page index, so paging changes
-        // only which buttons are enabled.
-        foreach (var _general in _generals)
+        // Only the commanders of the current page are laid out.
+        foreach (var _general in _generals.Skip(_pageIndex * PAGE_SIZE).Take(PAGE_SIZE))
         {
             CreatcurrentGenerals(_general, i);
             i++;

@@ -84,10 +84,13 @@ public class KingdomSelectController : MonoBehaviour
     }
 
     /// <summary>
-    /// Needs a kingdom picked first; _selectedKindom is set only by _selectKingdom.
+    /// Does nothing until a kingdom of the buttons now shown is picked; _selectedKindom is set only
+    /// by _selectKingdom, and a hidden panel's buttons are destroyed.
     /// </summary>
     public void onSelectKingdomOk()
     {
+        if (_selectedKindom == null)
+            return;
         var id = Int16.Parse(_selectedKindom.name.Substring(KINGDOM_PREFIX.Length));
         _domination.TargetCommand.TargetKingdom = Game.GameData.GetKingdomById(id);
 

@@ -80,8 +80,8 @@ public class MessageController : MonoBehaviour
                 if (c.Equals("<"))
                 {
                     string temp = string.Empty;
-                    // Needs at least six characters from any '<' onward.
-                    for (int i = 0; i < 6; i++)
+                    // Reads up to six characters from the '<' onward.
+                    for (int i = 0; i < 6 && newValue - 1 + i < _message.Length; i++)
                     {
                         temp += _message[newValue - 1 + i].ToString();
                     }
@@ -110,7 +110,7 @@ public class MessageController : MonoBehaviour
                 else if (c.Equals("\\"))
                 {
                     string temp = string.Empty;
-                    for (int i = 0; i <= 1; i++)
+                    for (int i = 0; i <= 1 && newValue - 1 + i < _message.Length; i++)
                     {
                         temp += _message[newValue - 1 + i].ToString();
                     }
@@ -180,7 +180,8 @@ public class MessageController : MonoBehaviour
         _time = time;
         _hideParent = hideParent;
         ShowSpeed = 20;
-        // Showing stays false during delay, so nothing is typed until _startShow runs.
+        // Showing is false during delay, so nothing is typed until _startShow runs.
+        Showing = false;
         Invoke("_startShow", delay);
     }
 

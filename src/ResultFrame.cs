@@ -121,9 +121,8 @@ public class ResultFrame : MonoBehaviour
             var tempList = new System.Collections.Generic.List<Sprite>();
             for (int k = 0; k < allFrame.Length; k++)
             {
-                // Contains, not prefix match, so an action name found inside another sprite name
-                // also picks up that sprite.
-                if (allFrame[k].name.Contains(actionList[randomNum]))
+                // The same prefix before the first '_' as the grouping above.
+                if (allFrame[k].name.Split('_')[0] == actionList[randomNum])
                 {
                     tempList.Add(allFrame[k]);
                 }

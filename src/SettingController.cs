@@ -47,6 +47,7 @@ public class SettingController : MonoBehaviour
         }
         _generalNeverDie.isOn = GameInstance.GeneralNeverDie;
         _specialGeneral.isOn = GameInstance.SpecialGeneral;
+        _arrowNeedGold.isOn = GameInstance.ArrowNeedGold;
     }
 
     void OnDisable()
@@ -70,6 +71,7 @@ public class SettingController : MonoBehaviour
 
         GameInstance.GeneralNeverDie = _generalNeverDie.isOn;
         GameInstance.SpecialGeneral = _specialGeneral.isOn;
+        GameInstance.ArrowNeedGold = _arrowNeedGold.isOn;
     }
 
     public void Close()

@@ -24,7 +24,7 @@ public static class iTweenHelper
 
     /// <summary>
     /// Holds either a plain callback or a callback plus its argument; which one is used depends
-    /// only on whether Param is null.
+    /// on which of the two was registered.
     /// </summary>
     class iTweenEvent
     {
@@ -176,9 +176,8 @@ public static class iTweenHelper
             args.Remove("onstart");
             args.Remove("onstartparams");
 
-            // A null Param selects the parameterless callback, so registering the param overload
-            // with a null param makes the null EventAction be passed instead.
-            if (eve.Param == null)
+            // The overload the callback was registered with decides, whatever the param.
+            if (eve.EventActionWithParam == null)
             {
                 args.Add("onstart", eve.EventAction);
             }
@@ -205,7 +204,7 @@ public static class iTweenHelper
             args.Remove("onupdate");
             args.Remove("onupdateparams");
 
-            if (eve.Param == null)
+            if (eve.EventActionWithParam == null)
             {
                 args.Add("onupdate", eve.EventAction);
             }
@@ -232,7 +231,7 @@ public static class iTweenHelper
             args.Remove("oncomplete");
             args.Remove("oncompleteparams");
 
-            if (eve.Param == null)
+            if (eve.EventActionWithParam == null)
             {
                 args.Add("oncomplete", eve.EventAction);
             }
@@ -397,7 +396,7 @@ public static class iTweenHelper
     {
         // Fade in works by fading a black overlay child from opaque to transparent; the target
         // itself never changes alpha.
-        GameObject mask = _addUIMask(go, time);
+        GameObject mask = _addUIMask(go, delay + time);
         Hashtable args = iTween.Hash("alpha", 0, "time", time, "delay", delay);
 
         if (pingpong)
@@ -412,7 +411,7 @@ public static class iTweenHelper
     public static void UIFadeOut(this GameObject go, float time = 0.6f, float delay = 0f, bool pingpong = false)
     {
         // Mask is kept, not destroyed, so the screen stays covered after fading to black.
-        GameObject mask = _addUIMask(go, time, false);
+        GameObject mask = _addUIMask(go, delay + time, false);
         Hashtable args = iTween.Hash("alpha", 0, "time", time, "delay", delay);
 
         if (pingpong)

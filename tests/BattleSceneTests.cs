@@ -98,6 +98,11 @@ public class BattleSceneTests
         Deploy();
         var leader = battle.AttackCorps.Leader;
         var enemy = battle.DefendCorps.AllArmies.Where(a => !a.IsLeader).OrderBy(a => a.General.Intelligence).First();
+        // Another defender has fallen: its marker leaves the minimap.
+        int markers = MiniMapMarkers();
+        battle.DefendCorps.AllArmies.First(a => !a.IsLeader && a != enemy).Status = ArmyStatus.Dead;
+        GameRun.Wait(0.1f);
+        Assert.Equal(markers - 1, MiniMapMarkers());
         // The enemy has marched up beside the leader.
         enemy.Location = leader.Location.GetAroundPoints(1).First(p => p != leader.Location && BattleFieldLogic.GetArmyByPoint(p) == null);
         int points = battle.AttackCorps.ActionPoint;
@@ -299,6 +304,8 @@ public class BattleSceneTests
         Engine.PressKey("Mouse0");
         return false;
     }
+
+    static int MiniMapMarkers() { return BattleMiniMap.Instance.transform.Cast<Transform>().Count(t => t.name == "Hero"); }
 
     static bool PlayerTurn() { return GameRun.Find(Commands + "btnMove") != null; }
 

@@ -156,7 +156,9 @@ public class FightDuelTests
         }
         Assert.Equal(GameData.GetText(10257), GameRun.Text(Info));
         GameRun.Click(Resume);
-        Assert.True(GameRun.Until(() => GameRun.Text("UI/Duel/LeftGeneral/Talk/Text") == GameData.GetText(10231), 5));
+        // The view zooms in from wide to normal, then the opening line is spoken.
+        Assert.True(GameRun.Until(() => GameRun.Text("UI/Duel/LeftGeneral/Talk/Text") == GameData.GetText(10231), 15));
+        Assert.InRange(Object.FindObjectsOfType<DuelController>().Single().DuelCamera.GetComponent<Camera>().fieldOfView, 59f, 61f);
         Assert.Null(GameRun.Find("FightRoot/Fight"));
 
         // The player strikes whenever it is his turn, the enemy answers, until one of them loses.

@@ -202,6 +202,8 @@ public class OrderTests
             var commands = _play.CommandCount;
             Open(1, 22, 23);
             Pick(1);
+            // OK before a kingdom is picked does nothing.
+            Assert.DoesNotContain("Exception", GameRun.Printed(() => GameRun.Call("KingdomSelectController", "onSelectKingdomOk")));
             GameRun.Click(Domination + "imgKingdomSelect/Scroll View/Viewport/Content/kingdom3");
             GameRun.Call("KingdomSelectController", "onSelectKingdomOk");
             Confirm();

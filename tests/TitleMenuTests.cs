@@ -90,6 +90,7 @@ public class TitleMenuTests
         GameRun.Call("Title", "ShowSetting");
         var music = GameInstance.Music;
         GameRun.Click("Canvas/Setting/Options/Music");
+        GameRun.Click("Canvas/Setting/Options/ArrowNeedGold");
         GameRun.Click("Canvas/Setting/Options/FightSpeed/Speed2");
         GameRun.Click("Canvas/Setting/Options/FightSpeed/Speed1");
         GameRun.Wait(0.1f);
@@ -99,16 +100,20 @@ public class TitleMenuTests
 
         GameInstance.Music = music;
         GameInstance.FightSpeed = 0;
+        GameInstance.ArrowNeedGold = true;
         GameRun.StartLoggedIn(sameData: true);
         Assert.Equal(!music, GameInstance.Music);
+        Assert.False(GameInstance.ArrowNeedGold);
         GameRun.Call("Title", "ShowSetting");
         Assert.Equal(1, GameInstance.FightSpeed);
+        Assert.False(GameRun.Find("Canvas/Setting/Options/ArrowNeedGold").GetComponent<UnityEngine.UI.Toggle>().isOn);
 
         GameRun.Call("SettingController", "LoadGame");
         GameRun.Click("Canvas/palSave/btnBack");
         Assert.True(GameRun.Until(() => GameRun.Find("Canvas/palSave") == null));
         GameRun.Call("SettingController", "Restart");
         Assert.True(GameRun.Until(() => GameRun.Find("Canvas/Setting") == null && GameRun.Find("Canvas/palSave") == null && GameRun.Find("Canvas/UIDText") != null));
+        GameInstance.ArrowNeedGold = true;
     }
 
     [Fact]

@@ -143,12 +143,12 @@ namespace Game.Logic
         }
 
         /// <summary>
-        /// Each arrow costs the player one gold. AI corps shoot for free, and a player with no gold
-        /// cannot shoot.
+        /// Each arrow costs the player one gold unless the settings make arrows free. AI corps shoot
+        /// for free, and a player with no gold cannot shoot.
         /// </summary>
         public static bool SpendArrowGold(this FightUnit unit)
         {
-            if (unit.FightArmy.BattleArmy.Corps.IsAI)
+            if (unit.FightArmy.BattleArmy.Corps.IsAI || !GameInstance.ArrowNeedGold)
             {
                 return true;
             }
