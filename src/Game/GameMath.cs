@@ -90,15 +90,13 @@ namespace Game {
         /// Both ends are inclusive and may be given in either order: Rand(3, 1) returns 1, 2 or 3.
         /// </summary>
         public static int Rand(int min, int max) {
-            Random rnd = _random;
-            return rnd.Next(Math.Min(min, max), Math.Max(min, max) + 1);
+            return _random.Next(Math.Min(min, max), Math.Max(min, max) + 1);
         }
 
         public static float Rand(float min, float max) {
             var _min = Math.Min(min, max);
             var _max = Math.Max(min, max);
-            Random rnd = _random;
-            return (float)rnd.NextDouble() * (_max - _min) + _min;
+            return (float)_random.NextDouble() * (_max - _min) + _min;
         }
 
         /// <summary>
@@ -106,7 +104,7 @@ namespace Game {
         /// 30% of the time.
         /// </summary>
         public static bool Rate(int key, int range) {
-            return (key >= 0 && range > 0 && Percentage((float)key / (float)range));
+            return (key >= 0 && range > 0 && Percentage((float)key / range));
         }
 
         public static bool Percentage(float percentage) {
@@ -139,8 +137,7 @@ namespace Game {
 
         // Return float between 0.0 and 1.0
         public static float Rand() {
-            Random rnd = _random;
-            return (float)rnd.NextDouble();
+            return (float)_random.NextDouble();
         }
 
         /// <summary>
