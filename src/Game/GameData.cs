@@ -81,10 +81,8 @@ namespace Game
         }
         public static void LoadText()
         {
-            var b = AlleriaUnity.LoadText("Data/Config/" + CN_text);
-            List<TextData> list = new List<TextData>();
-
-            list = fastJSON.JSON.Instance.ToObject (b,typeof(List<TextData>)) as List<TextData>;
+            var json = AlleriaUnity.LoadText("Data/Config/" + CN_text);
+            List<TextData> list = fastJSON.JSON.Instance.ToObject (json,typeof(List<TextData>)) as List<TextData>;
             for(int i= 0;i<list.Count;i++)
             {
                 GameText.Add (list [i].ID, list [i].Data);
@@ -337,8 +335,7 @@ namespace Game
             MemoryStream ms = new MemoryStream(bytes);
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveBinder();
-            GamePlay play = (GamePlay)bf.Deserialize(ms);
-            return play;
+            return (GamePlay)bf.Deserialize(ms);
         }
 
         /// <summary>
@@ -706,7 +703,7 @@ namespace Game
 
         public static string GetOrdersText(GameOrder gameOrder)
         {
-			if(26 < gameOrder.Id)
+			if((int)OrdersType.ORDER_SAVE < gameOrder.Id)
 			{
 				return string.Format(GameData.GetText(10280), gameOrder.Name);
 			}
