@@ -62,7 +62,7 @@ namespace Game.AI
                     // A strategy whose total damage is 10 or less is not worth its cost.
                     if (reduces.Sum(s => s.ArmyReduce + s.FoodReduce + s.StaminaReduce) <= 10) continue;
 
-                    if(strategy == BattleStrategy.FireArrow && otherArmy.Corps.Food > 500) continue;
+                    if(strategy == BattleStrategy.FireArrow && otherArmy.Corps.Food > GameParams.AI_BATTLE_FIREARROW_MIN_FOOD) continue;
 
                     int successRate = CoreMethod.Battle_StrategySuccessRate(army, otherArmy, strategy);
                     if (successRate > possibleRate && successRate > rate)
@@ -114,7 +114,7 @@ namespace Game.AI
             // Due to && binding before ||, TurnKill is chosen when Force trails by more than 20,
             // trails by up to 20 with a rate of at least 30, or the rate beats the possible rate.
             if (couldUse && !CoreMethod.General_IsWeak(defender.General) &&
-                (difForce < -20 || (difForce <= 0 && difForce >= -20 && rate >= 30 || rate >= CalculatePossibleStrategyRate(attaker))))
+                (difForce < -GameParams.AI_GENERAL_PROPERTY_BIG_GAP || (difForce <= 0 && difForce >= -GameParams.AI_GENERAL_PROPERTY_BIG_GAP && rate >= GameParams.AI_BATTLE_STRATEGY_SUCCESS_RATE_LOW || rate >= CalculatePossibleStrategyRate(attaker))))
             {
                 if (actionPoint >= cost)
                 {
@@ -123,10 +123,10 @@ namespace Game.AI
                     attaker.TargetArmy = defender;
                     // This returns false at a rate of 30 or lower, so the caller dequeues the army
                     // after this attempt.
-                    succcess = rate > 30;
+                    succcess = rate > GameParams.AI_BATTLE_STRATEGY_SUCCESS_RATE_LOW;
                 }
             }
-            else if (actionPoint >= 2)
+            else if (actionPoint >= GameParams.BATTLE_ATTACK_COST)
             {
                 attaker.AIStatus = BattleAIStatus.Attack;
                 attaker.TargetArmy = defender;
@@ -155,7 +155,7 @@ namespace Game.AI
                     if (!army.IsLeader)
                     {
                         army.AICommand = BattleAICommand.Forward;
-                        var others = BattleFieldLogic.GetDistanceEnemyAmies(army, 16);
+                        var others = BattleFieldLogic.GetDistanceEnemyAmies(army, GameParams.AI_BATTLE_DEFENCE_CHECK_RANGE);
                         if (others.Length > 0)
                         {
                             // Leaders get 9999 added so they are always preferred as targets.
@@ -164,7 +164,7 @@ namespace Game.AI
                     }
                 }
 
-                var ailArmies = BattleFieldLogic.GetDistanceEnemyAmies(ai.Leader, 16);
+                var ailArmies = BattleFieldLogic.GetDistanceEnemyAmies(ai.Leader, GameParams.AI_BATTLE_DEFENCE_CHECK_RANGE);
                 if (ailArmies.Length > 0)
                 {
                     foreach (var army in ai.ActiveArmies)
@@ -189,14 +189,14 @@ namespace Game.AI
 
                 foreach (var army in ai.ActiveArmies)
                 {
-                    var others = BattleFieldLogic.GetDistanceEnemyAmies(army, 10);
+                    var others = BattleFieldLogic.GetDistanceEnemyAmies(army, GameParams.AI_BATTLE_ATTACK_CHECK_RANGE);
                     if (others.Length > 0)
                     {
                         army.TargetArmy = others.OrderByDescending(e => (e.IsLeader ? 9999 : 0) + e.General.ForceScore).First();
                     }
                 }
 
-                var ailArmies = BattleFieldLogic.GetDistanceEnemyAmies(ai.Leader, 10);
+                var ailArmies = BattleFieldLogic.GetDistanceEnemyAmies(ai.Leader, GameParams.AI_BATTLE_ATTACK_CHECK_RANGE);
                 if (ailArmies.Length > 0)
                 {
                     foreach (var army in ai.ActiveArmies)
@@ -290,8 +290,8 @@ namespace Game.AI
                     {
                         // A stationary army switches to a melee attack against a nearby enemy that
                         // threatens a TurnKill, or that is weak while this army is not.
-                        if ((CoreMethod.Battle_GetStrategiesByGeneral(enemy.General).Contains(BattleStrategy.TurnKill) && CoreMethod.Battle_StrategySuccessRate(enemy, army, BattleStrategy.TurnKill) >= 30 && army.General.Force - enemy.General.Force >= 20)
-                            || (army.General.Force - enemy.General.Force < 20 && !CoreMethod.General_IsWeak(army.General) && CoreMethod.General_IsWeak(enemy.General)))
+                        if ((CoreMethod.Battle_GetStrategiesByGeneral(enemy.General).Contains(BattleStrategy.TurnKill) && CoreMethod.Battle_StrategySuccessRate(enemy, army, BattleStrategy.TurnKill) >= GameParams.AI_BATTLE_STRATEGY_SUCCESS_RATE_LOW && army.General.Force - enemy.General.Force >= GameParams.AI_GENERAL_PROPERTY_BIG_GAP)
+                            || (army.General.Force - enemy.General.Force < GameParams.AI_GENERAL_PROPERTY_BIG_GAP && !CoreMethod.General_IsWeak(army.General) && CoreMethod.General_IsWeak(enemy.General)))
                         {
                             army.AIStatus = BattleAIStatus.Attack;
                             army.TargetArmy = enemy;
@@ -330,7 +330,7 @@ namespace Game.AI
                         }
                         return;
                     }
-                    else if (enemies.Length > 0 && ai.ActionPoint >= 2)
+                    else if (enemies.Length > 0 && ai.ActionPoint >= GameParams.BATTLE_ATTACK_COST)
                     {
                         army.AIStatus = BattleAIStatus.Attack;
                         army.TargetArmy = enemies.OrderBy(a => (a.IsLeader ? -9999 : 0) + a.General.ForceScore).First();
@@ -346,7 +346,7 @@ namespace Game.AI
                         {
                             // Only positions that leave more than 2 action points after moving are
                             // considered, so an attack is still possible there.
-                            if (ai.ActionPoint - path.Cost <= 2) continue;
+                            if (ai.ActionPoint - path.Cost <= GameParams.BATTLE_ATTACK_COST) continue;
 
                             var aroundPoints = BattleFieldLogic.GetAroundPoints(path.SpotPoint);
                             var aroundEnemies = playerArmies.Where(e => aroundPoints.Contains(e.Location)).ToArray();
@@ -418,14 +418,14 @@ namespace Game.AI
         {
             // The threshold is 50 for military generals and 30 for others, minus a random amount
             // up to Intelligence / 10.
-            return ((army.General.IsMilitary ? 50 : 30) - GameMath.Rand(0, army.General.Intelligence / 10));
+            return ((army.General.IsMilitary ? GameParams.AI_BATTLE_STRATEGY_SUCCESS_RATE_HIGH : GameParams.AI_BATTLE_STRATEGY_SUCCESS_RATE_LOW) - GameMath.Rand(0, army.General.Intelligence / 10));
         }
 
         static int CalculateMinAttackRange(BattleArmy army)
         {
             // The lower bound grows by 3 per difficulty level above 1. Example: difficulty 3 gives
             // at least 12.
-            return GameMath.Clamp(army.General.Force / 10, 6 + (GameData.GetGamePlay().GetDifficulty - 1) * 3, 99999);
+            return GameMath.Clamp(army.General.Force / 10, GameParams.AI_BATTLE_MIN_ATTACK_RANGE + (GameData.GetGamePlay().GetDifficulty - 1) * 3, 99999);
         }
         #endregion
 
