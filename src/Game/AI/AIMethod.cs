@@ -506,7 +506,7 @@ namespace Game.AI
                     // Each general is filled to at most 1000 troops, and those after the pool
                     // runs out are left with none. Whatever is left over moves on to the next war
                     // city.
-                    int rArmy = GameMath.Min(1000, gArmy);
+                    int rArmy = GameMath.Min(GameParams.GENERAL_MAX_ARMY, gArmy);
                     general.Army = rArmy;
                     gArmy -= rArmy;
                 }
@@ -754,7 +754,7 @@ namespace Game.AI
                 var generals = city.GetGenerals();
                 // The shortfall is measured against 1000 troops per general, counting reserve
                 // troops already held.
-                int need = generals.Length * 1000 - generals.Sum(g => g.Army) - city.Redif;
+                int need = generals.Length * GameParams.GENERAL_MAX_ARMY - generals.Sum(g => g.Army) - city.Redif;
                 if (need > 0)
                 {
                     // An outmatched city spends all of its gold. Other cities keep 100 back.
@@ -849,21 +849,21 @@ namespace Game.AI
             int improveResult = 0;
             foreach (var city in citys)
             {
-                foreach (var general in city.GetGenerals().Where(g => g.Loyal < 90).OrderByDescending(g => g.Score))
+                foreach (var general in city.GetGenerals().Where(g => g.Loyal < GameParams.GENERAL_DANGER_LOYAL).OrderByDescending(g => g.Score))
                 {
                     CityResource res = new CityResource();
 
                     // Super generals are rewarded from 200 gold, others only from 500. The amount
                     // is gold over 500, clamped to 10..100.
                     if (general.IsSuper && city.Gold >= 200)
-                        res.Gold = GameMath.Clamp(city.Gold - 500, 10, 100);
+                        res.Gold = GameMath.Clamp(city.Gold - 500, GameParams.AI_CITY_GENERAL_REWARD_LOW, GameParams.AI_CITY_GENERAL_REWARD_HIGH);
                     else if (city.Gold >= 500)
-                        res.Gold = GameMath.Clamp(city.Gold - 500, 10, 100);
+                        res.Gold = GameMath.Clamp(city.Gold - 500, GameParams.AI_CITY_GENERAL_REWARD_LOW, GameParams.AI_CITY_GENERAL_REWARD_HIGH);
 
                     if (!res.IsNothing() && kingdom.AI_Kingdom_Posible(1))
                     {
                         int result = CityLogic.RewardGeneral(city, general, res);
-                        if (general.Loyal < 90)
+                        if (general.Loyal < GameParams.GENERAL_DANGER_LOYAL)
                         {
                             // Loyalty gain per reward is clamped to 1..10, even when the reward
                             // returns 0.
@@ -878,8 +878,8 @@ namespace Game.AI
         internal static void City_DevelopCity(Kingdom kingdom, GamePlay play)
         {
             var citys = kingdom.GetCities().OrderBy(c => c.EnemyForceScore);
-            int nFarm = 999;
-            int nCommerce = 999;
+            int nFarm = GameParams.CITY_MAX_DEVELOPMENT;
+            int nCommerce = GameParams.CITY_MAX_DEVELOPMENT;
 
             // Months 4 to 10 favour farming and the rest of the year favours commerce. Either one
             // takes over once the other is complete.
@@ -898,15 +898,15 @@ namespace Game.AI
                 {
                     if (!farmComplete)
                     {
-                        int level = 200;
+                        int level = GameParams.AI_CITY_DEVELOPMENT_LEVEL;
                         while (level < nFarm)
                         {
                             int cCount = play.CommandCount;
 
-                            var city = citys.Where(c => c.Farm <= level && c.Farm > level - 200).OrderBy(c => c.EnemyForceScore).FirstOrDefault();
+                            var city = citys.Where(c => c.Farm <= level && c.Farm > level - GameParams.AI_CITY_DEVELOPMENT_LEVEL).OrderBy(c => c.EnemyForceScore).FirstOrDefault();
                             if (city == null)
                             {
-                                level += 200;
+                                level += GameParams.AI_CITY_DEVELOPMENT_LEVEL;
                             }
                             else
                             {
@@ -950,15 +950,15 @@ namespace Game.AI
                 {
                     if (!commerceComplete)
                     {
-                        int level = 200;
+                        int level = GameParams.AI_CITY_DEVELOPMENT_LEVEL;
                         while (level < nCommerce)
                         {
                             int cCount = play.CommandCount;
 
-                            var city = citys.Where(c => c.Commerce <= level && c.Commerce > level - 200).OrderBy(c => c.EnemyForceScore).FirstOrDefault();
+                            var city = citys.Where(c => c.Commerce <= level && c.Commerce > level - GameParams.AI_CITY_DEVELOPMENT_LEVEL).OrderBy(c => c.EnemyForceScore).FirstOrDefault();
                             if (city == null)
                             {
-                                level += 200;
+                                level += GameParams.AI_CITY_DEVELOPMENT_LEVEL;
                             }
                             else
                             {
@@ -1036,7 +1036,7 @@ namespace Game.AI
         {
             if (kingdom.AI_Kingdom_Posible(0.25f * GameData.GetGamePlay().GetDifficulty))
             {
-                var general = kingdom.GetGenerals().Where(g => g.Intelligence < 70).OrderByDescending(g => g.Force).FirstOrDefault();
+                var general = kingdom.GetGenerals().Where(g => g.Intelligence < GameParams.GENERAL_CANSTUDY_INTELLIGENCE).OrderByDescending(g => g.Force).FirstOrDefault();
                 if (general != null)
                 {
                     GeneralLogic.Study(general);
