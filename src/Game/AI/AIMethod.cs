@@ -1189,7 +1189,7 @@ namespace Game.AI
 
             int aiAmount = ai.GetArmyAmount(false);
             int playerAmount = player.GetArmyAmount(false);
-            float diff = (float)ai_General.Force / (float)player_General.Force;
+            float diff = (float)ai_General.Force / player_General.Force;
 
             //优势部队
             bool goodForce = (aiAmount + aiLeader.Amount) * diff > (playerAmount + playerLeader.Amount) * 2;
@@ -1333,7 +1333,7 @@ namespace Game.AI
             if (_AI_Fight_Leader_Dying || _AI_Fight_InDanger)
             {
                 // Fleeing is never allowed before turn 7, or with a leader at 10 troops or fewer.
-                if (fight.Turn > 6 && aiLeader.Status != FightUnitStatus.Capture && aiLeader.Status != FightUnitStatus.Dead && aiLeader.Amount > 10)
+                if (fight.Turn > GameParams.FIGHT_FLEE_TURNS && aiLeader.Status != FightUnitStatus.Capture && aiLeader.Status != FightUnitStatus.Dead && aiLeader.Amount > GameParams.FIGHT_FLEE_STAMINA)
                 {
                     //逃跑
                     if ((aiAttackingEnemies > 0 && _AI_Fight_Leader_Dying) || (!goodForce && _AI_Fight_InDanger))
@@ -1398,7 +1398,7 @@ namespace Game.AI
             else
             {
                 // The upper bound of 4 sets which formats can be drawn.
-                return (FightFormat)GameMath.Rand((int)FightFormat.Snake, 4);
+                return (FightFormat)GameMath.Rand((int)FightFormat.Snake, (int)FightFormat.Fish);
             }
         }
         #endregion
@@ -1563,7 +1563,7 @@ namespace Game.AI
 
             // With Ambitious as a 0..1 fraction, the loyalty limit for instigating defection runs
             // from 21 at ambition 0 to 31 at ambition 1.
-            int maxAloneEnemyLoyal = GameMath.Int(30 - 10 * (1 - Ambitious) + 1);
+            int maxAloneEnemyLoyal = GameMath.Int(GameParams.GENERAL_BETRAY_LOYAL - 10 * (1 - Ambitious) + 1);
             //选取势力内部相邻的势力忠诚度小于maxAloneEnemyLoyal的敌将作为唆使对象
             General damager = GameData.GetAllGenerals()
                 .Where(g => kingdomConnectedCityIds.Contains(g.CityId) && g.Status == GeneralStatus.Employed && g.GetCity().KingdomId != kingdom.Id && g.Loyal < maxAloneEnemyLoyal)
@@ -1583,7 +1583,7 @@ namespace Game.AI
             {
                 // The sow-discord limit runs from 81 to 91 in the same way, so this branch finds
                 // targets far more easily than defection does.
-                int maxDangerLoyal = GameMath.Int(90 - 10 * (1 - Ambitious) + 1);
+                int maxDangerLoyal = GameMath.Int(GameParams.GENERAL_DANGER_LOYAL - 10 * (1 - Ambitious) + 1);
                 General embroiler = GameData.GetAllGenerals()
                     .Where(g => kingdomConnectedCityIds.Contains(g.CityId) && g.Status == GeneralStatus.Employed && g.GetCity().KingdomId != kingdom.Id && g.Loyal < maxDangerLoyal)
                     .OrderBy(g => g.Loyal).FirstOrDefault();
@@ -1677,7 +1677,7 @@ namespace Game.AI
                     UnityEngine.Debug.Log(string.Format(GameData.GetText(10015), kingdom.Name, emptyCity.Name));
                     // The attack chance rises 10 percent per difficulty level and 1 percent per
                     // year past. Example: difficulty 2 in year 5 gives 0.85.
-                    float chance = 0.6f + GameData.GetGamePlay().GetDifficulty * 0.1f + GameData.GetGamePlay().PassYear * 0.01f;
+                    float chance = GameParams.AI_KINGDOM_ATTACKEMPTYCITY_DESIRE + GameData.GetGamePlay().GetDifficulty * 0.1f + GameData.GetGamePlay().PassYear * 0.01f;
                     if (kingdom.AI_Kingdom_Posible(chance))
                     {
                         // First() is valid because emptyCity came from this kingdom's own
@@ -1740,12 +1740,12 @@ namespace Game.AI
                         // strongest other hostile neighbour, stays above zero, and the general
                         // leads more than 500 troops. Generals are taken strongest first, so the
                         // first failure stops the loop.
-                        if ((gScore - general.ForceScore) * defenceReduce > othForce * battleReduce && gScore - general.ForceScore > 0 && general.Army > 500)
+                        if ((gScore - general.ForceScore) * defenceReduce > othForce * battleReduce && gScore - general.ForceScore > 0 && general.Army > GameParams.AI_CITY_ARRACK_MIN_ARMY)
                         {
                             // The check is made before adding, so the list can reach 11 against
                             // computer kingdoms and 13 against others. The Take in the attack step
                             // trims it back to 10 or 12.
-                            if (transGenerals.Count <= (otherCity.GetKingdom().IsAI() ? 10 : 12))
+                            if (transGenerals.Count <= (otherCity.GetKingdom().IsAI() ? GameParams.BATTLE_MAX_GENERAL : GameParams.AI_BATTLE_MAX_GENERAL))
                             {
                                 transGenerals.Add(general);
                                 gScore -= general.ForceScore;
@@ -1763,7 +1763,7 @@ namespace Game.AI
                 }
                 //攻击城市兵力量
                 int battleAmount = GameMath.Min(otherCity.GetGenerals().Sum(g => g.Army), 10000);
-                float armyConsum = Game.Core.CoreMethod.Battle_MonthlyArmyFood(battleAmount) * 0.6666667f;
+                float armyConsum = Game.Core.CoreMethod.Battle_MonthlyArmyFood(battleAmount) * GameParams.AI_BATTLE_FOOD_ENDURE;
                 // When the target's food falls below two thirds of a month's consumption, its
                 // force is scaled down by the shortfall. Example: 300 food against a need of 600
                 // gives 0.5.
@@ -1799,7 +1799,7 @@ namespace Game.AI
                 //计算食物是否能支撑发起战斗
                 int ArmyAmount = attackGenerals.Sum(g => g.Army);
                 int ArmyConsum = CoreMethod.Battle_MonthlyArmyFood(ArmyAmount);
-                int needFood = GameMath.Int(ArmyConsum * 0.6666667f * adjust);
+                int needFood = GameMath.Int(ArmyConsum * GameParams.AI_BATTLE_FOOD_ENDURE * adjust);
                 UnityEngine.Debug.LogWarning(string.Format(GameData.GetText(10016), kingdom.Name, targetCity.Name, fromCity.Food, needFood));
 
 
@@ -1808,11 +1808,11 @@ namespace Game.AI
                 if (fromCity.Food >= needFood)
                 {
                     UnityEngine.Debug.LogWarning(string.Format(GameData.GetText(10017), kingdom.Name, targetCity.Name));
-                    float probabilityFactor = targetCity.GetKingdom().IsAI() ? 0.5f + GameData.GetGamePlay().PassYear * 0.01f : 0.4f + GameData.GetGamePlay().PassYear * 0.02f;
+                    float probabilityFactor = targetCity.GetKingdom().IsAI() ? GameParams.AI_KINGDOM_ATTACKOTHERCITY_DESIRE + GameData.GetGamePlay().PassYear * 0.01f : GameParams.AI_KINGDOM_ATTACKPLAYERCITY_DESIRE + GameData.GetGamePlay().PassYear * 0.02f;
                     if (kingdom.AI_Kingdom_Posible(probabilityFactor))
                     {
                         General chief = attackGenerals.OrderByDescending(g => g.MilitaryScore).First();
-                        General[] AttackGenerals = attackGenerals.OrderByDescending(g => g.ForceScore).Take(targetCity.GetKingdom().IsAI() ? 10 : 12).ToArray();
+                        General[] AttackGenerals = attackGenerals.OrderByDescending(g => g.ForceScore).Take(targetCity.GetKingdom().IsAI() ? GameParams.BATTLE_MAX_GENERAL : GameParams.AI_BATTLE_MAX_GENERAL).ToArray();
 
                         // The corps carries a full month's food when the city has enough.
                         // Otherwise it takes the larger of needFood and the stock minus 200.
@@ -1851,10 +1851,10 @@ namespace Game.AI
             float totalDefend = battle.DefendCorps.AllArmies.Sum(g => g.General.ForceScore) * defenceRate;
 
 
-            float attackArmyConsum = Game.Core.CoreMethod.Battle_MonthlyArmyFood(battle.AttackCorps.TotalArmy) * 0.6666667f * atAdjust;
+            float attackArmyConsum = Game.Core.CoreMethod.Battle_MonthlyArmyFood(battle.AttackCorps.TotalArmy) * GameParams.AI_BATTLE_FOOD_ENDURE * atAdjust;
             float attackFoodRate = attackArmyConsum > 0 && battle.AttackCorps.Food < attackArmyConsum ? battle.AttackCorps.Food / attackArmyConsum : 1;
 
-            float defenceArmyConsum = Game.Core.CoreMethod.Battle_MonthlyArmyFood(battle.DefendCorps.TotalArmy) * 0.6666667f * deAdjust;
+            float defenceArmyConsum = Game.Core.CoreMethod.Battle_MonthlyArmyFood(battle.DefendCorps.TotalArmy) * GameParams.AI_BATTLE_FOOD_ENDURE * deAdjust;
             float defenceFoodRate = defenceArmyConsum > 0 && battle.DefendCorps.Food < defenceArmyConsum ? battle.DefendCorps.Food / defenceArmyConsum : 1;
 
 
@@ -1892,14 +1892,14 @@ namespace Game.AI
                 // Experience is the enemy's troop loss split evenly across the generals, weighted
                 // by (Force + Intelligence) / 100 and by the year factor. Example: a loss of 4000
                 // over 4 generals with 150 total stats and factor 1 gives 1500 each.
-                int exp = GameMath.Int((float)dArmyLoss / (float)battle.AttackCorps.Generals.Length * (g.Force + g.Intelligence) / 100 * factor);
+                int exp = GameMath.Int((float)dArmyLoss / battle.AttackCorps.Generals.Length * (g.Force + g.Intelligence) / 100 * factor);
                 Game.Core.CoreMethod.General_GetExperience(g, exp);
             }
 
             int aArmyLoss = attackOldArmy - battle.AttackCorps.TotalArmy;
             foreach (var g in battle.DefendCorps.Generals)
             {
-                int exp = GameMath.Int((float)aArmyLoss / (float)battle.DefendCorps.Generals.Length * (g.Force + g.Intelligence) / 100 * factor);
+                int exp = GameMath.Int((float)aArmyLoss / battle.DefendCorps.Generals.Length * (g.Force + g.Intelligence) / 100 * factor);
                 Game.Core.CoreMethod.General_GetExperience(g, exp);
             }
 
@@ -1909,9 +1909,9 @@ namespace Game.AI
             // days, clamped at zero so a corps never ends with negative food.
             battle.DefendCorps.Food = GameMath.Clamp(battle.DefendCorps.Food - Game.Core.CoreMethod.Battle_DailyArmyFood((defendOldArmy + battle.DefendCorps.TotalArmy) / 2) * battle.Date, 0, 99999);
             // Gold drops in proportion to days over 30, and never by more than 2000 in one battle.
-            battle.DefendCorps.Gold = battle.DefendCorps.Gold - GameMath.Clamp((battle.DefendCorps.Gold * battle.Date / 30), 0, 2000);
+            battle.DefendCorps.Gold = battle.DefendCorps.Gold - GameMath.Clamp((battle.DefendCorps.Gold * battle.Date / GameParams.BATTLE_MAX_DAY), 0, 2000);
             battle.AttackCorps.Food = GameMath.Clamp(battle.AttackCorps.Food - Game.Core.CoreMethod.Battle_DailyArmyFood((attackOldArmy + battle.AttackCorps.TotalArmy) / 2) * battle.Date, 0, 99999);
-            battle.AttackCorps.Gold = battle.AttackCorps.Gold - GameMath.Clamp((battle.AttackCorps.Gold * battle.Date / 30), 0, 2000);
+            battle.AttackCorps.Gold = battle.AttackCorps.Gold - GameMath.Clamp((battle.AttackCorps.Gold * battle.Date / GameParams.BATTLE_MAX_DAY), 0, 2000);
 
             if (battle.WinSide == BattleSide.Attack)
             {
