@@ -164,8 +164,8 @@ namespace Game.AI
                     }
                 }
 
-                var ailArmies = BattleFieldLogic.GetDistanceEnemyAmies(ai.Leader, GameParams.AI_BATTLE_DEFENCE_CHECK_RANGE);
-                if (ailArmies.Length > 0)
+                var leaderEnemies = BattleFieldLogic.GetDistanceEnemyAmies(ai.Leader, GameParams.AI_BATTLE_DEFENCE_CHECK_RANGE);
+                if (leaderEnemies.Length > 0)
                 {
                     foreach (var army in ai.ActiveArmies)
                     {
@@ -174,7 +174,7 @@ namespace Game.AI
                             // When enemies are near our leader, every non-leader falls back to the
                             // enemy closest to the leader.
                             army.AICommand = BattleAICommand.Back;
-                            army.TargetArmy = ailArmies.OrderBy(e => Point.Distance(ai.Leader.Location, e.Location)).First();
+                            army.TargetArmy = leaderEnemies.OrderBy(e => Point.Distance(ai.Leader.Location, e.Location)).First();
                         }
                     }
                 }
@@ -196,15 +196,15 @@ namespace Game.AI
                     }
                 }
 
-                var ailArmies = BattleFieldLogic.GetDistanceEnemyAmies(ai.Leader, GameParams.AI_BATTLE_ATTACK_CHECK_RANGE);
-                if (ailArmies.Length > 0)
+                var leaderEnemies = BattleFieldLogic.GetDistanceEnemyAmies(ai.Leader, GameParams.AI_BATTLE_ATTACK_CHECK_RANGE);
+                if (leaderEnemies.Length > 0)
                 {
                     foreach (var army in ai.ActiveArmies)
                     {
                         if (!army.IsLeader)
                         {
                             army.AICommand = BattleAICommand.Back;
-                            army.TargetArmy = ailArmies.OrderBy(e => Point.Distance(ai.Leader.Location, e.Location)).First();
+                            army.TargetArmy = leaderEnemies.OrderBy(e => Point.Distance(ai.Leader.Location, e.Location)).First();
                         }
                     }
                 }
@@ -227,11 +227,11 @@ namespace Game.AI
             bool force = ai.ActiveArmies.Count(a => a.AICommand == BattleAICommand.Forward || a.AICommand == BattleAICommand.Back) == 0;
             foreach (var army in ai.ActiveArmies.Where(a => a.AICommand != BattleAICommand.Stop))
             {
-                int test = _findStrategySuccessRate(army, force);
-                if (test > maxStrategyRate)
+                int rate = _findStrategySuccessRate(army, force);
+                if (rate > maxStrategyRate)
                 {
                     strategyArmy = army;
-                    maxStrategyRate = test;
+                    maxStrategyRate = rate;
                 }
             }
 
@@ -302,11 +302,11 @@ namespace Game.AI
 
                 if (army.AICommand == BattleAICommand.Strategy)
                 {
-                    int _srRate = _findStrategySuccessRate(army, true);
-                    if (_srRate > 0)
+                    int rate = _findStrategySuccessRate(army, true);
+                    if (rate > 0)
                     {
                         army.AIStatus = BattleAIStatus.Strategy;
-                        if (_srRate <= CalculatePossibleStrategyRate(army))
+                        if (rate <= CalculatePossibleStrategyRate(army))
                         {
                             // A low-confidence strategy is tried once. A confident one keeps the
                             // army queued so it can act again.
@@ -522,11 +522,10 @@ namespace Game.AI
 
         internal static void Kingdom_BalanceCityGenerals(Kingdom kingdom)
         {
-            int fscore = kingdom.EnemyForceScore;
+            int enemyScore = kingdom.EnemyForceScore;
             List<General> free = new List<General>();
             var stableCities = kingdom.GetCities().Where(c => c.EnemyForceScore == 0).ToArray();
-            int lscore = stableCities.Sum(c => c.GetLeader().ForceScore);
-            int fScore = kingdom.ForceScore - lscore;
+            int mobileScore = kingdom.ForceScore - stableCities.Sum(c => c.GetLeader().ForceScore);
 
             var warCities = kingdom.GetCities().Where(c => c.EnemyForceScore > 0).OrderBy(c => c.EnemyForceScore).ToArray();
 
@@ -538,9 +537,9 @@ namespace Game.AI
             foreach (var city in warCities)
             {
                 // A war city's target force is the mobile force, split in proportion to the city's
-                // share of the kingdom's enemy score. fscore of 0 cannot occur here, because every
-                // war city adds to it.
-                double score = fScore * (double)city.EnemyForceScore / fscore;
+                // share of the kingdom's enemy score. enemyScore of 0 cannot occur here, because
+                // every war city adds to it.
+                double score = mobileScore * (double)city.EnemyForceScore / enemyScore;
                 int count = city.ForceScore;
                 var generals = city.GetGenerals().Where(g => g.Id != city.LeaderId).OrderBy(g => g.ForceScore).ToList();
                 // Weakest non-leaders are freed until the city's force is down to its share. A
@@ -558,7 +557,7 @@ namespace Game.AI
             foreach (var city in warCities)
             {
                 if (city.GetGenerals().Length >= 10) continue;
-                double score = fScore * (double)city.EnemyForceScore / fscore;
+                double score = mobileScore * (double)city.EnemyForceScore / enemyScore;
                 while (city.ForceScore < score && free.Count > 0)
                 {
                     // A general is not moved in when a quarter of its score would already push the
@@ -831,7 +830,7 @@ namespace Game.AI
                 }
             }
 
-            int folwResult = 0;
+            int antiDisasterResult = 0;
             foreach (var city in citys)
             {
                 var leader = city.GetGenerals().OrderByDescending(g => g.Morality).FirstOrDefault();
@@ -841,7 +840,7 @@ namespace Game.AI
                 {
                     if (CityLogic.DevelopAntiDisaster(city, leader, fee) > 0)
                     {
-                        folwResult++;
+                        antiDisasterResult++;
                     }
                 }
             }
@@ -1812,7 +1811,7 @@ namespace Game.AI
                     if (kingdom.AI_Kingdom_Posible(probabilityFactor))
                     {
                         General chief = attackGenerals.OrderByDescending(g => g.MilitaryScore).First();
-                        General[] AttackGenerals = attackGenerals.OrderByDescending(g => g.ForceScore).Take(targetCity.GetKingdom().IsAI() ? GameParams.BATTLE_MAX_GENERAL : GameParams.AI_BATTLE_MAX_GENERAL).ToArray();
+                        General[] corpsGenerals = attackGenerals.OrderByDescending(g => g.ForceScore).Take(targetCity.GetKingdom().IsAI() ? GameParams.BATTLE_MAX_GENERAL : GameParams.AI_BATTLE_MAX_GENERAL).ToArray();
 
                         // The corps carries a full month's food when the city has enough.
                         // Otherwise it takes the larger of needFood and the stock minus 200.
@@ -1820,7 +1819,7 @@ namespace Game.AI
                         // The corps takes half the city's gold, but never more than 200.
                         int fromGold = GameMath.Min(fromCity.Gold / 2, 200);
 
-                        BattleCorps attackCorps = new BattleCorps(BattleSide.Attack, fromFood, fromGold, chief, AttackGenerals);
+                        BattleCorps attackCorps = new BattleCorps(BattleSide.Attack, fromFood, fromGold, chief, corpsGenerals);
                         General targetChief = targetCity.GetLeader();
                         General[] targetGenerals = targetCity.TopGenerals;
                         int targetFood = targetCity.Food;
