@@ -659,10 +659,10 @@ namespace Game
             string[] properties = content.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (string pro in properties)
             {
-                string tmp = pro.Trim();
-                if (tmp.StartsWith(name))
+                string entry = pro.Trim();
+                if (entry.StartsWith(name))
                 {
-                    string valueStr = tmp.Substring(name.Length);
+                    string valueStr = entry.Substring(name.Length);
                     if (type.IsArray)
                     {
                         Type elm = type.GetElementType();
