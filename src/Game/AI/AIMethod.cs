@@ -323,8 +323,7 @@ namespace Game.AI
                     var castleFightEnemy = enemies.Where(a => BattleFieldLogic.GetTerrainByPoint(BattleLogic.CurrentBattle.BattleField, a.Location) == TerrainType.Castle).FirstOrDefault();
                     if (castleFightEnemy != null)
                     {
-                        bool result = ThinkCastleFight(army, castleFightEnemy);
-                        if (!result)
+                        if (!ThinkCastleFight(army, castleFightEnemy))
                         {
                             _AI_BattleArmyQueue.Dequeue();
                         }
@@ -1683,9 +1682,8 @@ namespace Game.AI
                         // connections, so at least one of its neighbours is owned by the kingdom.
                         City fromCity = emptyCity.GetConnectedCities().Where(c => c.KingdomId == kingdom.Id).OrderByDescending(c => c.ForceScore).First();
                         General chief = attackGenerals.OrderByDescending(g => g.MilitaryScore).First();
-                        General[] gList = attackGenerals.ToArray();
 
-                        BattleCorps attackCorps = new BattleCorps(BattleSide.Attack, 0, 0, chief, gList);
+                        BattleCorps attackCorps = new BattleCorps(BattleSide.Attack, 0, 0, chief, attackGenerals.ToArray());
                         battle = new Battle(fromCity, emptyCity, attackCorps, null, BattleSide.None);
                         // The empty city is won outright: there is no defending corps, and the win
                         // side is preset.
