@@ -150,7 +150,7 @@ namespace Game.Data
         public Int32 Gold 
 		{
             get { return gold; }
-            set { gold = GameMath.Clamp( value, 0, 9999 ); }
+            set { gold = GameMath.Clamp( value, 0, GameParams.CITY_MAX_RESOURCE ); }
         }
 
 		/// <summary>
@@ -159,7 +159,7 @@ namespace Game.Data
         public int Food
 		{
 			get { return food; }
-            set { food = GameMath.Clamp(value, 0, 9999); }
+            set { food = GameMath.Clamp(value, 0, GameParams.CITY_MAX_RESOURCE); }
         }
 
 		/// <summary>
@@ -169,7 +169,7 @@ namespace Game.Data
 		{
             get { return population; }
             // The lower bound is 1, so population never reaches zero through this setter.
-            set { population = GameMath.Clamp(value, 1, 999900); }
+            set { population = GameMath.Clamp(value, 1, GameParams.CITY_MAX_POPULATION); }
         }
 
 		/// <summary>
@@ -178,7 +178,7 @@ namespace Game.Data
         public int Farm
 		{
 			get { return farm; }
-            set { farm = GameMath.Clamp(value, 0, 999); }
+            set { farm = GameMath.Clamp(value, 0, GameParams.CITY_MAX_DEVELOPMENT); }
         }
 
 		/// <summary>
@@ -187,7 +187,7 @@ namespace Game.Data
         public int AntiDisaster 
 		{
 			get { return antiDisaster; }
-            set { antiDisaster = GameMath.Clamp(value, 0, 99); }
+            set { antiDisaster = GameMath.Clamp(value, 0, GameParams.CITY_MAX_ANTIDISASTER); }
         }
 
 		/// <summary>
@@ -196,7 +196,7 @@ namespace Game.Data
         public int Rule 
 		{
             get { return rule; }
-            set { rule = GameMath.Clamp(value, 0, 99); }
+            set { rule = GameMath.Clamp(value, 0, GameParams.CITY_MAX_RULE); }
         }
 
 		/// <summary>
@@ -214,7 +214,7 @@ namespace Game.Data
         public int Commerce 
 		{ 
 			get { return commerce; }
-            set { commerce = GameMath.Clamp(value, 0, 999); }
+            set { commerce = GameMath.Clamp(value, 0, GameParams.CITY_MAX_DEVELOPMENT); }
         }
 
 		/// <summary>
@@ -223,7 +223,7 @@ namespace Game.Data
         public int Treasure 
 		{
             get { return treasure; }
-            set { treasure = GameMath.Clamp(value, 0, 9999); }
+            set { treasure = GameMath.Clamp(value, 0, GameParams.CITY_MAX_RESOURCE); }
         }
 
         // 城市市场规模

@@ -137,7 +137,7 @@ namespace Game.Data
 		/// <summary>
 		/// Every 200 soldiers add 1 point, so 1000 soldiers add 5.
 		/// </summary>
-		public int ForceScore { get { return GameMath.Int(GameMath.ScoreProperty(Force) + GameMath.ScoreProperty(Intelligence) * 2f + (Army * 0.005f + Level)); } }
+		public int ForceScore { get { return GameMath.Int(GameMath.ScoreProperty(Force) + GameMath.ScoreProperty(Intelligence) * 2f + (Army * GameParams.CITY_ARMY_FORCE_RATE + Level)); } }
 
 		/// <summary>
 		/// 一般武力大于知力会指挥战斗
@@ -192,7 +192,7 @@ namespace Game.Data
 		/// <summary>
 		/// 武力
 		/// </summary>
-        public int Force { get { force = GameMath.Clamp(force, 1, 150); return force; } set { force = GameMath.Clamp(value, 1, 150); } }
+        public int Force { get { force = GameMath.Clamp(force, 1, GameParams.GENERAL_MAX_PROPERTY_HIGH); return force; } set { force = GameMath.Clamp(value, 1, GameParams.GENERAL_MAX_PROPERTY_HIGH); } }
 
 		/// <summary>
 		/// 忠诚
@@ -202,12 +202,12 @@ namespace Game.Data
 		/// <summary>
 		/// 智力
 		/// </summary>
-        public int Intelligence { get { intelligence = GameMath.Clamp(intelligence, 1, 150); return intelligence; } set { intelligence = GameMath.Clamp(value, 1, 150); } }
+        public int Intelligence { get { intelligence = GameMath.Clamp(intelligence, 1, GameParams.GENERAL_MAX_PROPERTY_HIGH); return intelligence; } set { intelligence = GameMath.Clamp(value, 1, GameParams.GENERAL_MAX_PROPERTY_HIGH); } }
 
 		/// <summary>
 		/// 魅力
 		/// </summary>
-        public int Morality { get { morality = GameMath.Clamp(morality, 1, 150); return morality; } set { morality = GameMath.Clamp(value, 1, 150); } }
+        public int Morality { get { morality = GameMath.Clamp(morality, 1, GameParams.GENERAL_MAX_PROPERTY_HIGH); return morality; } set { morality = GameMath.Clamp(value, 1, GameParams.GENERAL_MAX_PROPERTY_HIGH); } }
 
 		/// <summary>
 		/// 所在的城池编号
@@ -217,11 +217,11 @@ namespace Game.Data
 		/// <summary>
 		/// 经验
 		/// </summary>
-        public int Experience { get { return experience; } set { experience = GameMath.Clamp(value, 0, 99900); } }
+        public int Experience { get { return experience; } set { experience = GameMath.Clamp(value, 0, GameParams.GENERAL_MAX_EXPERIENCE); } }
 		/// <summary>
 		/// 兵力
 		/// </summary>
-        public int Army { get { return army; } set { army = GameMath.Clamp(value, 0, 1000); } }
+        public int Army { get { return army; } set { army = GameMath.Clamp(value, 0, GameParams.GENERAL_MAX_ARMY); } }
 
 		/// <summary>
 		/// 武器编号
@@ -241,7 +241,7 @@ namespace Game.Data
 		/// <summary>
 		/// 等级
 		/// </summary>
-        public int Level { get { return level; } set { level = GameMath.Clamp(value, 0, 12); } }
+        public int Level { get { return level; } set { level = GameMath.Clamp(value, 0, GameParams.GENERAL_MAX_LEVEL); } }
 
 		/// <summary>
 		/// 武将状态
