@@ -23,7 +23,7 @@ namespace Game.Logic {
 
         public static TerrainType GetTerrainByPoint(this BattleField field, Point pos) {
             // The terrain array is row-major with 32 columns: cell (3, 2) is index 2*32+3 = 67.
-            return (TerrainType)field.Terrain[pos.Y * 32 + pos.X];
+            return (TerrainType)field.Terrain[pos.Y * BattleField.WIDTH + pos.X];
         }
 
         public static BattleArmy[] GetDistanceEnemyAmies(BattleArmy army, int range) {
@@ -44,7 +44,7 @@ namespace Game.Logic {
                     var newX = point.X + x;
                     var newY = point.Y + y;
                     var newPoint = new Point(newX, newY);
-                    if (newX >= 0 && newX < 32 && newY >= 0 && newY < 20 && Point.Distance(point, newPoint) <= range) {
+                    if (newX >= 0 && newX < BattleField.WIDTH && newY >= 0 && newY < BattleField.HEIGHT && Point.Distance(point, newPoint) <= range) {
                         rangePoints.Add(newPoint);
                     }
                 }

@@ -71,7 +71,7 @@ namespace Game.Logic
             // At most 12 generals of the target city join the defence. Any others stay behind and
             // are moved away or dismissed in FinalizeBattle if the city falls.
             General[] generals = (from g in targetCity.GetGenerals()
-                                  select g).Take(12).ToArray();
+                                  select g).Take(GameParams.AI_BATTLE_MAX_GENERAL).ToArray();
             BattleCorps defendCorps = new BattleCorps(BattleSide.Defence, (int)targetCity.Food, (int)targetCity.Gold, 
                 targetCity.GetLeader(), generals);
 
@@ -308,7 +308,7 @@ namespace Game.Logic
             var corps = b.GetCorpsBySide(side);
             // An AI corps gets 10 extra points before the cap is applied, and a player corps gets
             // none. The result then depends on army size.
-            var ap = corps.IsAI ? corps.ActionPoint + 10 : corps.ActionPoint;
+            var ap = corps.IsAI ? corps.ActionPoint + GameParams.AI_BATTLE_ADD_ACTIONPOINT : corps.ActionPoint;
             corps.ActionPoint = CoreMethod.Battle_ActionPoint(ap, corps.TotalArmy);
 
             // Food is only eaten from day 1 on and never goes below 0. Turn is raised after this

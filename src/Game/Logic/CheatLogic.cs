@@ -10,7 +10,7 @@ namespace Game.Logic
             if (city != null)
             {
                 // Sets both resources to 9999 outright rather than adding to them.
-                city.Gold = city.Food = 9999;
+                city.Gold = city.Food = GameParams.CITY_MAX_RESOURCE;
             }
         }
 
@@ -22,7 +22,7 @@ namespace Game.Logic
                 {
                     // This experience goes through the normal gain path, so it is subject to any
                     // limits that path applies.
-                    CoreMethod.General_GetExperience(g, 99900);
+                    CoreMethod.General_GetExperience(g, GameParams.GENERAL_MAX_EXPERIENCE);
                 }
             }
         }

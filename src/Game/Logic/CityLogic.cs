@@ -388,17 +388,17 @@ namespace Game.Logic
                 {
                     // The target is 1000 troops per general, less troops already held and the
                     // reserve.
-                    int needArmy = generals.Length * 1000 - generals.Sum(g => g.Army) - city.Redif;
+                    int needArmy = generals.Length * GameParams.GENERAL_MAX_ARMY - generals.Sum(g => g.Army) - city.Redif;
                     if (needArmy > 0)
                     {
                         int cost = GameMath.Min(CoreMethod.City_RecruitArmy(city.Gold), needArmy);
                         if (city.RecruitArmy(cost) > 0)
                         {
-                            foreach (var g in generals.Where(g => g.Army < 1000).OrderByDescending(g => g.ForceScore))
+                            foreach (var g in generals.Where(g => g.Army < GameParams.GENERAL_MAX_ARMY).OrderByDescending(g => g.ForceScore))
                             {
                                 // The reserve is handed out to generals with the highest
                                 // ForceScore first, filling each up to 1000.
-                                int rec = GameMath.Min(1000 - g.Army, city.Redif);
+                                int rec = GameMath.Min(GameParams.GENERAL_MAX_ARMY - g.Army, city.Redif);
                                 g.Army += rec;
                                 city.Redif -= rec;
                                 if (city.Redif <= 0)
@@ -412,7 +412,7 @@ namespace Game.Logic
                 }
                 if (a.AutoStudy && lastCommandCount == gp.CommandCount)
                 {
-                    General student = generals.Where(g => g.Intelligence < 70).OrderByDescending(g => g.Force).FirstOrDefault();
+                    General student = generals.Where(g => g.Intelligence < GameParams.GENERAL_CANSTUDY_INTELLIGENCE).OrderByDescending(g => g.Force).FirstOrDefault();
                     if (student != null && GeneralLogic.Study(student) > 0)
                     {
                         gp.CommandCount--;

@@ -48,22 +48,22 @@ namespace Game.Logic {
                 case 3:
                 case 4:
                 case 5:
-                    if (command.CurrentCity.Farm >= 999 && command.Order.Id == 2)
+                    if (command.CurrentCity.Farm >= GameParams.CITY_MAX_DEVELOPMENT && command.Order.Id == 2)
                     {
                         throw new GameException(GameData.GetText(10020));
                     }
 
-                    if (command.CurrentCity.Commerce >= 999 && command.Order.Id == 3)
+                    if (command.CurrentCity.Commerce >= GameParams.CITY_MAX_DEVELOPMENT && command.Order.Id == 3)
                     {
                         throw new GameException(GameData.GetText(10021));
                     }
 
-                    if (command.CurrentCity.AntiDisaster >= 99 && command.Order.Id == 5)
+                    if (command.CurrentCity.AntiDisaster >= GameParams.CITY_MAX_ANTIDISASTER && command.Order.Id == 5)
                     {
                         throw new GameException(GameData.GetText(10022));
                     }
 
-                    if (command.CurrentCity.Population >= 999900 && command.Order.Id == 4)
+                    if (command.CurrentCity.Population >= GameParams.CITY_MAX_POPULATION && command.Order.Id == 4)
                     {
                         throw new GameException(GameData.GetText(10023));
                     }
@@ -118,7 +118,7 @@ namespace Game.Logic {
                     goto default;
 
                 case 16:
-                    if (command.CurrentCity.Rule >= 99)
+                    if (command.CurrentCity.Rule >= GameParams.CITY_MAX_RULE)
                     {
                         throw new GameException(GameData.GetText(10028));
                     }

@@ -33,7 +33,7 @@ namespace Game.Logic
             {
                 // Re-adding an active strategy for the same unit type only resets its turns to the
                 // full 3 or 5 (matching FightStrategyInfo); it never adds a duplicate entry.
-                si.Turns = (strategy == FightStrategy.Stop) ? 3 : 5;
+                si.Turns = (strategy == FightStrategy.Stop) ? GameParams.FIGHT_STRATEGY_TURNS_LOW : GameParams.FIGHT_STRATEGY_TURNS_HIGH;
             }
         }
 
@@ -53,7 +53,7 @@ namespace Game.Logic
             switch (strategy)
             {
                 case FightStrategy.Stop:
-                    if (GameMath.Percentage(0.7f))
+                    if (GameMath.Percentage(GameParams.FIGHT_STOP_POSSIBILITY))
                     {
                         targetArmy.AddStrategy(FightUnitType.zhujiang, strategy);
                     }
@@ -133,7 +133,7 @@ namespace Game.Logic
 
             int armyAmount = general.Army;
             // Block per 100 soldiers
-            const int block = 100;
+            const int block = GameParams.GENERAL_UNIT_AMOUNT;
             // Walks types from qiangbing down to qibing, so earlier types take soldiers first and
             // a type may get nothing once the army is spent.
             for (FightUnitType unitType = FightUnitType.qiangbing; unitType >= FightUnitType.qibing; unitType--)

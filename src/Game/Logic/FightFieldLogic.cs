@@ -19,7 +19,7 @@ namespace Game.Logic
         private static bool IsInsideFightFieldLocation(Point fieldPoint)
         {
             // The field is 16 columns by 10 rows.
-            return fieldPoint.X >= 0 && fieldPoint.X < 16 && fieldPoint.Y >= 0 && fieldPoint.Y < 10;
+            return fieldPoint.X >= 0 && fieldPoint.X < GameParams.FIGHT_FIELD_WIDTH && fieldPoint.Y >= 0 && fieldPoint.Y < GameParams.FIGHT_FIELD_HEIGHT;
         }
 
         private static bool IsValidFightFieldLocation(FightUnit unit, Point fieldPoint)

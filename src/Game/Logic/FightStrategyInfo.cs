@@ -8,7 +8,7 @@ namespace Game.Logic
             Strategy = stragegy;
             // Stop lasts 3 turns and all other strategies 5. AddStrategy's reset must use the same
             // values.
-            Turns = stragegy == FightStrategy.Stop ? 3 : 5;
+            Turns = stragegy == FightStrategy.Stop ? GameParams.FIGHT_STRATEGY_TURNS_LOW : GameParams.FIGHT_STRATEGY_TURNS_HIGH;
         }
 
         public FightUnitType UnitType { get; private set; }

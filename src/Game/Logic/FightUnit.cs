@@ -52,13 +52,13 @@ namespace Game.Logic
         /// <summary>
         /// Archers reach 4, or 6 under LongBow. All others reach 1.
         /// </summary>
-        public int AttackRange { get { return (Type == FightUnitType.gongbing ? 4 : 1) + (FightArmy.HasStrategy(FightStrategy.LongBow) && Type == FightUnitType.gongbing ? 2 : 0); } }
+        public int AttackRange { get { return (Type == FightUnitType.gongbing ? GameParams.FIGHT_ARCHER_RANGE : 1) + (FightArmy.HasStrategy(FightStrategy.LongBow) && Type == FightUnitType.gongbing ? GameParams.FIGHT_ARCHER_LONGBOW_RANGE : 0); } }
 
         public FightUnit TargetUnit { get; set; }
 
         public int ActionCount
         {
-            get { return (Type == FightUnitType.zhujiang || Type == FightUnitType.qibing) ? 2 : 1; }
+            get { return (Type == FightUnitType.zhujiang || Type == FightUnitType.qibing) ? GameParams.FIGHT_CAVERY_ACTION_COUNT : 1; }
         }
 
         public int Priority

@@ -152,9 +152,9 @@ namespace Game.Logic
             {
                 return true;
             }
-            if (unit.FightArmy.BattleArmy.Corps.Gold >= 1)
+            if (unit.FightArmy.BattleArmy.Corps.Gold >= GameParams.FIGHT_ARROW_GOLD)
             {
-                unit.FightArmy.BattleArmy.Corps.Gold--;
+                unit.FightArmy.BattleArmy.Corps.Gold -= GameParams.FIGHT_ARROW_GOLD;
                 return true;
             }
             return false;

@@ -206,7 +206,7 @@ namespace Game.Logic
                 play.StartWithRandomKingdom();
             }
             // Runs for both paths, so the player's kingdom always starts with Ambitious set to 70.
-            play.PlayerKingdom.Ambitious = 70;
+            play.PlayerKingdom.Ambitious = GameParams.KINGDOM_PLAYER_AMBITIOUS;
         }
 
         public static void StartWithRandomKingdom(this GamePlay play)
@@ -228,7 +228,7 @@ namespace Game.Logic
             generalFirst.Status = GeneralStatus.Employed;
             generalFirst.Loyal = 100;
             generalFirst.CityId = city.Id;
-            generalFirst.Army = 1000;
+            generalFirst.Army = GameParams.GENERAL_MAX_ARMY;
             // Only the founder is made city leader. The two companions get no loyalty set.
             city.LeaderId = generalFirst.Id;
             // 随机选择另外2名将领加入都城
@@ -238,7 +238,7 @@ namespace Game.Logic
                 generals.Remove(general);
                 general.Status = GeneralStatus.Employed;
                 general.CityId = city.Id;
-                general.Army = 1000;
+                general.Army = GameParams.GENERAL_MAX_ARMY;
             }
         }
     }

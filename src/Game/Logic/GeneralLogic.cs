@@ -28,10 +28,10 @@ namespace Game.Logic
                     generals = generals.Where(g => g.CurrentStamina < g.Stamina).ToArray();
                     break;
                 case GeneralFilter.LoyalCanReward:
-                    generals = generals.Where(g => g.Loyal < 100).ToArray();
+                    generals = generals.Where(g => g.Loyal < GameParams.GENERAL_CANREWARD_LOYAL).ToArray();
                     break;
                 case GeneralFilter.IntelligenceCanStudy:
-                    generals = generals.Where(g => g.Intelligence < 70).ToArray();
+                    generals = generals.Where(g => g.Intelligence < GameParams.GENERAL_CANSTUDY_INTELLIGENCE).ToArray();
                     break;
             }
             return generals;
