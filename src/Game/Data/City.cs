@@ -107,8 +107,7 @@ namespace Game.Data
                 City[] cities = this.GetConnectedCities().Where(c => c.KingdomId != 0 && c.KingdomId != KingdomId).ToArray();
                 // This is the strongest single hostile neighbour, not the total of all of them. It
                 // is 0 when there are none.
-                int result = cities.Length == 0 ? 0 : cities.Max(c => c.ForceScore);
-                return result;
+                return cities.Length == 0 ? 0 : cities.Max(c => c.ForceScore);
 			}
 		}
 

@@ -41,8 +41,7 @@ namespace Game.Data
 		{
             // Only employed generals in this city are included. The leader gets 9999 added so they
             // sort first ahead of any score.
-            General[] result = GameData.GetAllGenerals().Where(p => p.CityId == city.Id && p.Status == GeneralStatus.Employed).OrderByDescending(p => p.Score + (p.Id == city.LeaderId ? 9999 : 0)).ToArray();
-            return result;
+            return GameData.GetAllGenerals().Where(p => p.CityId == city.Id && p.Status == GeneralStatus.Employed).OrderByDescending(p => p.Score + (p.Id == city.LeaderId ? 9999 : 0)).ToArray();
 		}
 
 		public static General GetLeader( this City city )

@@ -105,8 +105,7 @@ namespace Game.Logic {
                     army.Flee(city);
                 }
             }
-            var side = Side == BattleSide.Attack ? BattleSide.Defence : BattleSide.Attack;
-            Battle.WinSide = side;
+            Battle.WinSide = Side == BattleSide.Attack ? BattleSide.Defence : BattleSide.Attack;
             Battle.CurrentStage = BattleStage.Finalize;
         }
 

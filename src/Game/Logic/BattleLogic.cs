@@ -72,7 +72,7 @@ namespace Game.Logic
             // are moved away or dismissed in FinalizeBattle if the city falls.
             General[] generals = (from g in targetCity.GetGenerals()
                                   select g).Take(GameParams.AI_BATTLE_MAX_GENERAL).ToArray();
-            BattleCorps defendCorps = new BattleCorps(BattleSide.Defence, (int)targetCity.Food, (int)targetCity.Gold, 
+            BattleCorps defendCorps = new BattleCorps(BattleSide.Defence, targetCity.Food, targetCity.Gold, 
                 targetCity.GetLeader(), generals);
 
             CurrentBattle = new Battle(myCorps.Leader.General.GetCity(), targetCity, myCorps, defendCorps, BattleSide.Attack);

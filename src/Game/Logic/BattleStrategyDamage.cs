@@ -16,7 +16,7 @@ namespace Game.Logic
             this.IsMainTarget = main;
             // The scale is caster troops divided by 1000. For example, with 2500 troops a set
             // ArmyReduce of 40 reads back as 100.
-            this.damageRate = (float)caster.General.Army / 1000f;
+            this.damageRate = caster.General.Army / 1000f;
 
             this.SelfArmyReduce = -1;
             this.ArmyReduce = -1;

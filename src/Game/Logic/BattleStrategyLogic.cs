@@ -218,7 +218,7 @@ namespace Game.Logic
                 }
                 if (strategy == BattleStrategy.False)
                 {
-                    damage.StopTurn = GameMath.Rand(1, 2); ;
+                    damage.StopTurn = GameMath.Rand(1, 2);
                 }
                 if (strategy == BattleStrategy.Chain)
                 {
@@ -226,7 +226,7 @@ namespace Game.Logic
                 }
                 if (strategy == BattleStrategy.Voodoo)
                 {
-                    damage.StopTurn = GameMath.Rand(1, 3);;
+                    damage.StopTurn = GameMath.Rand(1, 3);
                 }
 
                 // Always assigned, so every entry gets false except under Befriend.

@@ -114,8 +114,7 @@ namespace Game.Logic
             Point[] points = CoreMethod.Fight_GetFormatPoints(fightArmy.Format, fightArmy.BattleArmy.Corps.IsAI); 
 
             // Generate genetal
-            FightUnit units;
-            FightUnit leader = units = new FightUnit
+            FightUnit leader = new FightUnit
             {
                 Index = index,
                 FightArmy = fightArmy,
@@ -125,7 +124,7 @@ namespace Game.Logic
                 Direction = fightArmy.GetForwardDirection()
             };
             fightArmy.Leader = leader;
-            fightArmy.Units.Add(units);
+            fightArmy.Units.Add(leader);
             index++;
 
             // Generate other units

@@ -17,8 +17,7 @@ namespace Game.Logic
 
         public static bool AskAlliance(this Data.Kingdom kingdom, Data.Kingdom target, Data.General operater, out CityResource requirement)
         {
-            bool result = kingdom.Kingdom_AskAlliance(target, operater, out requirement);
-            return result;
+            return kingdom.Kingdom_AskAlliance(target, operater, out requirement);
         }
 
         public static void MakeAlliance(this Data.Kingdom kingdom, Data.Kingdom target, Data.General operater, CityResource requirement)
