@@ -164,9 +164,9 @@ namespace Game.Logic
 
                     CityLogic.CaptureCity(battle.SourceCity, battle.TargetCity, battle.AttackCorps);
 
-                    var attack_fleeArmies = from a in battle.AttackCorps.AllArmies where a.Status == ArmyStatus.Flee
+                    var attackFleeArmies = from a in battle.AttackCorps.AllArmies where a.Status == ArmyStatus.Flee
                                             select a;
-                    foreach (var army in attack_fleeArmies)
+                    foreach (var army in attackFleeArmies)
                     {
                         if (army.FleeCity != null)
                         {
@@ -215,11 +215,11 @@ namespace Game.Logic
                             CityLogic.MoveGeneral(battle.TargetCity, army.FleeCity, army.General);
                     }
 
-                    var attack_fleeArmies = from a in battle.AttackCorps.AllArmies
+                    var attackFleeArmies = from a in battle.AttackCorps.AllArmies
                                             where a.Status == ArmyStatus.Flee
                                             select a;
 
-                    foreach (var army in attack_fleeArmies)
+                    foreach (var army in attackFleeArmies)
                     {
                         // Attackers whose FleeCity is the source city are skipped because they are
                         // already there.
@@ -251,11 +251,11 @@ namespace Game.Logic
 
                     // Defenders captured by the attacker are held in the retreat city, not in the
                     // source city.
-                    var capturedGenerals2 = from a in battle.DefendCorps.AllArmies
+                    var capturedDefenders = from a in battle.DefendCorps.AllArmies
                                            where a.Status == ArmyStatus.Captured
                                            select a.General;
 
-                    foreach (var g in capturedGenerals2)
+                    foreach (var g in capturedDefenders)
                     {
                         CityLogic.CaptureGeneral(retreatCity, g);
                     }

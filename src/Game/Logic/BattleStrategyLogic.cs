@@ -49,7 +49,7 @@ namespace Game.Logic
             // Orthogonal adjacency only: range 1 with a shared row or column, so diagonal
             // neighbours do not count.
             Boolean attackable = Point.Range(caster.Location, target.Location) == 1 && (caster.Location.X == target.Location.X || caster.Location.Y == target.Location.Y);
-            Boolean flamaTerrain = targetTerrain == TerrainType.Plain || targetTerrain == TerrainType.Hopital || targetTerrain == TerrainType.School || targetTerrain == TerrainType.Weapon;
+            Boolean flameTerrain = targetTerrain == TerrainType.Plain || targetTerrain == TerrainType.Hopital || targetTerrain == TerrainType.School || targetTerrain == TerrainType.Weapon;
 
             // Many strategies need the target to still have troops or stamina left, so they cannot
             // be used on an already spent army.
@@ -62,7 +62,7 @@ namespace Game.Logic
                     usable = !target.IsLeader && targetTerrain != TerrainType.Castle;
                     break;
                 case BattleStrategy.Fire:
-                    usable = (flamaTerrain || targetTerrain == TerrainType.Forest) && targetHasArmy;
+                    usable = (flameTerrain || targetTerrain == TerrainType.Forest) && targetHasArmy;
                     break;
                 case BattleStrategy.Trap:
                     usable = (targetTerrain == TerrainType.Mounain || targetTerrain == TerrainType.Forest) && targetHasStamina;
@@ -102,10 +102,10 @@ namespace Game.Logic
                     usable = casterTerrain == TerrainType.Castle && attackable && targetHasArmy;
                     break;
                 case BattleStrategy.Flame:
-                    usable = (flamaTerrain || targetTerrain == TerrainType.Forest) && around > 0;
+                    usable = (flameTerrain || targetTerrain == TerrainType.Forest) && around > 0;
                     break;
                 case BattleStrategy.Voodoo:
-                    usable = (flamaTerrain || targetTerrain == TerrainType.Forest || targetTerrain == TerrainType.Mounain) && targetHasArmy;
+                    usable = (flameTerrain || targetTerrain == TerrainType.Forest || targetTerrain == TerrainType.Mounain) && targetHasArmy;
                     break;
             }
 

@@ -5,14 +5,14 @@ namespace Game.Logic
 {
     public class Fight
     {
-        public Fight(BattleArmy attaker, BattleArmy defender)
+        public Fight(BattleArmy attacker, BattleArmy defender)
         {
-            Attacker = new FightArmy(this, attaker, FightSide.Attacker);
+            Attacker = new FightArmy(this, attacker, FightSide.Attacker);
             Defender = new FightArmy(this, defender, FightSide.Defender);
             // Only the attacker's AI flag decides the sides. If both armies are AI or both are
             // players, the defender's flag is ignored.
-            PlayerSide = attaker.Corps.IsAI ? FightSide.Defender : FightSide.Attacker;
-            AiSide = attaker.Corps.IsAI ? FightSide.Attacker : FightSide.Defender;
+            PlayerSide = attacker.Corps.IsAI ? FightSide.Defender : FightSide.Attacker;
+            AiSide = attacker.Corps.IsAI ? FightSide.Attacker : FightSide.Defender;
             // The terrain comes from the defender's location, so InCastle depends on where the
             // defender stands.
             Terrain = BattleFieldLogic.GetTerrainByPoint(BattleLogic.CurrentBattle.BattleField, defender.Location);

@@ -49,7 +49,7 @@ namespace Game.Logic
 
             // Apply strategy
             FightArmy targetArmy = (army.Side == FightSide.Attacker) ? army.CurrentFight.Defender : army.CurrentFight.Attacker;
-            bool suceess = true;
+            bool success = true;
             switch (strategy)
             {
                 case FightStrategy.Stop:
@@ -59,7 +59,7 @@ namespace Game.Logic
                     }
                     else
                     {
-                        suceess = false;
+                        success = false;
                     }
                     break;
 
@@ -88,7 +88,7 @@ namespace Game.Logic
                     }
                     else
                     {
-                        suceess = false;
+                        success = false;
                     }
                     break;
             }
@@ -97,7 +97,7 @@ namespace Game.Logic
             army.StrategyPoint -= cost;
 
             // Raise event
-            OnUseStragegy(army, strategy, suceess);
+            OnUseStragegy(army, strategy, success);
         }
 
         /// <summary>

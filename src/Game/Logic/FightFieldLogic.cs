@@ -63,7 +63,7 @@ namespace Game.Logic
         /// Builds an ordered list of candidate steps and returns the first free, valid one. It
         /// returns null when already on the target or when no candidate fits.
         /// </summary>
-        public static Point FindTowardLocation(FightUnit unit, Point target, FightUnitDirection perferDirection)
+        public static Point FindTowardLocation(FightUnit unit, Point target, FightUnitDirection preferDirection)
         {
             List<Point> goTo = new List<Point>();
             Point current = unit.Location;
@@ -71,7 +71,7 @@ namespace Game.Logic
             if (current.X == target.X) { lr = Point.Zero; }
             Point ud = (current.Y < target.Y) ? Point.Down : Point.Up;
             if (current.Y == target.Y) { ud = Point.Zero; }
-            Point perfer = (perferDirection == FightUnitDirection.Left) ? Point.Left : Point.Right;
+            Point prefer = (preferDirection == FightUnitDirection.Left) ? Point.Left : Point.Right;
             // If at same point
             if (current == target)
             {
@@ -92,7 +92,7 @@ namespace Game.Logic
                 }
 
                 // Avoid the unit if fighting
-                Point stopPoint = target + perfer;
+                Point stopPoint = target + prefer;
                 if (IsValidFightFieldLocation(unit, stopPoint))
                 {
                     if (Point.Distance(current, stopPoint) == 1)
@@ -101,7 +101,7 @@ namespace Game.Logic
                     }
                     else
                     {
-                        goTo.Add(current + perfer);
+                        goTo.Add(current + prefer);
                     }
                 }
             }
@@ -112,7 +112,7 @@ namespace Game.Logic
                 {
                     // Different height
                     // Move left or right
-                    if (lr != perfer)
+                    if (lr != prefer)
                     {
                         goTo.Add(current + ud);
                     }
@@ -121,9 +121,9 @@ namespace Game.Logic
                     // Not said same height, move up or down
                     Point upLr = current + Point.Up + lr;
                     bool isUpLrValid = IsValidFightFieldLocation(unit, upLr);
-                    Point upDown = current + Point.Down + lr;
-                    bool isUpDownValid = IsValidFightFieldLocation(unit, upDown);
-                    if (isUpLrValid && isUpDownValid)
+                    Point downLr = current + Point.Down + lr;
+                    bool isDownLrValid = IsValidFightFieldLocation(unit, downLr);
+                    if (isUpLrValid && isDownLrValid)
                     {
                         // Move to the same height, if no way left or right
                         bool isMoveUp = (current.Y == target.Y) ? GameMath.Percentage(0.5f) : current.Y > target.Y;
@@ -131,7 +131,7 @@ namespace Game.Logic
                         goTo.Add(current + (isMoveUp ? Point.Up : Point.Down));
                         goTo.Add(current + (isMoveUp ? Point.Down : Point.Up));
                     }
-                    else if (isUpLrValid || isUpDownValid)
+                    else if (isUpLrValid || isDownLrValid)
                     {
                         goTo.Add(current + (isUpLrValid ? Point.Up : Point.Down));
                         goTo.Add(current + (isUpLrValid ? Point.Down : Point.Up));
@@ -169,8 +169,8 @@ namespace Game.Logic
             {
                 // Same column: step vertically first, then sidestep to either side if blocked.
                 goTo.Add(current + ud);
-                goTo.Add(current + perfer);
-                goTo.Add(current - perfer);
+                goTo.Add(current + prefer);
+                goTo.Add(current - prefer);
             }
 
             // Find the first point ready to move
@@ -182,12 +182,12 @@ namespace Game.Logic
         /// in each direction is a candidate, and the lowest unit type wins. Units behind a nearer
         /// enemy are hidden.
         /// </summary>
-        public static FightUnit FindBestTarget(FightUnit current, bool excludeGenetal = false, int addRange = 0)
+        public static FightUnit FindBestTarget(FightUnit current, bool excludeGeneral = false, int addRange = 0)
         {
             FightUnit target = null;
             FightArmy enemyArmy = current.FightArmy.Side == FightSide.Attacker ? FightLogic.CurrentFight.Defender : FightLogic.CurrentFight.Attacker;
             IEnumerable<FightUnit> units = from u in enemyArmy.Units where u.Status != FightUnitStatus.Dead && u.Status != FightUnitStatus.Flee select u;
-            if (excludeGenetal) { units = units.Where(u => u.Type != FightUnitType.zhujiang); }
+            if (excludeGeneral) { units = units.Where(u => u.Type != FightUnitType.zhujiang); }
             int range = current.AttackRange + addRange;
 
             List<FightUnit> filteredList = new List<FightUnit>();

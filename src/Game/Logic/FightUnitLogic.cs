@@ -122,8 +122,8 @@ namespace Game.Logic
             FightUnitDirection direction = FightArmyLogic.GetForwardDirection(attacker.FightArmy);
             // The blast is centred two cells ahead in the forward direction. Every unit found on
             // those square points is hit, and that can include friendly units.
-            Point sloc = attacker.Location + (direction == FightUnitDirection.Left ? Point.Left : Point.Right) * 2;
-            Point[] points = FightFieldLogic.GetSquarePoints(sloc);
+            Point blastCenter = attacker.Location + (direction == FightUnitDirection.Left ? Point.Left : Point.Right) * 2;
+            Point[] points = FightFieldLogic.GetSquarePoints(blastCenter);
             foreach (Point p in points)
             {
                 FightUnit defender = FightFieldLogic.GetUnitByLocation(p);
