@@ -44,70 +44,70 @@ namespace Game.Logic
         /// Returns 0 without spending when gold is short. A score of 32 or more adds 2 Rule instead
         /// of 1.
         /// </summary>
-        public static int DevelopFarm(this City city, General operater, int fee)
+        public static int DevelopFarm(this City city, General general, int fee)
         {
             if (city.Gold < fee)
             {
                 return 0;
             }
-            int score = CoreMethod.City_Develop(operater, fee);
+            int score = CoreMethod.City_Develop(general, fee);
 
             city.Farm += score;
             city.Gold -= fee;
             city.Rule += score >= 32 ? 2 : 1;
 
-            CoreMethod.General_AddMorality(operater, score / 32f);
+            CoreMethod.General_AddMorality(general, score / 32f);
 
             return score;
         }
 
-        public static int DevelopCommerce(this City city, General operater, int fee)
+        public static int DevelopCommerce(this City city, General general, int fee)
         {
             if (city.Gold < fee)
             {
                 return 0;
             }
-            int score = CoreMethod.City_Develop(operater, fee);
+            int score = CoreMethod.City_Develop(general, fee);
 
             city.Commerce += score;
             city.Gold -= fee;
             city.Rule += score >= 32 ? 2 : 1;
 
-            CoreMethod.General_AddMorality(operater, score / 32f);
+            CoreMethod.General_AddMorality(general, score / 32f);
 
             return score;
         }
 
-        public static int DevelopAntiDisaster(this City city, General operater, int fee)
+        public static int DevelopAntiDisaster(this City city, General general, int fee)
         {
             if (city.Gold < fee)
             {
                 return 0;
             }
-            int score = CoreMethod.City_AntiDisaster(operater, fee);
+            int score = CoreMethod.City_AntiDisaster(general, fee);
 
             city.AntiDisaster += score;
             city.Gold -= fee;
             city.Rule += score >= 32 ? 2 : 1;
 
-            CoreMethod.General_AddMorality(operater, score / 20f);
+            CoreMethod.General_AddMorality(general, score / 20f);
 
             return score;
         }
 
-        public static int AddPopulation(this City city, General operater, int fee)
+        public static int AddPopulation(this City city, General general, int fee)
         {
             if (city.Gold < fee)
             {
                 return 0;
             }
-            int score = CoreMethod.City_AddPopuliation(operater, fee);
+            int score = CoreMethod.City_AddPopuliation(general, fee);
 
             city.Population += score;
             city.Gold -= fee;
             city.Rule += 1;
 
-            CoreMethod.General_AddMorality(operater, score / 1000f);
+            CoreMethod.General_AddMorality(general, score / 1000f);
 
             return score;
         }
@@ -140,20 +140,20 @@ namespace Game.Logic
             }
         }
 
-        public static void AssignLeader(this City city, General genral, bool force = false)
+        public static void AssignLeader(this City city, General general, bool force = false)
         {
-            if (city.LeaderId != genral.Id)
+            if (city.LeaderId != general.Id)
             {
-                City cit = genral.GetCity();
+                City oldCity = general.GetCity();
                 // The king is only displaced when force is set. The general's former city gets a
                 // new leader if it lost this one.
                 if (city.LeaderId != city.GetKingdom().KingGeneralId || force)
                 {
-                    city.LeaderId = genral.Id;
-                    genral.CityId = city.Id;
-                    if (cit != null && cit != city && cit.LeaderId == genral.Id)
+                    city.LeaderId = general.Id;
+                    general.CityId = city.Id;
+                    if (oldCity != null && oldCity != city && oldCity.LeaderId == general.Id)
                     {
-                        AutoAssignLeader(cit);
+                        AutoAssignLeader(oldCity);
                     }
                 }
             }
@@ -206,7 +206,7 @@ namespace Game.Logic
         {
             // Captured only beforehand, so the penalties below apply only to cities that had an
             // owner.
-            short oldKId = target.KingdomId;
+            short oldKingdomId = target.KingdomId;
 
             target.KingdomId = source.KingdomId;
             target.LeaderId = corps.Leader.General.Id;
@@ -229,7 +229,7 @@ namespace Game.Logic
                 AutoAssignLeader(source);
             }
 
-            if (oldKId != 0)
+            if (oldKingdomId != 0)
             {
                 // Example: Farm 400 becomes 300 and Rule 50 becomes 25.
                 target.Rule /= 2;
@@ -322,9 +322,9 @@ namespace Game.Logic
             return gold;
         }
 
-        public static Resource Search(this City source, General operater)
+        public static Resource Search(this City source, General searcher)
         {
-            Resource res = CoreMethod.City_Search(source, operater);
+            Resource res = CoreMethod.City_Search(source, searcher);
             if (res != null && res is CityResource)
             {
                 source.AddResource((CityResource)res);

@@ -297,17 +297,17 @@ namespace Game.Logic {
                     break;
 
                 case 14:
-                    CityResource res = new CityResource { Food = command.NeedFood, Gold = command.NeedGold, Treasure = command.NeedTreasure };
-                    command.Description = string.Format(GameData.GetText(10051), GameUI.FormatSuccess(res), GameUI.FormatSuccess(command.TargetCity.Name));
+                    CityResource delivery = new CityResource { Food = command.NeedFood, Gold = command.NeedGold, Treasure = command.NeedTreasure };
+                    command.Description = string.Format(GameData.GetText(10051), GameUI.FormatSuccess(delivery), GameUI.FormatSuccess(command.TargetCity.Name));
 
                     break;
 
                 case 16:
-                    CityResource res2 = new CityResource { Food = command.NeedFood, Gold = command.NeedGold };
+                    CityResource relief = new CityResource { Food = command.NeedFood, Gold = command.NeedGold };
                     // Giving nothing at all is refused.
-                    if (res2.IsNothing()) { throw new GameException(GameData.GetText(10052)); }
+                    if (relief.IsNothing()) { throw new GameException(GameData.GetText(10052)); }
 
-                    command.Description = string.Format(GameData.GetText(10053), GameUI.FormatSuccess(res2), GameUI.FormatSuccess(command.CurrentCity.Name));
+                    command.Description = string.Format(GameData.GetText(10053), GameUI.FormatSuccess(relief), GameUI.FormatSuccess(command.CurrentCity.Name));
 
                     break;
 
@@ -411,7 +411,7 @@ namespace Game.Logic {
             GamePlay gamePlay = GameData.GetGamePlay();
 
             short id = command.Order.Id;
-            int i = 0;
+            int score = 0;
             switch (id)
             {
                 case 2:
@@ -419,24 +419,24 @@ namespace Game.Logic {
                 case 5:
                     if (id == 2)
                     {
-                        i = city.DevelopFarm(general, command.NeedGold);
+                        score = city.DevelopFarm(general, command.NeedGold);
                     }
                     if (id == 3)
                     {
-                        i = city.DevelopCommerce(general, command.NeedGold);
+                        score = city.DevelopCommerce(general, command.NeedGold);
                     }
                     if (id == 5)
                     {
-                        i = city.DevelopAntiDisaster(general, command.NeedGold);
+                        score = city.DevelopAntiDisaster(general, command.NeedGold);
                     }
 
-                    command.ResultDescription = string.Format(GameData.GetText(10071), city.Name, order.Name, GameUI.FormatSuccess(i));
+                    command.ResultDescription = string.Format(GameData.GetText(10071), city.Name, order.Name, GameUI.FormatSuccess(score));
                     break;
 
                 case 4:
-                    i = city.AddPopulation(general, command.NeedGold);
+                    score = city.AddPopulation(general, command.NeedGold);
 
-                    command.ResultDescription = string.Format(GameData.GetText(10072), city.Name, GameUI.FormatSuccess(i));
+                    command.ResultDescription = string.Format(GameData.GetText(10072), city.Name, GameUI.FormatSuccess(score));
 
                     break;
 
@@ -515,8 +515,8 @@ namespace Game.Logic {
 
                 case 9:
 
-                    int i99 = city.RecruitArmy(command.NeedArmy);
-                    command.ResultDescription = command.NeedArmy > 0 ? string.Format(GameData.GetText(10081), GameUI.FormatSuccess(i99), GameUI.FormatSuccess(command.NeedArmy)) : GameData.GetText(10082);
+                    int recruitFee = city.RecruitArmy(command.NeedArmy);
+                    command.ResultDescription = command.NeedArmy > 0 ? string.Format(GameData.GetText(10081), GameUI.FormatSuccess(recruitFee), GameUI.FormatSuccess(command.NeedArmy)) : GameData.GetText(10082);
 
                     break;
 
@@ -537,28 +537,28 @@ namespace Game.Logic {
                     break;
 
                 case 14:
-                    CityResource res3 = new CityResource { Food = command.NeedFood, Gold = command.NeedGold, Treasure = command.NeedTreasure };
-                    city.DeliveryResource(command.TargetCity, res3);
+                    CityResource delivery = new CityResource { Food = command.NeedFood, Gold = command.NeedGold, Treasure = command.NeedTreasure };
+                    city.DeliveryResource(command.TargetCity, delivery);
 
                     command.ResultDescription = string.Format(GameData.GetText(10086), GameUI.FormatSuccess(command.TargetCity.Name));
 
                     break;
 
                 case 16:
-                    CityResource res4 = new CityResource { Food = command.NeedFood, Gold = command.NeedGold };
-                    int i2 = city.GivePeople(res4);
+                    CityResource relief = new CityResource { Food = command.NeedFood, Gold = command.NeedGold };
+                    int ruleGain = city.GivePeople(relief);
 
-                    command.ResultDescription = string.Format(GameData.GetText(10087), GameUI.FormatSuccess(city.Name), GameUI.FormatSuccess(i2));
+                    command.ResultDescription = string.Format(GameData.GetText(10087), GameUI.FormatSuccess(city.Name), GameUI.FormatSuccess(ruleGain));
                     break;
 
                 case 18:
-                    int i4 = general.Study();
-                    command.ResultDescription = string.Format(GameData.GetText(10088), GameUI.FormatSuccess(general.Name), GameUI.FormatSuccess(i4));
+                    int intelligenceGain = general.Study();
+                    command.ResultDescription = string.Format(GameData.GetText(10088), GameUI.FormatSuccess(general.Name), GameUI.FormatSuccess(intelligenceGain));
                     break;
 
                 case 19:
-                    int i5 = general.Cure(true);
-                    command.ResultDescription = string.Format(GameData.GetText(10089), GameUI.FormatSuccess(general.Name), GameUI.FormatSuccess(i5));
+                    int staminaGain = general.Cure(true);
+                    command.ResultDescription = string.Format(GameData.GetText(10089), GameUI.FormatSuccess(general.Name), GameUI.FormatSuccess(staminaGain));
                     break;
 
                 case 23:
@@ -568,8 +568,8 @@ namespace Game.Logic {
                     if (command.Result == null)
                     {
                         CityResource cost;
-                        bool flag = city.GetKingdom().AskAlliance(command.TargetKingdom, command.CurrentGeneral, out cost);
-                        if (flag)
+                        bool offered = city.GetKingdom().AskAlliance(command.TargetKingdom, command.CurrentGeneral, out cost);
+                        if (offered)
                         {
                             command.Result = cost;
                             command.Description = string.Format(GameData.GetText(10090), GameUI.FormatSuccess(command.TargetKingdom.Name), GameUI.FormatDanger(cost));
@@ -583,10 +583,10 @@ namespace Game.Logic {
                     }
                     else
                     {
-                        CityResource res2 = command.Result as CityResource;
-                        if (!command.CurrentCity.HasResource(res2)) { throw new GameException(GameData.GetText(10092)); }
+                        CityResource allianceCost = command.Result as CityResource;
+                        if (!command.CurrentCity.HasResource(allianceCost)) { throw new GameException(GameData.GetText(10092)); }
 
-                        city.GetKingdom().MakeAlliance(command.TargetKingdom, command.CurrentGeneral, res2);
+                        city.GetKingdom().MakeAlliance(command.TargetKingdom, command.CurrentGeneral, allianceCost);
                         command.ResultDescription = string.Format(GameData.GetText(10093), GameUI.FormatSuccess(command.TargetKingdom.Name));
 
                         rest = false;
@@ -599,8 +599,8 @@ namespace Game.Logic {
                     break;
 
                 case 25:
-                    bool flag5 = command.CurrentGeneral.InstigateDefection(command.TargetGeneral);
-                    command.ResultDescription = flag5 ? string.Format(GameData.GetText(10096), GameUI.FormatSuccess(command.TargetGeneral.Name)) : GameData.GetText(10097);
+                    bool defected = command.CurrentGeneral.InstigateDefection(command.TargetGeneral);
+                    command.ResultDescription = defected ? string.Format(GameData.GetText(10096), GameUI.FormatSuccess(command.TargetGeneral.Name)) : GameData.GetText(10097);
                     break;
 
                 case 26:
@@ -609,8 +609,8 @@ namespace Game.Logic {
 
                 case 27:
                 case 28:
-                    CityResource cost2 = new CityResource { Gold = command.NeedGold, Treasure = command.NeedTreasure };
-                    int favor = city.RewardGeneral(general, cost2);
+                    CityResource reward = new CityResource { Gold = command.NeedGold, Treasure = command.NeedTreasure };
+                    int favor = city.RewardGeneral(general, reward);
 
                     // A negative favour value produces the failure message, which names the
                     // general.
@@ -618,20 +618,20 @@ namespace Game.Logic {
                     break;
 
                 case 29:
-                    int g = city.SellFood(command.NeedFood);
-                    command.ResultDescription = string.Format(GameData.GetText(10101), GameUI.FormatDanger(command.NeedFood), GameUI.FormatSuccess(g));
+                    int goldForFood = city.SellFood(command.NeedFood);
+                    command.ResultDescription = string.Format(GameData.GetText(10101), GameUI.FormatDanger(command.NeedFood), GameUI.FormatSuccess(goldForFood));
 
                     break;
 
                 case 30:
-                    int g2 = city.BuyFood(command.NeedGold);
-                    command.ResultDescription = string.Format(GameData.GetText(10102), GameUI.FormatDanger(command.NeedGold), GameUI.FormatSuccess(g2));
+                    int boughtFood = city.BuyFood(command.NeedGold);
+                    command.ResultDescription = string.Format(GameData.GetText(10102), GameUI.FormatDanger(command.NeedGold), GameUI.FormatSuccess(boughtFood));
 
                     break;
 
                 case 31:
-                    int g3 = city.SellTreasure(command.NeedTreasure);
-                    command.ResultDescription = string.Format(GameData.GetText(10103), GameUI.FormatDanger(command.NeedTreasure), GameUI.FormatSuccess(g3));
+                    int goldForTreasure = city.SellTreasure(command.NeedTreasure);
+                    command.ResultDescription = string.Format(GameData.GetText(10103), GameUI.FormatDanger(command.NeedTreasure), GameUI.FormatSuccess(goldForTreasure));
 
                     break;
 

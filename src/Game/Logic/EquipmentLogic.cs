@@ -8,7 +8,7 @@ namespace Game.Logic {
 
         public static Equipment[] GetAvailableEquipments(EquipmentGainMethod method, EquipmentType type, City city, General general = null)
         {
-            return GameData.GetEquipmentsByType(method, type).Where(e => checkEquipmentAvaiable(e, city, general)).ToArray();
+            return GameData.GetEquipmentsByType(method, type).Where(e => checkEquipmentAvailable(e, city, general)).ToArray();
         }
 
 
@@ -16,7 +16,7 @@ namespace Game.Logic {
         /// Each feature key that is present adds one more condition. Without a general or city, any
         /// condition that needs one fails.
         /// </summary>
-        static bool checkEquipmentAvaiable(Equipment equipment, City city = null, General general = null)
+        static bool checkEquipmentAvailable(Equipment equipment, City city = null, General general = null)
         {
             bool result = equipment != null && equipment.Visiable;
 
@@ -100,11 +100,11 @@ namespace Game.Logic {
         /// <summary>
         /// 随机生成一个神话装备
         /// </summary>
-        public static bool GenerateMysticalEquipment(out Equipment equipment, out General genral)
+        public static bool GenerateMysticalEquipment(out Equipment equipment, out General general)
         {
             equipment = null;
-            genral = null;
-            bool yes = false;
+            general = null;
+            bool found = false;
 
             int rate = 0;
             Equipment[] es = GameData.GetEquipmentsByType(EquipmentGainMethod.Rand, EquipmentType.All);
@@ -120,19 +120,19 @@ namespace Game.Logic {
                 // Only AI-kingdom generals who hold no special weapon or armour can receive the
                 // item. The first item with an eligible holder is granted, and the search then
                 // stops.
-                var gs = GameData.GetAllEmployedGenerals().Where(g => g.GetKingdom().IsAI() && !g.GetWeapon().IsSpecial() && !g.GetArmor().IsSpecial() && checkEquipmentAvaiable(item, null, g)).ToArray();
+                var gs = GameData.GetAllEmployedGenerals().Where(g => g.GetKingdom().IsAI() && !g.GetWeapon().IsSpecial() && !g.GetArmor().IsSpecial() && checkEquipmentAvailable(item, null, g)).ToArray();
                 if (gs.Length > 0)
                 {
-                    genral = GameMath.RandomItem(gs);
+                    general = GameMath.RandomItem(gs);
                     equipment = item;
-                    genral.GainEquipment(equipment);
+                    general.GainEquipment(equipment);
 
-                    yes = true;
+                    found = true;
                     break;
                 }
             }
 
-            return yes;
+            return found;
         }
 
     }

@@ -261,28 +261,28 @@ namespace Game.Logic
             {
                 // Exactly one operator is allowed; "F>50" splits into two parts, "F>50<90" into
                 // three and fails.
-                var splitByNumberChar = str.Split('>', '=', '<');
-                if (splitByNumberChar.Length != 2)
+                var splitByOperator = str.Split('>', '=', '<');
+                if (splitByOperator.Length != 2)
                     return false;
                 // The operator is the character just after the key text.
-                char numberChar = str[splitByNumberChar[0].Length];
+                char operatorChar = str[splitByOperator[0].Length];
                 int number = 0;
-                if (int.TryParse(splitByNumberChar[1], out number))
+                if (int.TryParse(splitByOperator[1], out number))
                 {
-                    if (splitByNumberChar[0].Contains('S'))
-                        result &= _compareSpecialNumber(numberChar, general.Stamina, number);
-                    if (splitByNumberChar[0].Contains('F'))
-                        result &= _compareSpecialNumber(numberChar, general.Force, number);
-                    if (splitByNumberChar[0].Contains('I'))
-                        result &= _compareSpecialNumber(numberChar, general.Intelligence, number);
-                    if (splitByNumberChar[0].Contains('M'))
-                        result &= _compareSpecialNumber(numberChar, general.Morality, number);
-                    if (splitByNumberChar[0].Contains('L'))
-                        result &= _compareSpecialNumber(numberChar, general.Level, number);
+                    if (splitByOperator[0].Contains('S'))
+                        result &= _compareSpecialNumber(operatorChar, general.Stamina, number);
+                    if (splitByOperator[0].Contains('F'))
+                        result &= _compareSpecialNumber(operatorChar, general.Force, number);
+                    if (splitByOperator[0].Contains('I'))
+                        result &= _compareSpecialNumber(operatorChar, general.Intelligence, number);
+                    if (splitByOperator[0].Contains('M'))
+                        result &= _compareSpecialNumber(operatorChar, general.Morality, number);
+                    if (splitByOperator[0].Contains('L'))
+                        result &= _compareSpecialNumber(operatorChar, general.Level, number);
                     // "OC" holds only when the general is employed with no troops and is alone in
                     // the city with that id. "OC" also contains no S/F/I/M/L letter, so no stat
                     // test is added.
-                    if (splitByNumberChar[0].Contains("OC"))
+                    if (splitByOperator[0].Contains("OC"))
                     {
                         City city = GameData.GetCityById((short)number);
                         if (city != null)
@@ -290,7 +290,7 @@ namespace Game.Logic
                         else
                             result = false;
                     }
-                    if (splitByNumberChar[0].Contains("WG"))
+                    if (splitByOperator[0].Contains("WG"))
                     {
                         Data.General wifeGeneral = GameData.GetGeneralById((short)number);
                         if (wifeGeneral != null)
@@ -300,8 +300,8 @@ namespace Game.Logic
                     }
                     // "%" is a chance roll; "%<30" holds when a number drawn from 0 to 99 is under
                     // 30.
-                    if (splitByNumberChar[0].Contains("%"))
-                        result &= _compareSpecialNumber(numberChar, GameMath.Rand(0, 99), number);
+                    if (splitByOperator[0].Contains("%"))
+                        result &= _compareSpecialNumber(operatorChar, GameMath.Rand(0, 99), number);
                 }
                 else
                     result = false;
@@ -328,18 +328,18 @@ namespace Game.Logic
             str = str.Substring(1);
 
             // A negative literal such as "F=-5" splits into three parts and is silently skipped.
-            var splitByNumberChar = str.Split('=', '+', '-');
-            if (splitByNumberChar.Length != 2)
+            var splitByOperator = str.Split('=', '+', '-');
+            if (splitByOperator.Length != 2)
                 return;
-            char numberChar = str[splitByNumberChar[0].Length];
-            if (splitByNumberChar[0].Contains('S'))
-                general.Stamina = _setSpecialNumber(numberChar, general.Stamina, _getSpecialNumber(splitByNumberChar[1]));
-            if (splitByNumberChar[0].Contains('F'))
-                general.Force = _setSpecialNumber(numberChar, general.Force, _getSpecialNumber(splitByNumberChar[1]));
-            if (splitByNumberChar[0].Contains('I'))
-                general.Intelligence = _setSpecialNumber(numberChar, general.Intelligence, _getSpecialNumber(splitByNumberChar[1]));
-            if (splitByNumberChar[0].Contains('M'))
-                general.Morality = _setSpecialNumber(numberChar, general.Morality, _getSpecialNumber(splitByNumberChar[1]));
+            char operatorChar = str[splitByOperator[0].Length];
+            if (splitByOperator[0].Contains('S'))
+                general.Stamina = _setSpecialNumber(operatorChar, general.Stamina, _getSpecialNumber(splitByOperator[1]));
+            if (splitByOperator[0].Contains('F'))
+                general.Force = _setSpecialNumber(operatorChar, general.Force, _getSpecialNumber(splitByOperator[1]));
+            if (splitByOperator[0].Contains('I'))
+                general.Intelligence = _setSpecialNumber(operatorChar, general.Intelligence, _getSpecialNumber(splitByOperator[1]));
+            if (splitByOperator[0].Contains('M'))
+                general.Morality = _setSpecialNumber(operatorChar, general.Morality, _getSpecialNumber(splitByOperator[1]));
         }
         private static int _setSpecialNumber(char operatorChar, int old, int val)
         {

@@ -15,16 +15,16 @@ namespace Game.Logic
             return CoreMethod.Kingdom_GetCommandCount(cityCount);
         }
 
-        public static bool AskAlliance(this Data.Kingdom kingdom, Data.Kingdom target, Data.General operater, out CityResource requirement)
+        public static bool AskAlliance(this Data.Kingdom kingdom, Data.Kingdom target, Data.General envoy, out CityResource requirement)
         {
-            return kingdom.Kingdom_AskAlliance(target, operater, out requirement);
+            return kingdom.Kingdom_AskAlliance(target, envoy, out requirement);
         }
 
-        public static void MakeAlliance(this Data.Kingdom kingdom, Data.Kingdom target, Data.General operater, CityResource requirement)
+        public static void MakeAlliance(this Data.Kingdom kingdom, Data.Kingdom target, Data.General envoy, CityResource requirement)
         {
             // An alliance lasts 12 months and the asking city pays the requirement at once.
             kingdom.Diplomacies.Add(new KingdomDiplomacy { TagertKingdomId = target.Id, Type = KingdomDiplomacyType.Alliance, SignMonths = 12, LeftMonths = 12 });
-            CityLogic.RemoveResource(operater.GetCity(), requirement);
+            CityLogic.RemoveResource(envoy.GetCity(), requirement);
         }
 
         public static bool IsAlliance(this Data.Kingdom kingdom, Data.Kingdom targetKingdom)
