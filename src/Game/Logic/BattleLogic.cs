@@ -53,8 +53,7 @@ namespace Game.Logic
 
         public static void SpendActionPoint(int point)
         {
-            var side = BattleLogic.GetCurrentSide();
-            var corps = CurrentBattle.GetCorpsBySide(side);
+            var corps = CurrentBattle.GetCorpsBySide(BattleLogic.GetCurrentSide());
 
             corps.ActionPoint -= point;
 

@@ -11,8 +11,7 @@ namespace Game.Logic
     {
         public static int GetCommandCount(this Data.Kingdom kingdom)
         {
-            int cityCount = kingdom.GetCities().Length;
-            return CoreMethod.Kingdom_GetCommandCount(cityCount);
+            return CoreMethod.Kingdom_GetCommandCount(kingdom.GetCities().Length);
         }
 
         public static bool AskAlliance(this Data.Kingdom kingdom, Data.Kingdom target, Data.General envoy, out CityResource requirement)
