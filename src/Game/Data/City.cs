@@ -107,8 +107,7 @@ namespace Game.Data
                 City[] cities = this.GetConnectedCities().Where(c => c.KingdomId != 0 && c.KingdomId != KingdomId).ToArray();
                 // This is the strongest single hostile neighbour, not the total of all of them. It
                 // is 0 when there are none.
-                int result = cities.Length == 0 ? 0 : cities.Max(c => c.ForceScore);
-                return result;
+                return cities.Length == 0 ? 0 : cities.Max(c => c.ForceScore);
 			}
 		}
 
@@ -150,7 +149,7 @@ namespace Game.Data
         public Int32 Gold 
 		{
             get { return gold; }
-            set { gold = GameMath.Clamp( value, 0, 9999 ); }
+            set { gold = GameMath.Clamp( value, 0, GameParams.CITY_MAX_RESOURCE ); }
         }
 
 		/// <summary>
@@ -159,7 +158,7 @@ namespace Game.Data
         public int Food
 		{
 			get { return food; }
-            set { food = GameMath.Clamp(value, 0, 9999); }
+            set { food = GameMath.Clamp(value, 0, GameParams.CITY_MAX_RESOURCE); }
         }
 
 		/// <summary>
@@ -169,7 +168,7 @@ namespace Game.Data
 		{
             get { return population; }
             // The lower bound is 1, so population never reaches zero through this setter.
-            set { population = GameMath.Clamp(value, 1, 999900); }
+            set { population = GameMath.Clamp(value, 1, GameParams.CITY_MAX_POPULATION); }
         }
 
 		/// <summary>
@@ -178,7 +177,7 @@ namespace Game.Data
         public int Farm
 		{
 			get { return farm; }
-            set { farm = GameMath.Clamp(value, 0, 999); }
+            set { farm = GameMath.Clamp(value, 0, GameParams.CITY_MAX_DEVELOPMENT); }
         }
 
 		/// <summary>
@@ -187,7 +186,7 @@ namespace Game.Data
         public int AntiDisaster 
 		{
 			get { return antiDisaster; }
-            set { antiDisaster = GameMath.Clamp(value, 0, 99); }
+            set { antiDisaster = GameMath.Clamp(value, 0, GameParams.CITY_MAX_ANTIDISASTER); }
         }
 
 		/// <summary>
@@ -196,7 +195,7 @@ namespace Game.Data
         public int Rule 
 		{
             get { return rule; }
-            set { rule = GameMath.Clamp(value, 0, 99); }
+            set { rule = GameMath.Clamp(value, 0, GameParams.CITY_MAX_RULE); }
         }
 
 		/// <summary>
@@ -214,7 +213,7 @@ namespace Game.Data
         public int Commerce 
 		{ 
 			get { return commerce; }
-            set { commerce = GameMath.Clamp(value, 0, 999); }
+            set { commerce = GameMath.Clamp(value, 0, GameParams.CITY_MAX_DEVELOPMENT); }
         }
 
 		/// <summary>
@@ -223,7 +222,7 @@ namespace Game.Data
         public int Treasure 
 		{
             get { return treasure; }
-            set { treasure = GameMath.Clamp(value, 0, 9999); }
+            set { treasure = GameMath.Clamp(value, 0, GameParams.CITY_MAX_RESOURCE); }
         }
 
         // 城市市场规模

@@ -53,8 +53,7 @@ namespace Game.Logic
 
         public static void SpendActionPoint(int point)
         {
-            var side = BattleLogic.GetCurrentSide();
-            var corps = CurrentBattle.GetCorpsBySide(side);
+            var corps = CurrentBattle.GetCorpsBySide(BattleLogic.GetCurrentSide());
 
             corps.ActionPoint -= point;
 
@@ -71,8 +70,8 @@ namespace Game.Logic
             // At most 12 generals of the target city join the defence. Any others stay behind and
             // are moved away or dismissed in FinalizeBattle if the city falls.
             General[] generals = (from g in targetCity.GetGenerals()
-                                  select g).Take(12).ToArray();
-            BattleCorps defendCorps = new BattleCorps(BattleSide.Defence, (int)targetCity.Food, (int)targetCity.Gold, 
+                                  select g).Take(GameParams.AI_BATTLE_MAX_GENERAL).ToArray();
+            BattleCorps defendCorps = new BattleCorps(BattleSide.Defence, targetCity.Food, targetCity.Gold, 
                 targetCity.GetLeader(), generals);
 
             CurrentBattle = new Battle(myCorps.Leader.General.GetCity(), targetCity, myCorps, defendCorps, BattleSide.Attack);
@@ -164,9 +163,9 @@ namespace Game.Logic
 
                     CityLogic.CaptureCity(battle.SourceCity, battle.TargetCity, battle.AttackCorps);
 
-                    var attack_fleeArmies = from a in battle.AttackCorps.AllArmies where a.Status == ArmyStatus.Flee
+                    var attackFleeArmies = from a in battle.AttackCorps.AllArmies where a.Status == ArmyStatus.Flee
                                             select a;
-                    foreach (var army in attack_fleeArmies)
+                    foreach (var army in attackFleeArmies)
                     {
                         if (army.FleeCity != null)
                         {
@@ -215,11 +214,11 @@ namespace Game.Logic
                             CityLogic.MoveGeneral(battle.TargetCity, army.FleeCity, army.General);
                     }
 
-                    var attack_fleeArmies = from a in battle.AttackCorps.AllArmies
+                    var attackFleeArmies = from a in battle.AttackCorps.AllArmies
                                             where a.Status == ArmyStatus.Flee
                                             select a;
 
-                    foreach (var army in attack_fleeArmies)
+                    foreach (var army in attackFleeArmies)
                     {
                         // Attackers whose FleeCity is the source city are skipped because they are
                         // already there.
@@ -251,11 +250,11 @@ namespace Game.Logic
 
                     // Defenders captured by the attacker are held in the retreat city, not in the
                     // source city.
-                    var capturedGenerals2 = from a in battle.DefendCorps.AllArmies
+                    var capturedDefenders = from a in battle.DefendCorps.AllArmies
                                            where a.Status == ArmyStatus.Captured
                                            select a.General;
 
-                    foreach (var g in capturedGenerals2)
+                    foreach (var g in capturedDefenders)
                     {
                         CityLogic.CaptureGeneral(retreatCity, g);
                     }
@@ -308,7 +307,7 @@ namespace Game.Logic
             var corps = b.GetCorpsBySide(side);
             // An AI corps gets 10 extra points before the cap is applied, and a player corps gets
             // none. The result then depends on army size.
-            var ap = corps.IsAI ? corps.ActionPoint + 10 : corps.ActionPoint;
+            var ap = corps.IsAI ? corps.ActionPoint + GameParams.AI_BATTLE_ADD_ACTIONPOINT : corps.ActionPoint;
             corps.ActionPoint = CoreMethod.Battle_ActionPoint(ap, corps.TotalArmy);
 
             // Food is only eaten from day 1 on and never goes below 0. Turn is raised after this

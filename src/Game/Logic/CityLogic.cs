@@ -44,70 +44,70 @@ namespace Game.Logic
         /// Returns 0 without spending when gold is short. A score of 32 or more adds 2 Rule instead
         /// of 1.
         /// </summary>
-        public static int DevelopFarm(this City city, General operater, int fee)
+        public static int DevelopFarm(this City city, General general, int fee)
         {
             if (city.Gold < fee)
             {
                 return 0;
             }
-            int score = CoreMethod.City_Develop(operater, fee);
+            int score = CoreMethod.City_Develop(general, fee);
 
             city.Farm += score;
             city.Gold -= fee;
             city.Rule += score >= 32 ? 2 : 1;
 
-            CoreMethod.General_AddMorality(operater, score / 32f);
+            CoreMethod.General_AddMorality(general, score / 32f);
 
             return score;
         }
 
-        public static int DevelopCommerce(this City city, General operater, int fee)
+        public static int DevelopCommerce(this City city, General general, int fee)
         {
             if (city.Gold < fee)
             {
                 return 0;
             }
-            int score = CoreMethod.City_Develop(operater, fee);
+            int score = CoreMethod.City_Develop(general, fee);
 
             city.Commerce += score;
             city.Gold -= fee;
             city.Rule += score >= 32 ? 2 : 1;
 
-            CoreMethod.General_AddMorality(operater, score / 32f);
+            CoreMethod.General_AddMorality(general, score / 32f);
 
             return score;
         }
 
-        public static int DevelopAntiDisaster(this City city, General operater, int fee)
+        public static int DevelopAntiDisaster(this City city, General general, int fee)
         {
             if (city.Gold < fee)
             {
                 return 0;
             }
-            int score = CoreMethod.City_AntiDisaster(operater, fee);
+            int score = CoreMethod.City_AntiDisaster(general, fee);
 
             city.AntiDisaster += score;
             city.Gold -= fee;
             city.Rule += score >= 32 ? 2 : 1;
 
-            CoreMethod.General_AddMorality(operater, score / 20f);
+            CoreMethod.General_AddMorality(general, score / 20f);
 
             return score;
         }
 
-        public static int AddPopulation(this City city, General operater, int fee)
+        public static int AddPopulation(this City city, General general, int fee)
         {
             if (city.Gold < fee)
             {
                 return 0;
             }
-            int score = CoreMethod.City_AddPopuliation(operater, fee);
+            int score = CoreMethod.City_AddPopuliation(general, fee);
 
             city.Population += score;
             city.Gold -= fee;
             city.Rule += 1;
 
-            CoreMethod.General_AddMorality(operater, score / 1000f);
+            CoreMethod.General_AddMorality(general, score / 1000f);
 
             return score;
         }
@@ -140,20 +140,20 @@ namespace Game.Logic
             }
         }
 
-        public static void AssignLeader(this City city, General genral, bool force = false)
+        public static void AssignLeader(this City city, General general, bool force = false)
         {
-            if (city.LeaderId != genral.Id)
+            if (city.LeaderId != general.Id)
             {
-                City cit = genral.GetCity();
+                City oldCity = general.GetCity();
                 // The king is only displaced when force is set. The general's former city gets a
                 // new leader if it lost this one.
                 if (city.LeaderId != city.GetKingdom().KingGeneralId || force)
                 {
-                    city.LeaderId = genral.Id;
-                    genral.CityId = city.Id;
-                    if (cit != null && cit != city && cit.LeaderId == genral.Id)
+                    city.LeaderId = general.Id;
+                    general.CityId = city.Id;
+                    if (oldCity != null && oldCity != city && oldCity.LeaderId == general.Id)
                     {
-                        AutoAssignLeader(cit);
+                        AutoAssignLeader(oldCity);
                     }
                 }
             }
@@ -206,7 +206,7 @@ namespace Game.Logic
         {
             // Captured only beforehand, so the penalties below apply only to cities that had an
             // owner.
-            short oldKId = target.KingdomId;
+            short oldKingdomId = target.KingdomId;
 
             target.KingdomId = source.KingdomId;
             target.LeaderId = corps.Leader.General.Id;
@@ -229,7 +229,7 @@ namespace Game.Logic
                 AutoAssignLeader(source);
             }
 
-            if (oldKId != 0)
+            if (oldKingdomId != 0)
             {
                 // Example: Farm 400 becomes 300 and Rule 50 becomes 25.
                 target.Rule /= 2;
@@ -322,9 +322,9 @@ namespace Game.Logic
             return gold;
         }
 
-        public static Resource Search(this City source, General operater)
+        public static Resource Search(this City source, General searcher)
         {
-            Resource res = CoreMethod.City_Search(source, operater);
+            Resource res = CoreMethod.City_Search(source, searcher);
             if (res != null && res is CityResource)
             {
                 source.AddResource((CityResource)res);
@@ -388,17 +388,17 @@ namespace Game.Logic
                 {
                     // The target is 1000 troops per general, less troops already held and the
                     // reserve.
-                    int needArmy = generals.Length * 1000 - generals.Sum(g => g.Army) - city.Redif;
+                    int needArmy = generals.Length * GameParams.GENERAL_MAX_ARMY - generals.Sum(g => g.Army) - city.Redif;
                     if (needArmy > 0)
                     {
                         int cost = GameMath.Min(CoreMethod.City_RecruitArmy(city.Gold), needArmy);
                         if (city.RecruitArmy(cost) > 0)
                         {
-                            foreach (var g in generals.Where(g => g.Army < 1000).OrderByDescending(g => g.ForceScore))
+                            foreach (var g in generals.Where(g => g.Army < GameParams.GENERAL_MAX_ARMY).OrderByDescending(g => g.ForceScore))
                             {
                                 // The reserve is handed out to generals with the highest
                                 // ForceScore first, filling each up to 1000.
-                                int rec = GameMath.Min(1000 - g.Army, city.Redif);
+                                int rec = GameMath.Min(GameParams.GENERAL_MAX_ARMY - g.Army, city.Redif);
                                 g.Army += rec;
                                 city.Redif -= rec;
                                 if (city.Redif <= 0)
@@ -412,7 +412,7 @@ namespace Game.Logic
                 }
                 if (a.AutoStudy && lastCommandCount == gp.CommandCount)
                 {
-                    General student = generals.Where(g => g.Intelligence < 70).OrderByDescending(g => g.Force).FirstOrDefault();
+                    General student = generals.Where(g => g.Intelligence < GameParams.GENERAL_CANSTUDY_INTELLIGENCE).OrderByDescending(g => g.Force).FirstOrDefault();
                     if (student != null && GeneralLogic.Study(student) > 0)
                     {
                         gp.CommandCount--;

@@ -33,7 +33,7 @@ namespace Game.Logic
             {
                 // Re-adding an active strategy for the same unit type only resets its turns to the
                 // full 3 or 5 (matching FightStrategyInfo); it never adds a duplicate entry.
-                si.Turns = (strategy == FightStrategy.Stop) ? 3 : 5;
+                si.Turns = (strategy == FightStrategy.Stop) ? GameParams.FIGHT_STRATEGY_TURNS_LOW : GameParams.FIGHT_STRATEGY_TURNS_HIGH;
             }
         }
 
@@ -49,17 +49,17 @@ namespace Game.Logic
 
             // Apply strategy
             FightArmy targetArmy = (army.Side == FightSide.Attacker) ? army.CurrentFight.Defender : army.CurrentFight.Attacker;
-            bool suceess = true;
+            bool success = true;
             switch (strategy)
             {
                 case FightStrategy.Stop:
-                    if (GameMath.Percentage(0.7f))
+                    if (GameMath.Percentage(GameParams.FIGHT_STOP_POSSIBILITY))
                     {
                         targetArmy.AddStrategy(FightUnitType.zhujiang, strategy);
                     }
                     else
                     {
-                        suceess = false;
+                        success = false;
                     }
                     break;
 
@@ -88,7 +88,7 @@ namespace Game.Logic
                     }
                     else
                     {
-                        suceess = false;
+                        success = false;
                     }
                     break;
             }
@@ -97,7 +97,7 @@ namespace Game.Logic
             army.StrategyPoint -= cost;
 
             // Raise event
-            OnUseStragegy(army, strategy, suceess);
+            OnUseStragegy(army, strategy, success);
         }
 
         /// <summary>
@@ -114,8 +114,7 @@ namespace Game.Logic
             Point[] points = CoreMethod.Fight_GetFormatPoints(fightArmy.Format, fightArmy.BattleArmy.Corps.IsAI); 
 
             // Generate genetal
-            FightUnit units;
-            FightUnit leader = units = new FightUnit
+            FightUnit leader = new FightUnit
             {
                 Index = index,
                 FightArmy = fightArmy,
@@ -125,7 +124,7 @@ namespace Game.Logic
                 Direction = fightArmy.GetForwardDirection()
             };
             fightArmy.Leader = leader;
-            fightArmy.Units.Add(units);
+            fightArmy.Units.Add(leader);
             index++;
 
             // Generate other units
@@ -133,7 +132,7 @@ namespace Game.Logic
 
             int armyAmount = general.Army;
             // Block per 100 soldiers
-            const int block = 100;
+            const int block = GameParams.GENERAL_UNIT_AMOUNT;
             // Walks types from qiangbing down to qibing, so earlier types take soldiers first and
             // a type may get nothing once the army is spent.
             for (FightUnitType unitType = FightUnitType.qiangbing; unitType >= FightUnitType.qibing; unitType--)

@@ -122,8 +122,8 @@ namespace Game.Logic
             FightUnitDirection direction = FightArmyLogic.GetForwardDirection(attacker.FightArmy);
             // The blast is centred two cells ahead in the forward direction. Every unit found on
             // those square points is hit, and that can include friendly units.
-            Point sloc = attacker.Location + (direction == FightUnitDirection.Left ? Point.Left : Point.Right) * 2;
-            Point[] points = FightFieldLogic.GetSquarePoints(sloc);
+            Point blastCenter = attacker.Location + (direction == FightUnitDirection.Left ? Point.Left : Point.Right) * 2;
+            Point[] points = FightFieldLogic.GetSquarePoints(blastCenter);
             foreach (Point p in points)
             {
                 FightUnit defender = FightFieldLogic.GetUnitByLocation(p);
@@ -152,9 +152,9 @@ namespace Game.Logic
             {
                 return true;
             }
-            if (unit.FightArmy.BattleArmy.Corps.Gold >= 1)
+            if (unit.FightArmy.BattleArmy.Corps.Gold >= GameParams.FIGHT_ARROW_GOLD)
             {
-                unit.FightArmy.BattleArmy.Corps.Gold--;
+                unit.FightArmy.BattleArmy.Corps.Gold -= GameParams.FIGHT_ARROW_GOLD;
                 return true;
             }
             return false;
