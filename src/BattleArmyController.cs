@@ -82,7 +82,7 @@ public class BattleArmyController : MonoBehaviour
 
         // Shows the troop count in hundreds using integer division, so 1250 shows as 12 and 99
         // shows as 0.
-        transform.Find("txtArmy").GetComponent<Text>().text = (Army.General.Army / 100).ToString();
+        transform.Find("txtArmy").GetComponent<Text>().text = (Army.General.Army / GameParams.GENERAL_UNIT_AMOUNT).ToString();
 
         // Names of two characters or fewer get the larger font size, 15 instead of 13.
         transform.Find("txtName").GetComponent<Text>().fontSize = Army.General.Name.Length <= 2 ? 15 : 13;

@@ -275,7 +275,7 @@ public class BattleCommandController : MonoBehaviour
         BattleLogic.CurrentCommand = BattleCommand.Attack;
         var currentArmy = BattleLogic.GetCurrentBattleArmy();
         // Attacking needs at least 2 action points on the corps.
-        if (currentArmy.Corps.ActionPoint < 2)
+        if (currentArmy.Corps.ActionPoint < GameParams.BATTLE_ATTACK_COST)
         {
             BattleInstance.ShowOnlyMessage(GameUI.FormatWarning(GameData.GetText(10160)));
             return;
@@ -386,7 +386,7 @@ public class BattleCommandController : MonoBehaviour
             case BattleCommand.School:
                 // Study is allowed only when Intelligence is from 60 to 69 inclusive. At 70 or
                 // above, or below 60, a refusal message is shown instead.
-                if (_currentArmy.General.Intelligence >= 70)
+                if (_currentArmy.General.Intelligence >= GameParams.GENERAL_CANSTUDY_INTELLIGENCE)
                 {
                     BattleInstance.ShowArmyMessage(_currentArmy, GameUI.FormatDanger(GameData.GetText(10172)));
                 }

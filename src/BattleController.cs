@@ -75,7 +75,7 @@ public class BattleController : MonoBehaviour {
 
     // The attacker gives up on day 30; the check runs before StartTurn, so no resources are spent
     // that turn.
-    if (side == BattleSide.Attack && BattleLogic.CurrentBattle.Date == 30) {
+    if (side == BattleSide.Attack && BattleLogic.CurrentBattle.Date == GameParams.BATTLE_MAX_DAY) {
       BattleInstance.ShowEventResult(BattleEvent.DayOut, GameData.GetText(10180), delegate {
         BattleLogic.CurrentBattle.AttackCorps.Flee(null);
       });

@@ -90,7 +90,7 @@ public class BattleFieldController : MonoBehaviour {
         _movingCounter += Time.deltaTime;
         // Advances one tile every 0.1 seconds; the counter resets after each step so frame rate
         // does not change walking speed.
-        if (_movingCounter > 0.1f) {
+        if (_movingCounter > GameParams.BATTLE_MAP_MOVE_INTERVAL) {
           BattleArmy army = BattleLogic.GetCurrentBattleArmy();
           army.Location = _movingPath.Pop();
           _movingCounter = 0f;

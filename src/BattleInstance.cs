@@ -147,7 +147,7 @@ internal static class BattleInstance
         {
             // Only an ordinary fight, with no leader lost, costs action points here; the
             // leader-loss branches end the battle by retreat instead.
-            BattleLogic.SpendActionPoint(2);
+            BattleLogic.SpendActionPoint(GameParams.BATTLE_ATTACK_COST);
 
             if (aiArmy.Status == ArmyStatus.Captured)
                 _battleMessageController.ShowGeneralMessage(playerArmy, string.Format(GameData.GetText(10204), GameUI.FormatSuccess(aiArmy.General.Name)));

@@ -179,7 +179,7 @@ public class FightCommandController : MonoBehaviour
 
         // The loop above has just set the retreat button from the current order; it stays enabled
         // only from turn 6.
-        SetButton(armyControl.Find("General/Back").GetComponent<Button>(), armyControl.Find("General/Back").GetComponent<Button>().interactable && FightLogic.CurrentFight.Turn >= 6, GeryBtnBg);
+        SetButton(armyControl.Find("General/Back").GetComponent<Button>(), armyControl.Find("General/Back").GetComponent<Button>().interactable && FightLogic.CurrentFight.Turn >= GameParams.FIGHT_FLEE_TURNS, GeryBtnBg);
 
         _strategy.Find("TotalPoint").GetComponent<Text>().text = GameData.GetText(10253) + FightLogic.CurrentFight.PlayerArmy.StrategyPoint;
         _btnStrategy.Find("Text").GetComponent<Text>().text = GameData.GetText(10253) + FightLogic.CurrentFight.PlayerArmy.StrategyPoint;

@@ -138,7 +138,7 @@ public class FightUnitController : MonoBehaviour
                     Vector2 targetPosition = FightScene.GetFightFieldPosition(this.CurrentFightUnit.TargetLocation);
                     // Moves 120 units per second, plus 50% per FightSpeed step; within 1 unit it
                     // snaps to the target so it cannot stall short of it.
-                    this.transform.localPosition = Vector2.MoveTowards(this.transform.localPosition, targetPosition, 120 * (1 + GameInstance.FightSpeed * 0.5f) * Time.deltaTime);
+                    this.transform.localPosition = Vector2.MoveTowards(this.transform.localPosition, targetPosition, GameParams.FIGHT_UNIT_MOVE_SPEED * (1 + GameInstance.FightSpeed * 0.5f) * Time.deltaTime);
                     if (Vector2.Distance(this.transform.localPosition, targetPosition) < 1)
                     {
                         this.transform.localPosition = targetPosition;
@@ -232,7 +232,7 @@ public class FightUnitController : MonoBehaviour
             {
                 // Player delay shrinks 0.2s per FightSpeed step from 0.5s, so speed 2 gives 0.1s;
                 // AI and no-wait cases use 0.1s.
-                float delay = (nowait || this.CurrentFightUnit.FightArmy.BattleArmy.Corps.IsAI) ? 0.1f : 0.5f - GameInstance.FightSpeed * 2 * 0.1f;
+                float delay = (nowait || this.CurrentFightUnit.FightArmy.BattleArmy.Corps.IsAI) ? GameParams.FIGHT_UNIT_GAP_TIME_AI : GameParams.FIGHT_UNIT_GAP_TIME_PLAYER - GameInstance.FightSpeed * 2 * 0.1f;
                 AlleriaUnity.Invoke(this, this._next, delay);
             }
         }
