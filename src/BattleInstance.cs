@@ -13,7 +13,7 @@ using UnityEngine.UI;
 /// </summary>
 internal static class BattleInstance
 {
-    public const int BATTLEFIELD_TITLE_LENGTH = 40;
+    public const int BATTLEFIELD_TILE_LENGTH = 40;
     static Transform _battle;
     static Transform _battleAnnounce;
     static Transform _battleField;
@@ -499,17 +499,17 @@ internal static class BattleInstance
     /// </summary>
     public static Vector2 GetBattleFieldPosition(Point fieldPoint)
     {
-        float fieldX = fieldPoint.X * BATTLEFIELD_TITLE_LENGTH + 20 - 640;
-        float fieldY = 400 - fieldPoint.Y * BATTLEFIELD_TITLE_LENGTH - 20;
+        float fieldX = fieldPoint.X * BATTLEFIELD_TILE_LENGTH + 20 - 640;
+        float fieldY = 400 - fieldPoint.Y * BATTLEFIELD_TILE_LENGTH - 20;
         return new Vector2(fieldX, fieldY);
     }
 
     /// <summary>
-    /// Inverse of GetBattleFieldPosition, with 40 written literally here. Example: (-540, 260)
+    /// Inverse of GetBattleFieldPosition. Example: (-540, 260)
     /// gives (100/40, 140/40), which GameMath.Int turns into cell (2,3) if it truncates.
     /// </summary>
     public static Point GetBattleFieldLocation(Vector2 fieldPoint)
     {
-        return new Point(GameMath.Int((fieldPoint.x + 640) / 40), GameMath.Int((400 - fieldPoint.y) / 40));
+        return new Point(GameMath.Int((fieldPoint.x + 640) / BATTLEFIELD_TILE_LENGTH), GameMath.Int((400 - fieldPoint.y) / BATTLEFIELD_TILE_LENGTH));
     }
 }

@@ -20,7 +20,7 @@ public static class FightScene
     public static FightCommandController CommandCtrl;
     public static GameBaseController BaseCtrl;
 
-    public const int FIGHTFIELD_TITLE_LENGTH = 40;
+    public const int FIGHTFIELD_TILE_LENGTH = 40;
 
     public static void Init()
     {
@@ -100,7 +100,7 @@ public static class FightScene
         // Tiles are 40 units on a field 320 units from center to left edge and 200 to top, offset
         // half a tile to the center, then scaled by displayed height over texture height; e.g.
         // tile (0,0) at ratio 1 gives (-300, 180).
-        return new Vector2(fieldPoint.X * FIGHTFIELD_TITLE_LENGTH + 20 - 320, 200 - fieldPoint.Y * FIGHTFIELD_TITLE_LENGTH - 20) * ratio;
+        return new Vector2(fieldPoint.X * FIGHTFIELD_TILE_LENGTH + 20 - 320, 200 - fieldPoint.Y * FIGHTFIELD_TILE_LENGTH - 20) * ratio;
     }
 
     public static Point GetFightFieldLocation(Vector2 fieldPoint)
@@ -110,6 +110,6 @@ public static class FightScene
         var ratio = canvasScaleHeight / imgSizeHeight;
         // Inverse of GetFightFieldPosition without the half-tile offset, so any point inside a
         // tile maps back to that tile; the ratio is taken off before the offset.
-        return new Point(GameMath.Int((fieldPoint.x / ratio + 320f)/40), GameMath.Int((200f - fieldPoint.y / ratio)/40));
+        return new Point(GameMath.Int((fieldPoint.x / ratio + 320f)/FIGHTFIELD_TILE_LENGTH), GameMath.Int((200f - fieldPoint.y / ratio)/FIGHTFIELD_TILE_LENGTH));
     }
 }
