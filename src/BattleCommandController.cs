@@ -85,15 +85,15 @@ public class BattleCommandController : MonoBehaviour
     /// </summary>
     internal void ShowForGeneral(BattleArmy army)
     {
-        TerrainType t = BattleFieldLogic.GetTerrainByPoint(BattleLogic.CurrentBattle.BattleField, army.Location);
+        TerrainType terrain = BattleFieldLogic.GetTerrainByPoint(BattleLogic.CurrentBattle.BattleField, army.Location);
 
         HideAllCommands();
 
         if (BattleLogic.GetCurrentSide() == BattleLogic.CurrentBattle.PlayerSide)
         {
-            _btnShop.gameObject.SetActive(t == TerrainType.Weapon);
-            _btnHospital.gameObject.SetActive(t == TerrainType.Hopital);
-            _btnSchool.gameObject.SetActive(t == TerrainType.School);
+            _btnShop.gameObject.SetActive(terrain == TerrainType.Weapon);
+            _btnHospital.gameObject.SetActive(terrain == TerrainType.Hopital);
+            _btnSchool.gameObject.SetActive(terrain == TerrainType.School);
 
             BattleInstance.ShowArmyMessage(army, GameData.GetText(10147));
             WaitShowControlBtn = Time.time;
@@ -181,8 +181,8 @@ public class BattleCommandController : MonoBehaviour
             case BattleCommand.Shop:
                 // Names the item currently held in the same slot, armor or weapon, which the new
                 // purchase replaces.
-                var weaponer = _equipment.isArmor ? DataExtension.GetArmor(currentArmy.General) : DataExtension.GetWeapon(currentArmy.General);
-                message = string.Format(GameData.GetText(10155), GameUI.FormatSuccess(_equipment.Name), GameUI.FormatWarning(weaponer.Name));
+                var replacedEquipment = _equipment.isArmor ? DataExtension.GetArmor(currentArmy.General) : DataExtension.GetWeapon(currentArmy.General);
+                message = string.Format(GameData.GetText(10155), GameUI.FormatSuccess(_equipment.Name), GameUI.FormatWarning(replacedEquipment.Name));
                 break;
             case BattleCommand.School:
                 message = string.Format(GameData.GetText(10156), GameUI.FormatSuccess(currentArmy.General.Name));

@@ -40,10 +40,10 @@ public class BattleFieldController : MonoBehaviour {
 
   #region Unity
 
-  private Vector2 MaplizedPosition = Vector2.zero;
-  private Vector2 CachelizedPosition = Vector2.zero;
+  private Vector2 _scrollTarget = Vector2.zero;
+  private Vector2 _scrollStart = Vector2.zero;
   private bool _movingCenter;
-  private float lizedPositionIndex = 0f;
+  private float _scrollProgress = 0f;
 
   private Vector2 _center;
   private Action _moveCallback;
@@ -60,11 +60,11 @@ public class BattleFieldController : MonoBehaviour {
     }
   }
   private void Awake() {
-    GameObject battle = GameObject.Find("BattleRoot/Battle/Map");
+    GameObject map = GameObject.Find("BattleRoot/Battle/Map");
     _mapWidth = GetComponent<RectTransform>().sizeDelta.x;
     _mapHeight = GetComponent<RectTransform>().sizeDelta.y;
-    _screenWidth = battle.GetComponent<RectTransform>().sizeDelta.x;
-    _screenHeight = battle.GetComponent<RectTransform>().sizeDelta.y;
+    _screenWidth = map.GetComponent<RectTransform>().sizeDelta.x;
+    _screenHeight = map.GetComponent<RectTransform>().sizeDelta.y;
 
     _battleFieldTiles = new List<BattleFieldTile>();
     _currentPathSpots = new List<PathSpot>();
@@ -104,12 +104,12 @@ public class BattleFieldController : MonoBehaviour {
     }
 
     if (_movingCenter == true) {
-      lizedPositionIndex += 1.5f * Time.deltaTime;
-      if (lizedPositionIndex > 1) {
-        lizedPositionIndex = 1;
+      _scrollProgress += 1.5f * Time.deltaTime;
+      if (_scrollProgress > 1) {
+        _scrollProgress = 1;
       }
-      GetMapScrollRect.normalizedPosition = Vector2.Lerp (CachelizedPosition, MaplizedPosition, lizedPositionIndex);
-      if (lizedPositionIndex == 1) {
+      GetMapScrollRect.normalizedPosition = Vector2.Lerp (_scrollStart, _scrollTarget, _scrollProgress);
+      if (_scrollProgress == 1) {
         _movingCenter = false;
       }
     }
@@ -130,9 +130,9 @@ public class BattleFieldController : MonoBehaviour {
 
     // Maps the tile to a 0..1 scroll position; the divisors 31 and 19 assume a grid up to x=31 and
     // y=19, with y flipped because scroll y=1 is the top. For example, tile (31, 0) gives (1, 1).
-    MaplizedPosition = new Vector2 (cameraPosVector2.x / 31, (Math.Abs (cameraPosVector2.y - 19)) / 19);
-    CachelizedPosition = GetMapScrollRect.normalizedPosition;
-    lizedPositionIndex = 0;
+    _scrollTarget = new Vector2 (cameraPosVector2.x / 31, (Math.Abs (cameraPosVector2.y - 19)) / 19);
+    _scrollStart = GetMapScrollRect.normalizedPosition;
+    _scrollProgress = 0;
  
     // The tile counts as already visible when it lies more than 20 units inside each screen edge;
     // otherwise the view recenters.
@@ -141,11 +141,11 @@ public class BattleFieldController : MonoBehaviour {
     if (forceCenter || !isInCenter) {
       // Clamps the centre so the view never scrolls past the map edges; a map as wide as the
       // screen gives a range of zero.
-      float x = (_mapWidth - _screenWidth) / 2;
-      float x1 = Mathf.Clamp(-pos.x, -x, x);
-      float y = (_mapHeight - _screenHeight) / 2;
-      float y1 = Mathf.Clamp(-pos.y, -y, y);
-      _moveToCenter(new Vector2(x1, y1));
+      float maxOffsetX = (_mapWidth - _screenWidth) / 2;
+      float centerX = Mathf.Clamp(-pos.x, -maxOffsetX, maxOffsetX);
+      float maxOffsetY = (_mapHeight - _screenHeight) / 2;
+      float centerY = Mathf.Clamp(-pos.y, -maxOffsetY, maxOffsetY);
+      _moveToCenter(new Vector2(centerX, centerY));
     }
   }
 

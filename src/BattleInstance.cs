@@ -432,10 +432,10 @@ internal static class BattleInstance
             // The hit count is appended only when the strategy hit more than one army.
             if (_stragtegyDamages.Length > 1)
                 textMessage += string.Format(GameData.GetText(10213), _stragtegyDamages.Length);
-            int armorReduced = _stragtegyDamages.Sum(d => d.ArmyReduce);
-            int armorCurrent = _stragtegyDamages.Sum(d => d.Reciever.General.Army);
-            if (armorReduced > 0)
-                textMessage += string.Format(GameData.GetText(10214), GameUI.FormatDanger(armorReduced), GameUI.FormatWarning(armorCurrent));
+            int armyReduced = _stragtegyDamages.Sum(d => d.ArmyReduce);
+            int armyCurrent = _stragtegyDamages.Sum(d => d.Reciever.General.Army);
+            if (armyReduced > 0)
+                textMessage += string.Format(GameData.GetText(10214), GameUI.FormatDanger(armyReduced), GameUI.FormatWarning(armyCurrent));
             int staminaReduced = _stragtegyDamages.Sum(d => d.StaminaReduce);
             if (staminaReduced > 0)
                 textMessage += string.Format(GameData.GetText(10215), GameUI.FormatDanger(staminaReduced), GameUI.FormatWarning(mainTargetArmy.General.CurrentStamina));

@@ -21,9 +21,9 @@ public class BattleStrategyController : MonoBehaviour
 
         // Every child needs a Button, and its name suffix must parse as an int, or Awake and Show
         // will throw.
-        foreach (Transform T in transform)
+        foreach (Transform child in transform)
         {
-            T.GetComponent<Button>().onClick.AddListener(_useStrategy);
+            child.GetComponent<Button>().onClick.AddListener(_useStrategy);
         }
     }
 
@@ -35,10 +35,10 @@ public class BattleStrategyController : MonoBehaviour
         BattleStrategy[] strategies = CoreMethod.Battle_GetStrategiesByGeneral(currentArmy.General);
 
         // Only the tactics the current commander can use stay visible.
-        foreach (Transform T in transform)
+        foreach (Transform child in transform)
         {
-            BattleStrategy strategy = (BattleStrategy)int.Parse(T.name.Substring(NAME_PREFIX.Length));
-            T.gameObject.SetActive(strategies.Contains(strategy));
+            BattleStrategy strategy = (BattleStrategy)int.Parse(child.name.Substring(NAME_PREFIX.Length));
+            child.gameObject.SetActive(strategies.Contains(strategy));
         }
     }
 

@@ -57,30 +57,30 @@ public class BulletController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Returned vector is used as Euler angles, so the named Y value actually lands on z. A
+	/// Returned vector is used as Euler angles, angleX on x and angleZ on z. A
 	/// vertical gap above 20 overrides the horizontal facing.
 	/// </summary>
-	Vector3 SetArrowOrientation(Vector3 startPos, Vector3 targetPos){
-		var newZ = 0f;
-		var newY = 0f;
+	Vector3 GetArrowOrientation(Vector3 startPos, Vector3 targetPos){
+		var angleX = 0f;
+		var angleZ = 0f;
 		
 		if(startPos.x < targetPos.x) {
-			newZ = 180;
-			newY = 180;			
+			angleX = 180;
+			angleZ = 180;			
 		}
 		
         if(Mathf.Abs(startPos.y-targetPos.y) > 20) {
             if(startPos.y > targetPos.y) {
-            	newZ = 0;
-            	newY = 90;
+            	angleX = 0;
+            	angleZ = 90;
         	}
 			else {
-				newZ = 0;
-				newY = 270;
+				angleX = 0;
+				angleZ = 270;
         	}
         }
 
-        return new Vector3(newZ, 0, newY);
+        return new Vector3(angleX, 0, angleZ);
 	}
 	
 	public void FireArrow(FightUnit attacker,  System.Action callback) {
@@ -100,7 +100,7 @@ public class BulletController : MonoBehaviour {
 		var sprites = AlleriaUnity.LoadAll<Sprite>("Fight/" + (FightArmyLogic.HasStrategy(attacker.FightArmy, FightStrategy.FireArrow) ? "FireArrow" : "Arrow"), true);
 		_currentSprites = sprites;
 		
-		transform.localEulerAngles = SetArrowOrientation(transform.localPosition, _targetPostion);
+		transform.localEulerAngles = GetArrowOrientation(transform.localPosition, _targetPostion);
 	}
 	
 	public void FireBomb(FightUnit attacker) {

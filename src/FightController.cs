@@ -37,9 +37,9 @@ public class FightController : MonoBehaviour
         // screen.
         if (FightLogic.CurrentFight.PlayerSide == FightSide.Defender)
         {
-            var f = fieldBg.localScale;
-            f.x *= -1;
-            fieldBg.localScale = f;
+            var scale = fieldBg.localScale;
+            scale.x *= -1;
+            fieldBg.localScale = scale;
         }
 
         _aiCurrentCommand = FightCommand.None;
