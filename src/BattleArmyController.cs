@@ -55,11 +55,11 @@ public class BattleArmyController : MonoBehaviour
     {
         if (Army.Corps.Side == BattleSide.Defence)
         {
-            _image.sprite = Army.IsLeader ? _image.sprite = AlleriaUnity.Load<Sprite>("Battle/enemy_main_hero") : _image.sprite = AlleriaUnity.Load<Sprite>("Battle/enemy_hero");
+            _image.sprite = Army.IsLeader ? AlleriaUnity.Load<Sprite>("Battle/enemy_main_hero") : AlleriaUnity.Load<Sprite>("Battle/enemy_hero");
         }
         else
         {
-            _image.sprite = Army.IsLeader ? _image.sprite = AlleriaUnity.Load<Sprite>("Battle/User_main_hero") : _image.sprite = AlleriaUnity.Load<Sprite>("Battle/user_hero");
+            _image.sprite = Army.IsLeader ? AlleriaUnity.Load<Sprite>("Battle/User_main_hero") : AlleriaUnity.Load<Sprite>("Battle/user_hero");
         }
         // Any ArmyType other than Plain, Mountain or Navy keeps whatever text _typeText already
         // had.
@@ -100,7 +100,6 @@ public class BattleArmyController : MonoBehaviour
 
     private void _refreshStatus()
     {
-        Transform imgSelect = transform.Find("imgSelect");
-        imgSelect.gameObject.SetActive(Army.Selected || Army.Marked);
+        transform.Find("imgSelect").gameObject.SetActive(Army.Selected || Army.Marked);
     }
 }

@@ -171,9 +171,8 @@ public class BattleCommandController : MonoBehaviour
                 message = GameData.GetText(10152);
                 break;
             case BattleCommand.Strategy:
-                string sName = BattleStrategyLogic.CurrentStrategy.GetDescription();
                 // Strategy and Attack need a non-null target army. Other commands pass none.
-                message = string.Format(GameData.GetText(10153), GameUI.FormatWarning(tagetArmy.General.Name), GameUI.FormatDanger(sName));
+                message = string.Format(GameData.GetText(10153), GameUI.FormatWarning(tagetArmy.General.Name), GameUI.FormatDanger(BattleStrategyLogic.CurrentStrategy.GetDescription()));
                 break;
             case BattleCommand.Attack:
                 message = string.Format(GameData.GetText(10154), GameUI.FormatDanger(tagetArmy.General.Name));
@@ -312,8 +311,7 @@ public class BattleCommandController : MonoBehaviour
     {
         BattleLogic.CurrentCommand = BattleCommand.Shop;
         ShowBackOnly(GameData.GetText(10164));
-        var currentArmy = BattleLogic.GetCurrentBattleArmy();
-        BattleInstance.ShowEquipmentSelect(currentArmy.General, selectEquipment);
+        BattleInstance.ShowEquipmentSelect(BattleLogic.GetCurrentBattleArmy().General, selectEquipment);
     }
 
     private void _performSchoolCommand()
@@ -408,10 +406,7 @@ public class BattleCommandController : MonoBehaviour
     /// </summary>
     private void _back()
     {
-        var army = BattleLogic.GetCurrentBattleArmy();
-        
-            BattleInstance.SelectBattleArmy(army);
-        
+        BattleInstance.SelectBattleArmy(BattleLogic.GetCurrentBattleArmy());
     }
 
     private void _finishDeployment()

@@ -94,8 +94,7 @@ public class BattleController : MonoBehaviour {
       BattleInstance.ShowAnnounce();
 
       if (side == BattleLogic.CurrentBattle.PlayerSide) {
-        BattleDelayStrategy[] delayStrategies = BattleStrategyLogic.GetDelayStrategesBySide(side);
-        _playerDelayStrategies = new Queue<BattleDelayStrategy>(delayStrategies);
+        _playerDelayStrategies = new Queue<BattleDelayStrategy>(BattleStrategyLogic.GetDelayStrategesBySide(side));
         _showPlayerDelayStrategy();
       } else {
         BattleInstance.MoveToAILeader();
@@ -136,9 +135,8 @@ public class BattleController : MonoBehaviour {
   }
 
   internal void NextAIBattleArmy() {
-    BattleSide currentSide = BattleLogic.GetCurrentSide();
     // Stops the AI chain once the turn has passed to the player side.
-    if (currentSide != BattleLogic.CurrentBattle.AISide) {
+    if (BattleLogic.GetCurrentSide() != BattleLogic.CurrentBattle.AISide) {
       return;
     }
 
@@ -178,7 +176,7 @@ public class BattleController : MonoBehaviour {
         this._nextAIArmy();
       });
     } else if (currentArmy.AIStatus == BattleAIStatus.Strategy) {
-      BattleInstance.ShowStrategyEffect(currentArmy, currentArmy.AIStrategy, new Action(_nextAIArmy));
+      BattleInstance.ShowStrategyEffect(currentArmy, currentArmy.AIStrategy, _nextAIArmy);
     } else if (currentArmy.AIStatus == BattleAIStatus.Attack) {
       BattleInstance.HideAllCommands();
       BattleInstance.ShowOnlyMessage(string.Format(GameData.GetText(10186), GameUI.FormatDanger(currentArmy.General.Name), GameUI.FormatSuccess(currentArmy.TargetArmy.General.Name)), null, 0f);

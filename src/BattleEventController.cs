@@ -20,7 +20,7 @@ public class BattleEventController : MonoBehaviour {
       if (_resultFrame == null) {
         _resultFrame = gameObject.GetComponent<ResultFrame> ();
         if (_resultFrame == null) {
-          _resultFrame = gameObject.gameObject.AddComponent<ResultFrame> ();
+          _resultFrame = gameObject.AddComponent<ResultFrame> ();
         }
       }
       return _resultFrame;

@@ -157,8 +157,7 @@ public class BattleFieldController : MonoBehaviour {
   }
   
   internal void PlaceSelectTileButtons(Point[] points) {
-    BattleFieldTile[] tiles = points.Select(p => new BattleFieldTile { Location = p }).ToArray();
-    _placeBattleTileButton(tiles);
+    _placeBattleTileButton(points.Select(p => new BattleFieldTile { Location = p }).ToArray());
   }
 
   /// <summary>
@@ -222,12 +221,10 @@ public class BattleFieldController : MonoBehaviour {
     Point[] attackLocations = BattleFieldLogic.GetAttackLocations(battle.BattleField, battle.SourceCity);
     if (battle.PlayerSide == BattleSide.Defence) {
       // Defenders may also deploy on the castle tile; Union drops it if it is already listed.
-      BattleFieldTile[] defencerTiles = defenceLocations.Union(new[] { battle.BattleField.CastleLocation }).Select(p => new BattleFieldTile { Location = p }).ToArray();
-      _placeBattleTileButton(defencerTiles);
+      _placeBattleTileButton(defenceLocations.Union(new[] { battle.BattleField.CastleLocation }).Select(p => new BattleFieldTile { Location = p }).ToArray());
     }
     if (battle.PlayerSide == BattleSide.Attack) {
-      BattleFieldTile[] attackerTiles = attackLocations.Select(p => new BattleFieldTile { Location = p }).ToArray();
-      _placeBattleTileButton(attackerTiles);
+      _placeBattleTileButton(attackLocations.Select(p => new BattleFieldTile { Location = p }).ToArray());
     }
   }
 
@@ -342,9 +339,7 @@ public class BattleFieldController : MonoBehaviour {
       ClearSelectTileButtons();
     }
 
-    GameObject button = EventSystem.current.currentSelectedGameObject;
-    BattleArmyController army = button.GetComponent<BattleArmyController>();
-    BattleArmy battleArmy = army.Army;
+    BattleArmy battleArmy = EventSystem.current.currentSelectedGameObject.GetComponent<BattleArmyController>().Army;
 
     // Clicking a marked army confirms the command against it instead of selecting it.
     if (battleArmy.Marked) {
@@ -356,10 +351,9 @@ public class BattleFieldController : MonoBehaviour {
   }
 
   private void _selectMapTile() {
-    GameObject obj = EventSystem.current.currentSelectedGameObject;
     // Tile buttons are named PREFIX_NAME plus their index in _battleFieldTiles, so the suffix
     // parses back to that index; the list and names must be rebuilt together.
-    int index = int.Parse(obj.name.Substring(BattleFieldTile.PREFIX_NAME.Length));
+    int index = int.Parse(EventSystem.current.currentSelectedGameObject.name.Substring(BattleFieldTile.PREFIX_NAME.Length));
     BattleFieldTile currentBattleFieldTile = _battleFieldTiles[index];
     switch (BattleLogic.CurrentBattle.CurrentStage) {
       case BattleStage.Deployment: {

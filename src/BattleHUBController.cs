@@ -9,8 +9,7 @@ public class BattleHUBController : MonoBehaviour {
   #region Unity
 
   private void LateUpdate() {
-    BattleSide side = BattleLogic.GetCurrentSide();
-    BattleCorps currentCorps = BattleLogic.CurrentBattle.GetCorpsBySide(side);
+    BattleCorps currentCorps = BattleLogic.CurrentBattle.GetCorpsBySide(BattleLogic.GetCurrentSide());
 
     // Shows the current day against the 30-day limit, and the active side's action points, food
     // and gold, every frame.

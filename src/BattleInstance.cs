@@ -239,14 +239,12 @@ internal static class BattleInstance
 
     public static void MoveToCurrentArmy()
     {
-        BattleArmy currentBattleArmy = BattleLogic.GetCurrentBattleArmy();
-        ShowArmy(currentBattleArmy);
+        ShowArmy(BattleLogic.GetCurrentBattleArmy());
     }
 
     public static void ShowCurrentArmy()
     {
-        BattleArmy currentBattleArmy = BattleLogic.GetCurrentBattleArmy();
-        ShowArmy(currentBattleArmy, false);
+        ShowArmy(BattleLogic.GetCurrentBattleArmy(), false);
     }
 
     public static void ShowArmy(BattleArmy army, bool forceCenter = true)
@@ -294,8 +292,7 @@ internal static class BattleInstance
 
     public static void ShowPath()
     {
-        BattleArmy battleArmy = BattleLogic.GetCurrentBattleArmy();
-        _battleFieldController.ShowPathForCurrentArmy(battleArmy);
+        _battleFieldController.ShowPathForCurrentArmy(BattleLogic.GetCurrentBattleArmy());
     }
 
     public static void StartMove(PathSpot startSpot = null, Action callback = null)
@@ -353,8 +350,7 @@ internal static class BattleInstance
 
     public static void ShowCommandConfirm(BattleArmy targetArmy = null)
     {
-        BattleArmy battleArmy = BattleLogic.GetCurrentBattleArmy();
-        _battleCommandController.ShowConfirm(battleArmy, targetArmy, false);
+        _battleCommandController.ShowConfirm(BattleLogic.GetCurrentBattleArmy(), targetArmy, false);
     }
 
     public static void ShowCommandBack(string message)

@@ -23,11 +23,9 @@ public class BattleResultController : MonoBehaviour
         gameObject.SetActive(true);
         iTweenHelper.ScaleFrom(gameObject, Vector3.zero, 0.6f);
 
-        Transform attackResult = transform.Find("Attacker");
-        bindResult(attackResult, BattleLogic.CurrentBattle.AttackCorps);
+        bindResult(transform.Find("Attacker"), BattleLogic.CurrentBattle.AttackCorps);
 
-        Transform DefendResult = transform.Find("Defender");
-        bindResult(DefendResult, BattleLogic.CurrentBattle.DefendCorps);
+        bindResult(transform.Find("Defender"), BattleLogic.CurrentBattle.DefendCorps);
 
         GameBaseController.Instance.ShowBattleFinish();
         GameBaseController.Instance.P_BattleCommandController.HideAllCommands(false);

@@ -53,8 +53,7 @@ public class BattleStrategyController : MonoBehaviour
 
         // The clicked button is found through the event system's current selection, not through
         // the listener.
-        GameObject go = EventSystem.current.currentSelectedGameObject;
-        BattleStrategy strategy = (BattleStrategy)int.Parse(go.name.Substring(NAME_PREFIX.Length));
+        BattleStrategy strategy = (BattleStrategy)int.Parse(EventSystem.current.currentSelectedGameObject.name.Substring(NAME_PREFIX.Length));
         BattleStrategyLogic.CurrentStrategy = strategy;
 
         // Ambush targets the commander's own army, so it goes straight to confirmation and skips

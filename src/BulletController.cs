@@ -97,8 +97,7 @@ public class BulletController : MonoBehaviour {
 		_targetPostion = FightScene.GetFightFieldPosition(_attacker.TargetUnit.Location);
 		
 		// Units with the FireArrow strategy use the fire-arrow sprite set.
-		var sprites = AlleriaUnity.LoadAll<Sprite>("Fight/" + (FightArmyLogic.HasStrategy(attacker.FightArmy, FightStrategy.FireArrow) ? "FireArrow" : "Arrow"), true);
-		_currentSprites = sprites;
+		_currentSprites = AlleriaUnity.LoadAll<Sprite>("Fight/" + (FightArmyLogic.HasStrategy(attacker.FightArmy, FightStrategy.FireArrow) ? "FireArrow" : "Arrow"), true);
 		
 		transform.localEulerAngles = GetArrowOrientation(transform.localPosition, _targetPostion);
 	}
@@ -117,10 +116,9 @@ public class BulletController : MonoBehaviour {
 		// Bombs fly two cells forward from the attacker rather than to a target unit.
 		_targetPostion = FightScene.GetFightFieldPosition(_attacker.Location + (fieldDirection == FightUnitDirection.Left ? Point.Left : Point.Right) * 2);
 		
-		var sprites = AlleriaUnity.LoadAll<Sprite>("Fight/Bomb", true);
 		// The sheet holds four frames per direction, picked by the direction's enum value starting
 		// at 1.
-		_currentSprites = sprites.Skip(((int)fieldDirection - 1) * 4).Take(4).ToArray();
+		_currentSprites = AlleriaUnity.LoadAll<Sprite>("Fight/Bomb", true).Skip(((int)fieldDirection - 1) * 4).Take(4).ToArray();
 	}
 	
 	private void _finalize() {

@@ -111,10 +111,8 @@ public class DuelController : MonoBehaviour
 
     private void getWeapon()
     {
-        General loserGeneral = loser.BattleArmy.General;
-        General winnerGeneral = winner.BattleArmy.General;
         // The false flag picks the weapon; the armor step below passes true.
-        GeneralLogic.GiveEquipment(loserGeneral, winnerGeneral, false);
+        GeneralLogic.GiveEquipment(loser.BattleArmy.General, winner.BattleArmy.General, false);
         checkArmor();
     }
 
@@ -137,9 +135,7 @@ public class DuelController : MonoBehaviour
 
     private void getArmor()
     {
-        General loserGeneral = loser.BattleArmy.General;
-        General winnerGeneral = winner.BattleArmy.General;
-        GeneralLogic.GiveEquipment(loserGeneral, winnerGeneral, true);
+        GeneralLogic.GiveEquipment(loser.BattleArmy.General, winner.BattleArmy.General, true);
         over();
     }
 

@@ -34,8 +34,7 @@ public class DuelGeneralUIController : MonoBehaviour {
     	_callback = callback;
     	
     	var army = DuelLogic.GetFightArmyBySide(Side);
-    	var opSide = DuelLogic.GetOpponentDuelSide(Side);
-    	var opArmy = DuelLogic.GetFightArmyBySide(opSide);
+    	var opArmy = DuelLogic.GetFightArmyBySide(DuelLogic.GetOpponentDuelSide(Side));
 
     	message = message.Replace("{MYNAME}", GameUI.FormatSuccess(army.BattleArmy.General.Name));
     	message = message.Replace("{OPNAME}", GameUI.FormatWarning(opArmy.BattleArmy.General.Name));
@@ -74,8 +73,7 @@ public class DuelGeneralUIController : MonoBehaviour {
    		
    		if(army.Leader.Status != FightUnitStatus.Dead) {
 			// The argument arrives as object, hence the string round trip to int.
-			var validDamange = int.Parse(damage.ToString());
-			if(validDamange == 0) {
+			if(int.Parse(damage.ToString()) == 0) {
 				Talk(GameData.GetText(10248), null, 1.5f);
 			}
 		}	

@@ -112,8 +112,7 @@ public static class DuelScene {
 		} else {
 			// The AI command goes through PerformCommand like a button press, so both sides share
 			// the same flow.
-			var command = AIMethod.Duel_Command(DuelLogic.RightGeneral, DuelLogic.LeftGeneral);
-			RightGeneralCtrl.PerformCommand((int)command);
+			RightGeneralCtrl.PerformCommand((int)AIMethod.Duel_Command(DuelLogic.RightGeneral, DuelLogic.LeftGeneral));
 		}
 	}
 }

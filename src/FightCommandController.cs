@@ -145,13 +145,8 @@ public class FightCommandController : MonoBehaviour
 
     void LateUpdate()
     {
-        var armyLeft = FightLogic.CurrentFight.PlayerArmy;
-        var armyLeftInfo = transform.Find("ArmyInfoLeft");
-        _refreshArmyInfo(armyLeft, armyLeftInfo);
-
-        var armyRight = FightLogic.CurrentFight.AIArmy;
-        var armyRightInfo = transform.Find("ArmyInfoRight");
-        _refreshArmyInfo(armyRight, armyRightInfo);
+        _refreshArmyInfo(FightLogic.CurrentFight.PlayerArmy, transform.Find("ArmyInfoLeft"));
+        _refreshArmyInfo(FightLogic.CurrentFight.AIArmy, transform.Find("ArmyInfoRight"));
 
         var armyControl = transform.Find("ArmyControl");
         // Child indices are enum value minus 1, so both FightUnitType and FightCommand are assumed
@@ -304,8 +299,7 @@ public class FightCommandController : MonoBehaviour
         }
         else
         {
-            var units = FightLogic.CurrentFight.PlayerArmy.Units.Where(u => u.Type == unitType);
-            foreach (var unit in units)
+            foreach (var unit in FightLogic.CurrentFight.PlayerArmy.Units.Where(u => u.Type == unitType))
             {
                 unit.Command = command;
             }
@@ -316,8 +310,7 @@ public class FightCommandController : MonoBehaviour
     public void SendStrategy(string strategy)
     {
         HideStrategy();
-        var fightStrategy = (FightStrategy)int.Parse(strategy);
-        FightArmyLogic.UseStrategy(FightLogic.CurrentFight.PlayerArmy, fightStrategy);
+        FightArmyLogic.UseStrategy(FightLogic.CurrentFight.PlayerArmy, (FightStrategy)int.Parse(strategy));
         FightScene.FightCtrl.Resume();
     }
 

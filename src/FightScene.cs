@@ -93,8 +93,7 @@ public static class FightScene
 
     public static Vector2 GetFightFieldPosition(Point fieldPoint)
     {
-        var fieldRect = FightField.GetComponent<RectTransform>();
-        var canvasScaleHeight = fieldRect.rect.size.y;
+        var canvasScaleHeight = FightField.GetComponent<RectTransform>().rect.size.y;
         var imgSizeHeight = FightField.GetComponent<Image>().sprite.textureRect.size.y;
         var ratio = canvasScaleHeight / imgSizeHeight;        
         // Tiles are 40 units on a field 320 units from center to left edge and 200 to top, offset

@@ -175,15 +175,12 @@ public class FightUnitController : MonoBehaviour
     {
         this.gameObject.SetActive(true);
         this.CurrentFightUnit = unit;
-        string name = unit.Type.ToString();
-        bool ai = unit.FightArmy.BattleArmy.Corps.IsAI;
-        int aiNum = ai ? 2 : 1;
-        this._moveSprites = AlleriaUnity.LoadAll<Sprite>("Fight/" + name + aiNum, true);
+        int aiNum = unit.FightArmy.BattleArmy.Corps.IsAI ? 2 : 1;
+        this._moveSprites = AlleriaUnity.LoadAll<Sprite>("Fight/" + unit.Type.ToString() + aiNum, true);
         this.transform.localPosition = FightScene.GetFightFieldPosition(unit.Location);
         this._star.gameObject.SetActive(unit.Type == FightUnitType.zhujiang);
         this._prepare.gameObject.SetActive(false);
         this._changeAnimation();
-        float gap = Mathf.Abs(this._amountBack.localPosition.x);
     }
 
     void _attack()
@@ -203,8 +200,7 @@ public class FightUnitController : MonoBehaviour
         {
             this._done(false, false);
             this._audio.PlayOneShot(AlleriaUnity.Load<AudioClip>("Fight/Fire"));
-            GameObject go = AlleriaUnity.Instantiate("Fight/FightArrow", this.transform.parent);
-            go.GetComponent<BulletController>().FireArrow(this.CurrentFightUnit, this._next);
+            AlleriaUnity.Instantiate("Fight/FightArrow", this.transform.parent).GetComponent<BulletController>().FireArrow(this.CurrentFightUnit, this._next);
         }
         else
         {
@@ -215,8 +211,7 @@ public class FightUnitController : MonoBehaviour
     {
         this.CurrentFightUnit.Status = FightUnitStatus.Idle;
         this._audio.PlayOneShot(AlleriaUnity.Load<AudioClip>("Fight/Fire"));
-        GameObject go = AlleriaUnity.Instantiate("Fight/FightBomb", this.transform.parent);
-        go.GetComponent<BulletController>().FireBomb(this.CurrentFightUnit);
+        AlleriaUnity.Instantiate("Fight/FightBomb", this.transform.parent).GetComponent<BulletController>().FireBomb(this.CurrentFightUnit);
     }
 
     /// <summary>
