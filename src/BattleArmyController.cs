@@ -55,11 +55,11 @@ public class BattleArmyController : MonoBehaviour
     {
         if (Army.Corps.Side == BattleSide.Defence)
         {
-            _image.sprite = Army.IsLeader ? _image.sprite = AlleriaUnity.Load<Sprite>("Battle/enemy_main_hero") : _image.sprite = AlleriaUnity.Load<Sprite>("Battle/enemy_hero");
+            _image.sprite = Army.IsLeader ? AlleriaUnity.Load<Sprite>("Battle/enemy_main_hero") : AlleriaUnity.Load<Sprite>("Battle/enemy_hero");
         }
         else
         {
-            _image.sprite = Army.IsLeader ? _image.sprite = AlleriaUnity.Load<Sprite>("Battle/User_main_hero") : _image.sprite = AlleriaUnity.Load<Sprite>("Battle/user_hero");
+            _image.sprite = Army.IsLeader ? AlleriaUnity.Load<Sprite>("Battle/User_main_hero") : AlleriaUnity.Load<Sprite>("Battle/user_hero");
         }
         // Any ArmyType other than Plain, Mountain or Navy keeps whatever text _typeText already
         // had.
@@ -82,7 +82,7 @@ public class BattleArmyController : MonoBehaviour
 
         // Shows the troop count in hundreds using integer division, so 1250 shows as 12 and 99
         // shows as 0.
-        transform.Find("txtArmy").GetComponent<Text>().text = (Army.General.Army / 100).ToString();
+        transform.Find("txtArmy").GetComponent<Text>().text = (Army.General.Army / GameParams.GENERAL_UNIT_AMOUNT).ToString();
 
         // Names of two characters or fewer get the larger font size, 15 instead of 13.
         transform.Find("txtName").GetComponent<Text>().fontSize = Army.General.Name.Length <= 2 ? 15 : 13;
@@ -100,7 +100,6 @@ public class BattleArmyController : MonoBehaviour
 
     private void _refreshStatus()
     {
-        Transform imgSelect = transform.Find("imgSelect");
-        imgSelect.gameObject.SetActive(Army.Selected || Army.Marked);
+        transform.Find("imgSelect").gameObject.SetActive(Army.Selected || Army.Marked);
     }
 }

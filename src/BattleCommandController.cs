@@ -85,15 +85,15 @@ public class BattleCommandController : MonoBehaviour
     /// </summary>
     internal void ShowForGeneral(BattleArmy army)
     {
-        TerrainType t = BattleFieldLogic.GetTerrainByPoint(BattleLogic.CurrentBattle.BattleField, army.Location);
+        TerrainType terrain = BattleFieldLogic.GetTerrainByPoint(BattleLogic.CurrentBattle.BattleField, army.Location);
 
         HideAllCommands();
 
         if (BattleLogic.GetCurrentSide() == BattleLogic.CurrentBattle.PlayerSide)
         {
-            _btnShop.gameObject.SetActive(t == TerrainType.Weapon);
-            _btnHospital.gameObject.SetActive(t == TerrainType.Hopital);
-            _btnSchool.gameObject.SetActive(t == TerrainType.School);
+            _btnShop.gameObject.SetActive(terrain == TerrainType.Weapon);
+            _btnHospital.gameObject.SetActive(terrain == TerrainType.Hopital);
+            _btnSchool.gameObject.SetActive(terrain == TerrainType.School);
 
             BattleInstance.ShowArmyMessage(army, GameData.GetText(10147));
             WaitShowControlBtn = Time.time;
@@ -171,9 +171,8 @@ public class BattleCommandController : MonoBehaviour
                 message = GameData.GetText(10152);
                 break;
             case BattleCommand.Strategy:
-                string sName = BattleStrategyLogic.CurrentStrategy.GetDescription();
                 // Strategy and Attack need a non-null target army. Other commands pass none.
-                message = string.Format(GameData.GetText(10153), GameUI.FormatWarning(tagetArmy.General.Name), GameUI.FormatDanger(sName));
+                message = string.Format(GameData.GetText(10153), GameUI.FormatWarning(tagetArmy.General.Name), GameUI.FormatDanger(BattleStrategyLogic.CurrentStrategy.GetDescription()));
                 break;
             case BattleCommand.Attack:
                 message = string.Format(GameData.GetText(10154), GameUI.FormatDanger(tagetArmy.General.Name));
@@ -181,8 +180,8 @@ public class BattleCommandController : MonoBehaviour
             case BattleCommand.Shop:
                 // Names the item currently held in the same slot, armor or weapon, which the new
                 // purchase replaces.
-                var weaponer = _equipment.isArmor ? DataExtension.GetArmor(currentArmy.General) : DataExtension.GetWeapon(currentArmy.General);
-                message = string.Format(GameData.GetText(10155), GameUI.FormatSuccess(_equipment.Name), GameUI.FormatWarning(weaponer.Name));
+                var replacedEquipment = _equipment.isArmor ? DataExtension.GetArmor(currentArmy.General) : DataExtension.GetWeapon(currentArmy.General);
+                message = string.Format(GameData.GetText(10155), GameUI.FormatSuccess(_equipment.Name), GameUI.FormatWarning(replacedEquipment.Name));
                 break;
             case BattleCommand.School:
                 message = string.Format(GameData.GetText(10156), GameUI.FormatSuccess(currentArmy.General.Name));
@@ -275,7 +274,7 @@ public class BattleCommandController : MonoBehaviour
         BattleLogic.CurrentCommand = BattleCommand.Attack;
         var currentArmy = BattleLogic.GetCurrentBattleArmy();
         // Attacking needs at least 2 action points on the corps.
-        if (currentArmy.Corps.ActionPoint < 2)
+        if (currentArmy.Corps.ActionPoint < GameParams.BATTLE_ATTACK_COST)
         {
             BattleInstance.ShowOnlyMessage(GameUI.FormatWarning(GameData.GetText(10160)));
             return;
@@ -312,8 +311,7 @@ public class BattleCommandController : MonoBehaviour
     {
         BattleLogic.CurrentCommand = BattleCommand.Shop;
         ShowBackOnly(GameData.GetText(10164));
-        var currentArmy = BattleLogic.GetCurrentBattleArmy();
-        BattleInstance.ShowEquipmentSelect(currentArmy.General, selectEquipment);
+        BattleInstance.ShowEquipmentSelect(BattleLogic.GetCurrentBattleArmy().General, selectEquipment);
     }
 
     private void _performSchoolCommand()
@@ -386,7 +384,7 @@ public class BattleCommandController : MonoBehaviour
             case BattleCommand.School:
                 // Study is allowed only when Intelligence is from 60 to 69 inclusive. At 70 or
                 // above, or below 60, a refusal message is shown instead.
-                if (_currentArmy.General.Intelligence >= 70)
+                if (_currentArmy.General.Intelligence >= GameParams.GENERAL_CANSTUDY_INTELLIGENCE)
                 {
                     BattleInstance.ShowArmyMessage(_currentArmy, GameUI.FormatDanger(GameData.GetText(10172)));
                 }
@@ -408,10 +406,7 @@ public class BattleCommandController : MonoBehaviour
     /// </summary>
     private void _back()
     {
-        var army = BattleLogic.GetCurrentBattleArmy();
-        
-            BattleInstance.SelectBattleArmy(army);
-        
+        BattleInstance.SelectBattleArmy(BattleLogic.GetCurrentBattleArmy());
     }
 
     private void _finishDeployment()

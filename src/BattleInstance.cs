@@ -13,7 +13,7 @@ using UnityEngine.UI;
 /// </summary>
 internal static class BattleInstance
 {
-    public const int BATTLEFIELD_TITLE_LENGTH = 40;
+    public const int BATTLEFIELD_TILE_LENGTH = 40;
     static Transform _battle;
     static Transform _battleAnnounce;
     static Transform _battleField;
@@ -147,7 +147,7 @@ internal static class BattleInstance
         {
             // Only an ordinary fight, with no leader lost, costs action points here; the
             // leader-loss branches end the battle by retreat instead.
-            BattleLogic.SpendActionPoint(2);
+            BattleLogic.SpendActionPoint(GameParams.BATTLE_ATTACK_COST);
 
             if (aiArmy.Status == ArmyStatus.Captured)
                 _battleMessageController.ShowGeneralMessage(playerArmy, string.Format(GameData.GetText(10204), GameUI.FormatSuccess(aiArmy.General.Name)));
@@ -239,14 +239,12 @@ internal static class BattleInstance
 
     public static void MoveToCurrentArmy()
     {
-        BattleArmy currentBattleArmy = BattleLogic.GetCurrentBattleArmy();
-        ShowArmy(currentBattleArmy);
+        ShowArmy(BattleLogic.GetCurrentBattleArmy());
     }
 
     public static void ShowCurrentArmy()
     {
-        BattleArmy currentBattleArmy = BattleLogic.GetCurrentBattleArmy();
-        ShowArmy(currentBattleArmy, false);
+        ShowArmy(BattleLogic.GetCurrentBattleArmy(), false);
     }
 
     public static void ShowArmy(BattleArmy army, bool forceCenter = true)
@@ -294,8 +292,7 @@ internal static class BattleInstance
 
     public static void ShowPath()
     {
-        BattleArmy battleArmy = BattleLogic.GetCurrentBattleArmy();
-        _battleFieldController.ShowPathForCurrentArmy(battleArmy);
+        _battleFieldController.ShowPathForCurrentArmy(BattleLogic.GetCurrentBattleArmy());
     }
 
     public static void StartMove(PathSpot startSpot = null, Action callback = null)
@@ -353,8 +350,7 @@ internal static class BattleInstance
 
     public static void ShowCommandConfirm(BattleArmy targetArmy = null)
     {
-        BattleArmy battleArmy = BattleLogic.GetCurrentBattleArmy();
-        _battleCommandController.ShowConfirm(battleArmy, targetArmy, false);
+        _battleCommandController.ShowConfirm(BattleLogic.GetCurrentBattleArmy(), targetArmy, false);
     }
 
     public static void ShowCommandBack(string message)
@@ -432,10 +428,10 @@ internal static class BattleInstance
             // The hit count is appended only when the strategy hit more than one army.
             if (_stragtegyDamages.Length > 1)
                 textMessage += string.Format(GameData.GetText(10213), _stragtegyDamages.Length);
-            int armorReduced = _stragtegyDamages.Sum(d => d.ArmyReduce);
-            int armorCurrent = _stragtegyDamages.Sum(d => d.Reciever.General.Army);
-            if (armorReduced > 0)
-                textMessage += string.Format(GameData.GetText(10214), GameUI.FormatDanger(armorReduced), GameUI.FormatWarning(armorCurrent));
+            int armyReduced = _stragtegyDamages.Sum(d => d.ArmyReduce);
+            int armyCurrent = _stragtegyDamages.Sum(d => d.Reciever.General.Army);
+            if (armyReduced > 0)
+                textMessage += string.Format(GameData.GetText(10214), GameUI.FormatDanger(armyReduced), GameUI.FormatWarning(armyCurrent));
             int staminaReduced = _stragtegyDamages.Sum(d => d.StaminaReduce);
             if (staminaReduced > 0)
                 textMessage += string.Format(GameData.GetText(10215), GameUI.FormatDanger(staminaReduced), GameUI.FormatWarning(mainTargetArmy.General.CurrentStamina));
@@ -499,17 +495,17 @@ internal static class BattleInstance
     /// </summary>
     public static Vector2 GetBattleFieldPosition(Point fieldPoint)
     {
-        float fieldX = fieldPoint.X * BATTLEFIELD_TITLE_LENGTH + 20 - 640;
-        float fieldY = 400 - fieldPoint.Y * BATTLEFIELD_TITLE_LENGTH - 20;
+        float fieldX = fieldPoint.X * BATTLEFIELD_TILE_LENGTH + 20 - 640;
+        float fieldY = 400 - fieldPoint.Y * BATTLEFIELD_TILE_LENGTH - 20;
         return new Vector2(fieldX, fieldY);
     }
 
     /// <summary>
-    /// Inverse of GetBattleFieldPosition, with 40 written literally here. Example: (-540, 260)
+    /// Inverse of GetBattleFieldPosition. Example: (-540, 260)
     /// gives (100/40, 140/40), which GameMath.Int turns into cell (2,3) if it truncates.
     /// </summary>
     public static Point GetBattleFieldLocation(Vector2 fieldPoint)
     {
-        return new Point(GameMath.Int((fieldPoint.x + 640) / 40), GameMath.Int((400 - fieldPoint.y) / 40));
+        return new Point(GameMath.Int((fieldPoint.x + 640) / BATTLEFIELD_TILE_LENGTH), GameMath.Int((400 - fieldPoint.y) / BATTLEFIELD_TILE_LENGTH));
     }
 }

@@ -57,30 +57,30 @@ public class BulletController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Returned vector is used as Euler angles, so the named Y value actually lands on z. A
+	/// Returned vector is used as Euler angles, angleX on x and angleZ on z. A
 	/// vertical gap above 20 overrides the horizontal facing.
 	/// </summary>
-	Vector3 SetArrowOrientation(Vector3 startPos, Vector3 targetPos){
-		var newZ = 0f;
-		var newY = 0f;
+	Vector3 GetArrowOrientation(Vector3 startPos, Vector3 targetPos){
+		var angleX = 0f;
+		var angleZ = 0f;
 		
 		if(startPos.x < targetPos.x) {
-			newZ = 180;
-			newY = 180;			
+			angleX = 180;
+			angleZ = 180;			
 		}
 		
         if(Mathf.Abs(startPos.y-targetPos.y) > 20) {
             if(startPos.y > targetPos.y) {
-            	newZ = 0;
-            	newY = 90;
+            	angleX = 0;
+            	angleZ = 90;
         	}
 			else {
-				newZ = 0;
-				newY = 270;
+				angleX = 0;
+				angleZ = 270;
         	}
         }
 
-        return new Vector3(newZ, 0, newY);
+        return new Vector3(angleX, 0, angleZ);
 	}
 	
 	public void FireArrow(FightUnit attacker,  System.Action callback) {
@@ -97,10 +97,9 @@ public class BulletController : MonoBehaviour {
 		_targetPostion = FightScene.GetFightFieldPosition(_attacker.TargetUnit.Location);
 		
 		// Units with the FireArrow strategy use the fire-arrow sprite set.
-		var sprites = AlleriaUnity.LoadAll<Sprite>("Fight/" + (FightArmyLogic.HasStrategy(attacker.FightArmy, FightStrategy.FireArrow) ? "FireArrow" : "Arrow"), true);
-		_currentSprites = sprites;
+		_currentSprites = AlleriaUnity.LoadAll<Sprite>("Fight/" + (FightArmyLogic.HasStrategy(attacker.FightArmy, FightStrategy.FireArrow) ? "FireArrow" : "Arrow"), true);
 		
-		transform.localEulerAngles = SetArrowOrientation(transform.localPosition, _targetPostion);
+		transform.localEulerAngles = GetArrowOrientation(transform.localPosition, _targetPostion);
 	}
 	
 	public void FireBomb(FightUnit attacker) {
@@ -117,10 +116,9 @@ public class BulletController : MonoBehaviour {
 		// Bombs fly two cells forward from the attacker rather than to a target unit.
 		_targetPostion = FightScene.GetFightFieldPosition(_attacker.Location + (fieldDirection == FightUnitDirection.Left ? Point.Left : Point.Right) * 2);
 		
-		var sprites = AlleriaUnity.LoadAll<Sprite>("Fight/Bomb", true);
 		// The sheet holds four frames per direction, picked by the direction's enum value starting
 		// at 1.
-		_currentSprites = sprites.Skip(((int)fieldDirection - 1) * 4).Take(4).ToArray();
+		_currentSprites = AlleriaUnity.LoadAll<Sprite>("Fight/Bomb", true).Skip(((int)fieldDirection - 1) * 4).Take(4).ToArray();
 	}
 	
 	private void _finalize() {

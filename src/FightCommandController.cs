@@ -145,13 +145,8 @@ public class FightCommandController : MonoBehaviour
 
     void LateUpdate()
     {
-        var armyLeft = FightLogic.CurrentFight.PlayerArmy;
-        var armyLeftInfo = transform.Find("ArmyInfoLeft");
-        _refreshArmyInfo(armyLeft, armyLeftInfo);
-
-        var armyRight = FightLogic.CurrentFight.AIArmy;
-        var armyRightInfo = transform.Find("ArmyInfoRight");
-        _refreshArmyInfo(armyRight, armyRightInfo);
+        _refreshArmyInfo(FightLogic.CurrentFight.PlayerArmy, transform.Find("ArmyInfoLeft"));
+        _refreshArmyInfo(FightLogic.CurrentFight.AIArmy, transform.Find("ArmyInfoRight"));
 
         var armyControl = transform.Find("ArmyControl");
         // Child indices are enum value minus 1, so both FightUnitType and FightCommand are assumed
@@ -179,7 +174,7 @@ public class FightCommandController : MonoBehaviour
 
         // The loop above has just set the retreat button from the current order; it stays enabled
         // only from turn 6.
-        SetButton(armyControl.Find("General/Back").GetComponent<Button>(), armyControl.Find("General/Back").GetComponent<Button>().interactable && FightLogic.CurrentFight.Turn >= 6, GeryBtnBg);
+        SetButton(armyControl.Find("General/Back").GetComponent<Button>(), armyControl.Find("General/Back").GetComponent<Button>().interactable && FightLogic.CurrentFight.Turn >= GameParams.FIGHT_FLEE_TURNS, GeryBtnBg);
 
         _strategy.Find("TotalPoint").GetComponent<Text>().text = GameData.GetText(10253) + FightLogic.CurrentFight.PlayerArmy.StrategyPoint;
         _btnStrategy.Find("Text").GetComponent<Text>().text = GameData.GetText(10253) + FightLogic.CurrentFight.PlayerArmy.StrategyPoint;
@@ -304,8 +299,7 @@ public class FightCommandController : MonoBehaviour
         }
         else
         {
-            var units = FightLogic.CurrentFight.PlayerArmy.Units.Where(u => u.Type == unitType);
-            foreach (var unit in units)
+            foreach (var unit in FightLogic.CurrentFight.PlayerArmy.Units.Where(u => u.Type == unitType))
             {
                 unit.Command = command;
             }
@@ -316,8 +310,7 @@ public class FightCommandController : MonoBehaviour
     public void SendStrategy(string strategy)
     {
         HideStrategy();
-        var fightStrategy = (FightStrategy)int.Parse(strategy);
-        FightArmyLogic.UseStrategy(FightLogic.CurrentFight.PlayerArmy, fightStrategy);
+        FightArmyLogic.UseStrategy(FightLogic.CurrentFight.PlayerArmy, (FightStrategy)int.Parse(strategy));
         FightScene.FightCtrl.Resume();
     }
 

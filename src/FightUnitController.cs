@@ -138,7 +138,7 @@ public class FightUnitController : MonoBehaviour
                     Vector2 targetPosition = FightScene.GetFightFieldPosition(this.CurrentFightUnit.TargetLocation);
                     // Moves 120 units per second, plus 50% per FightSpeed step; within 1 unit it
                     // snaps to the target so it cannot stall short of it.
-                    this.transform.localPosition = Vector2.MoveTowards(this.transform.localPosition, targetPosition, 120 * (1 + GameInstance.FightSpeed * 0.5f) * Time.deltaTime);
+                    this.transform.localPosition = Vector2.MoveTowards(this.transform.localPosition, targetPosition, GameParams.FIGHT_UNIT_MOVE_SPEED * (1 + GameInstance.FightSpeed * 0.5f) * Time.deltaTime);
                     if (Vector2.Distance(this.transform.localPosition, targetPosition) < 1)
                     {
                         this.transform.localPosition = targetPosition;
@@ -175,15 +175,12 @@ public class FightUnitController : MonoBehaviour
     {
         this.gameObject.SetActive(true);
         this.CurrentFightUnit = unit;
-        string name = unit.Type.ToString();
-        bool ai = unit.FightArmy.BattleArmy.Corps.IsAI;
-        int aiNum = ai ? 2 : 1;
-        this._moveSprites = AlleriaUnity.LoadAll<Sprite>("Fight/" + name + aiNum, true);
+        int aiNum = unit.FightArmy.BattleArmy.Corps.IsAI ? 2 : 1;
+        this._moveSprites = AlleriaUnity.LoadAll<Sprite>("Fight/" + unit.Type.ToString() + aiNum, true);
         this.transform.localPosition = FightScene.GetFightFieldPosition(unit.Location);
         this._star.gameObject.SetActive(unit.Type == FightUnitType.zhujiang);
         this._prepare.gameObject.SetActive(false);
         this._changeAnimation();
-        float gap = Mathf.Abs(this._amountBack.localPosition.x);
     }
 
     void _attack()
@@ -203,8 +200,7 @@ public class FightUnitController : MonoBehaviour
         {
             this._done(false, false);
             this._audio.PlayOneShot(AlleriaUnity.Load<AudioClip>("Fight/Fire"));
-            GameObject go = AlleriaUnity.Instantiate("Fight/FightArrow", this.transform.parent);
-            go.GetComponent<BulletController>().FireArrow(this.CurrentFightUnit, this._next);
+            AlleriaUnity.Instantiate("Fight/FightArrow", this.transform.parent).GetComponent<BulletController>().FireArrow(this.CurrentFightUnit, this._next);
         }
         else
         {
@@ -215,8 +211,7 @@ public class FightUnitController : MonoBehaviour
     {
         this.CurrentFightUnit.Status = FightUnitStatus.Idle;
         this._audio.PlayOneShot(AlleriaUnity.Load<AudioClip>("Fight/Fire"));
-        GameObject go = AlleriaUnity.Instantiate("Fight/FightBomb", this.transform.parent);
-        go.GetComponent<BulletController>().FireBomb(this.CurrentFightUnit);
+        AlleriaUnity.Instantiate("Fight/FightBomb", this.transform.parent).GetComponent<BulletController>().FireBomb(this.CurrentFightUnit);
     }
 
     /// <summary>
@@ -232,7 +227,7 @@ public class FightUnitController : MonoBehaviour
             {
                 // Player delay shrinks 0.2s per FightSpeed step from 0.5s, so speed 2 gives 0.1s;
                 // AI and no-wait cases use 0.1s.
-                float delay = (nowait || this.CurrentFightUnit.FightArmy.BattleArmy.Corps.IsAI) ? 0.1f : 0.5f - GameInstance.FightSpeed * 2 * 0.1f;
+                float delay = (nowait || this.CurrentFightUnit.FightArmy.BattleArmy.Corps.IsAI) ? GameParams.FIGHT_UNIT_GAP_TIME_AI : GameParams.FIGHT_UNIT_GAP_TIME_PLAYER - GameInstance.FightSpeed * 2 * 0.1f;
                 AlleriaUnity.Invoke(this, this._next, delay);
             }
         }
