@@ -68,7 +68,7 @@ public class ConfirmBoxController : MonoBehaviour
     }
 
 
-    public void Show(string message, Action yesCallback, bool hideCance, Action noCallback = null)
+    public void Show(string message, Action yesCallback, bool hideCancel, Action noCallback = null)
     {
         transform.Find("Message").GetComponent<Text>().text = message;
         transform.Find("Message").GetComponent<Text>().text = transform.Find("Message").GetComponent<Text>().text.Replace("\\n", "\n");
@@ -85,7 +85,7 @@ public class ConfirmBoxController : MonoBehaviour
         iTweenHelper.ScaleFrom(gameObject, new Vector3(0.5f, 0.5f, 1f), 0.6f, 0f, false, iTween.EaseType.easeOutCubic);
         GameUI.PlaySound(gameObject, "Common/ButtonEnter");
 
-        if (hideCance)
+        if (hideCancel)
         {
             _noBtn.gameObject.SetActive(false);
             // With Cancel hidden, Yes moves to x 0, keeping its y and z.

@@ -30,12 +30,12 @@ public class GameMenuManage
     /// Only one tip panel is shown at a time, so a new tip while one is open reuses it and replaces
     /// its text and callback; a closed one is not reused.
     /// </summary>
-    public void SetNewTip(string tipdata, string benname, Action callback, string cancelName = null)
+    public void SetNewTip(string tipdata, string btnName, Action callback, string cancelName = null)
     {
         GameObject Obj = AlleriaUnity.GetCanvas;
         if (tipMenu != null && tipMenu.gameObject.activeSelf)
         {
-            tipMenu.Init(tipdata, benname, callback,cancelName);
+            tipMenu.Init(tipdata, btnName, callback,cancelName);
         }
         else if (Obj != null)
         {
@@ -46,7 +46,7 @@ public class GameMenuManage
             RectTransform rect = tipMenu.GetComponent<RectTransform>();
             rect.sizeDelta = Vector2.zero;
             rect.anchoredPosition = Vector2.zero;
-            tipMenu.Init(tipdata, benname, callback, cancelName);
+            tipMenu.Init(tipdata, btnName, callback, cancelName);
         }
     }
 

@@ -40,14 +40,14 @@ public static class GameUI
     /// <summary>
     /// 是否第一次进入
     /// </summary>
-    private static bool fistEntry = true;
+    private static bool firstEntry = true;
     #endregion
 
     //初始化屏幕
     public static void InitGameUI()
     {
         // The resolution is set only on the first call; later calls do nothing.
-        if (fistEntry)
+        if (firstEntry)
         {
             // Both branches do the same thing, so mobile and desktop both end up full screen.
             if (Application.isMobilePlatform)
@@ -58,7 +58,7 @@ public static class GameUI
             {
                 SetScreenResolution(ScreenMode.FullScreen);
             }
-            fistEntry = false;
+            firstEntry = false;
         }
     }
     /// <summary>
@@ -220,7 +220,7 @@ public static class GameUI
     /// 显示自定义提示框
     /// </summary>
     /// <param name="message"></param>
-    public static void ShowConfirmBox(string message, System.Action yes, System.Action no = null, Sprite image = null, bool hideCance = false)
+    public static void ShowConfirmBox(string message, System.Action yes, System.Action no = null, Sprite image = null, bool hideCancel = false)
     {
         var oCanvas = GetCurrentRootUI();
 
@@ -229,7 +229,7 @@ public static class GameUI
             // Instantiate returns null if the prefab is missing, and GetComponent then throws.
             GameObject confirmObj = AlleriaUnity.Instantiate<GameObject>("Common/ConfirmBox", oCanvas);
             confirmObj.GetComponent<ConfirmBoxController>().Image = image;
-            confirmObj.GetComponent<ConfirmBoxController>().Show(message, yes, hideCance, no);
+            confirmObj.GetComponent<ConfirmBoxController>().Show(message, yes, hideCancel, no);
         }
     }
     //武将详情
@@ -472,9 +472,9 @@ public static class GameUI
     /// <summary>
     /// 获取装备图标
     /// </summary>
-    /// <param name="euipment"></param>
+    /// <param name="equipment"></param>
     /// <returns></returns>
-    public static Sprite GetEquipmentImage(Equipment euipment)
+    public static Sprite GetEquipmentImage(Equipment equipment)
     {
         return null;
     }

@@ -21,7 +21,7 @@ public class ResultFrame : MonoBehaviour
     private string framePath2 = string.Empty;       //可供选择的序列帧存储路径，不设置则使用framePath
     private readonly float speed = 0.3f;//序列帧播放速度
 
-    private Image GetIamge
+    private Image GetImage
     {
         get
         {
@@ -46,16 +46,16 @@ public class ResultFrame : MonoBehaviour
         framePath = path;
         framePath2 = path2;
         index = 0;//序列号置零
-        InitFram();
+        InitFrame();
         SetImageSize();
         // With no frames found the sprite is cleared and Update does not animate.
         if (allFrame.Length > 0)
         {
-            GetIamge.sprite = allFrame[index];//设置图片
+            GetImage.sprite = allFrame[index];//设置图片
         }
         else
         {
-            GetIamge.sprite = null;
+            GetImage.sprite = null;
         }
         StartTime = Time.time;
     }
@@ -68,7 +68,7 @@ public class ResultFrame : MonoBehaviour
     /// allFrame is loaded only when null, so a second SetFrame call while enabled keeps the earlier
     /// frames and ignores the new path.
     /// </summary>
-    void InitFram()
+    void InitFrame()
     {
         if (allFrame == null)
         {
@@ -99,15 +99,15 @@ public class ResultFrame : MonoBehaviour
                 }
                 else
                 {
-                    bool canAdd = false;
+                    bool alreadyListed = false;
                     for (int j = 0; j < actionList.Count; j++)
                     {
                         if (actionList[j].Equals(name[0]))
                         {
-                            canAdd = true;
+                            alreadyListed = true;
                         }
                     }
-                    if (!canAdd)
+                    if (!alreadyListed)
                     {
                         actionList.Add(name[0]);
                     }
@@ -149,7 +149,7 @@ public class ResultFrame : MonoBehaviour
         {
             // Wraps to frame 0 after the last one; at 0.3 s per frame, 4 frames loop every 1.2 s.
             index = index == allFrame.Length - 1 ? 0 : index + 1;
-            GetIamge.sprite = allFrame[index];
+            GetImage.sprite = allFrame[index];
             StartTime = Time.time;
         }
     }
@@ -162,7 +162,7 @@ public class ResultFrame : MonoBehaviour
         {
             if (_imageRectTransform == null)
             {
-                _imageRectTransform = GetIamge.GetComponent<RectTransform>();
+                _imageRectTransform = GetImage.GetComponent<RectTransform>();
             }
             return _imageRectTransform;
         }

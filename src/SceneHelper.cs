@@ -25,13 +25,13 @@ public static class SceneHelper
         _loadedScene = new List<string>();
     }
 
-    public static void PreloadScene(string name, bool signleOrAddtive = true )
+    public static void PreloadScene(string name, bool singleOrAdditive = true )
     {
         // Skips scenes already preloading or already switched to, so each scene is loaded at most
         // once through this path.
         if (!_sceneLoaders.ContainsKey(name) && !_loadedScene.Contains(name))
         {
-            AsyncOperation loader = SceneManager.LoadSceneAsync(name, signleOrAddtive ? LoadSceneMode.Single : LoadSceneMode.Additive);
+            AsyncOperation loader = SceneManager.LoadSceneAsync(name, singleOrAdditive ? LoadSceneMode.Single : LoadSceneMode.Additive);
             // Holds the load before activation so switching later is quick.
             loader.allowSceneActivation = false;
 
@@ -43,7 +43,7 @@ public static class SceneHelper
     /// <summary>
     /// 切换场景.
     /// </summary>
-    public static void ToScene(string name, bool signleOrAddtive = true)
+    public static void ToScene(string name, bool singleOrAdditive = true)
     {
         if (_sceneLoaders.ContainsKey(name))
         {
@@ -60,7 +60,7 @@ public static class SceneHelper
         {
             // The mode applies only to the direct load; a preloaded scene keeps the mode it was
             // preloaded with.
-            SceneManager.LoadScene(name, signleOrAddtive ? LoadSceneMode.Single : LoadSceneMode.Additive);
+            SceneManager.LoadScene(name, singleOrAdditive ? LoadSceneMode.Single : LoadSceneMode.Additive);
         }
 
         // Once recorded here, PreloadScene ignores the name; Unload does not remove it.

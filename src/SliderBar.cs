@@ -61,16 +61,16 @@ public class SliderBar : MonoBehaviour
         int old = CurrentValue;
         // Rounds the position up to a whole step, capped at MaxValue. With Step 10, 3.2 becomes
         // 40.
-        int vaule = (int)Math.Min(Math.Ceiling(scrollValue) * Step, MaxValue);
+        int newValue = (int)Math.Min(Math.Ceiling(scrollValue) * Step, MaxValue);
         // The handler gets the old and proposed values and returns the one to keep, so it can veto
         // or adjust.
         if (ValueChange != null)
         {
-            CurrentValue = ValueChange(this, old, vaule);
+            CurrentValue = ValueChange(this, old, newValue);
         }
         else
         {
-            CurrentValue = vaule;
+            CurrentValue = newValue;
         }
 
         _txtCurrent.text = CurrentValue.ToString();

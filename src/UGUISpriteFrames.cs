@@ -22,8 +22,8 @@ public class UGUISpriteFrames
         Array = new Sprite[4];
     }
 
-    public void CustomArray(int index)
+    public void CustomArray(int length)
     {
-        Array = new Sprite[index];
+        Array = new Sprite[length];
     }
 }

@@ -312,9 +312,9 @@ public static class iTweenHelper
         iTween.MoveAdd(go, args);
     }
 
-    public static void LocalMoveTo(this GameObject go, Vector3 targetPostion, float time = 0.6f, float delay = 0f, bool pingpong = false, iTween.EaseType easetype = iTween.EaseType.easeOutCubic)
+    public static void LocalMoveTo(this GameObject go, Vector3 targetPosition, float time = 0.6f, float delay = 0f, bool pingpong = false, iTween.EaseType easetype = iTween.EaseType.easeOutCubic)
     {
-        Hashtable args = iTween.Hash("position", targetPostion, "time", time, "delay", delay, "islocal", true, "easetype", easetype);
+        Hashtable args = iTween.Hash("position", targetPosition, "time", time, "delay", delay, "islocal", true, "easetype", easetype);
         if (pingpong)
         {
             args.Add("looptype", iTween.LoopType.pingPong);
@@ -324,9 +324,9 @@ public static class iTweenHelper
         iTween.MoveTo(go, args);
     }
 
-    public static void LocalMoveFrom(this GameObject go, Vector3 targetPostion, float time = 0.6f, float delay = 0f, bool pingpong = false, iTween.EaseType easetype = iTween.EaseType.easeOutCubic)
+    public static void LocalMoveFrom(this GameObject go, Vector3 targetPosition, float time = 0.6f, float delay = 0f, bool pingpong = false, iTween.EaseType easetype = iTween.EaseType.easeOutCubic)
     {
-        Hashtable args = iTween.Hash("position", targetPostion, "time", time, "delay", delay, "islocal", true, "easetype", easetype);
+        Hashtable args = iTween.Hash("position", targetPosition, "time", time, "delay", delay, "islocal", true, "easetype", easetype);
         if (pingpong)
         {
             args.Add("looptype", iTween.LoopType.pingPong);
@@ -422,7 +422,7 @@ public static class iTweenHelper
         iTween.FadeFrom(mask, args);
     }
 
-    private static GameObject _addUIMask(GameObject parent, float time, bool isDestry = true)
+    private static GameObject _addUIMask(GameObject parent, float time, bool isDestroy = true)
     {
         GameObject goMask = new GameObject("iTweenMask");
         goMask.AddComponent(typeof(CanvasRenderer));
@@ -437,7 +437,7 @@ public static class iTweenHelper
         // parent's rect.
         goMask.GetComponent<RectTransform>().sizeDelta = parents.sizeDelta;
 
-        if (isDestry)
+        if (isDestroy)
         {
             // Destroyed slightly after the fade so the last frame of the fade is not cut off.
             GameObject.Destroy(goMask, time + 0.1f);
