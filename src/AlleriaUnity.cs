@@ -94,8 +94,7 @@ public static partial class AlleriaUnity
             return null;
         }
 
-        var obj = Object.Instantiate<T>(original);
-        return obj;
+        return Object.Instantiate<T>(original);
     }
    
     public static T Instantiate<T>(String name, Transform parent) where T : Object
@@ -239,7 +238,7 @@ public static partial class AlleriaUnity
     }
     public static GameObject InstantiateObj(GameObject obj, GameObject parent)
     {
-        GameObject item = (GameObject)UnityEngine.Object.Instantiate(obj);
+        GameObject item = UnityEngine.Object.Instantiate(obj);
        
         // Setting parent this way keeps the world position, which the next lines then override
         // with local values.
@@ -280,8 +279,7 @@ public static partial class AlleriaUnity
         DateTime dtCurrentTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
         // Inverse of GetDataTime: a local DateTime becomes milliseconds since the local-time
         // epoch.
-        long cha = (long)(dataTime - dtCurrentTime).TotalMilliseconds;
-        return cha;
+        return (long)(dataTime - dtCurrentTime).TotalMilliseconds;
     }
 
 
@@ -292,16 +290,14 @@ public static partial class AlleriaUnity
         {
             // Returns only one object tagged "Canvas"; which one it is when there are several is
             // not defined.
-            GameObject oCanvas = GameObject.FindGameObjectWithTag("Canvas");
-            return oCanvas;
+            return GameObject.FindGameObjectWithTag("Canvas");
         }
     }
     public static GameObject[] GetCanvasList
     {
         get
         {
-            GameObject[] oCanvas = GameObject.FindGameObjectsWithTag("Canvas");
-            return oCanvas;
+            return GameObject.FindGameObjectsWithTag("Canvas");
         }
     }
     #endregion

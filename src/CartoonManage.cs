@@ -46,8 +46,7 @@ public class CartoonManage : MonoBehaviour {
         // is the last one in NextCartoon.
         for (int i = 1; i <= 7; i++)
         {
-            Sprite temp = AlleriaUnity.Load<Sprite>("Cartoon/"+i);
-            spritesList.Add(temp);
+            spritesList.Add(AlleriaUnity.Load<Sprite>("Cartoon/"+i));
         }
 
         Hashtable table = new Hashtable();

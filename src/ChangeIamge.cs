@@ -77,24 +77,24 @@ public class ChangeIamge
 					{
 						// The true argument includes inactive children, so hidden panels are
 						// swapped too.
-						var Image = canvasList[ i ].GetComponentsInChildren<Image>(true);
-						for( int j = 0; j < Image.Length; ++j )
+						var images = canvasList[ i ].GetComponentsInChildren<Image>(true);
+						for( int j = 0; j < images.Length; ++j )
 						{
-							if( null == (Sprite)(Image[ j ].sprite) )
+							if( null == images[ j ].sprite )
 								continue;
 
 
-							if( ((Sprite)(Image[ j ].sprite)).name.Equals( "bg_control" ) )
+							if( images[ j ].sprite.name.Equals( "bg_control" ) )
 							{
-								Image[ j ].sprite = Getbg_control_ios;
+								images[ j ].sprite = Getbg_control_ios;
 							}
-							else if( ((Sprite)(Image[ j ].sprite)).name.Equals( "bg_info" ) )
+							else if( images[ j ].sprite.name.Equals( "bg_info" ) )
 							{
-								Image[ j ].sprite = Getbg_info_ios;
+								images[ j ].sprite = Getbg_info_ios;
 							}
-							else if( ((Sprite)(Image[ j ].sprite)).name.Equals( "bt_setting" ) )
+							else if( images[ j ].sprite.name.Equals( "bt_setting" ) )
 							{
-								Image[ j ].sprite = Getbt_setting_ios;
+								images[ j ].sprite = Getbt_setting_ios;
 							}
 						}
 					}

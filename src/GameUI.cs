@@ -239,8 +239,8 @@ public static class GameUI
 
         if (oCanvas != null)
         {
-            GameObject confirmObj = AlleriaUnity.Instantiate<GameObject>("Common/GeneralDetail", oCanvas);
-            confirmObj.GetComponent<GeneralDetail>().Show(general);
+            GameObject detailObj = AlleriaUnity.Instantiate<GameObject>("Common/GeneralDetail", oCanvas);
+            detailObj.GetComponent<GeneralDetail>().Show(general);
         }
     }
 
@@ -253,9 +253,8 @@ public static class GameUI
 
         if (oCanvas != null)
         {
-            GameObject loadButton = AlleriaUnity.Instantiate<GameObject>("Title/palSave", oCanvas);
-            SaveSelectController ctrl = loadButton.GetComponent<SaveSelectController>();
-            ctrl.Show(SaveSelectController.Usage.Load);
+            GameObject savePanel = AlleriaUnity.Instantiate<GameObject>("Title/palSave", oCanvas);
+            savePanel.GetComponent<SaveSelectController>().Show(SaveSelectController.Usage.Load);
         }
     }
 
@@ -311,7 +310,7 @@ public static class GameUI
         }
         // The panel starts one screen away on the side opposite direction, then slides to
         // destination.
-        go.transform.localPosition = (Vector3)_getMoveDestination(destination, -direction);
+        go.transform.localPosition = _getMoveDestination(destination, -direction);
         go.SetActive(true);
         iTweenHelper.LocalMoveTo(go, destination, 0.5F, 0F, false, iTween.EaseType.easeOutCubic);
     }
@@ -396,8 +395,7 @@ public static class GameUI
         Canvas screenCover = Object.FindObjectsOfType<Canvas>().LastOrDefault();
         if (screenCover != null)
         {
-            GameObject go = screenCover.gameObject;
-            iTweenHelper.UIFadeIn(go, 1f, 0);
+            iTweenHelper.UIFadeIn(screenCover.gameObject, 1f, 0);
         }
     }
     static void _loadNewScene(object name)

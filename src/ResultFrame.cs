@@ -207,11 +207,9 @@ public class GenericSingleton<T> where T : class
                 {
                     if (_instance == null)
                     {
-                        System.Type t = typeof(T);
-
                         // Looks for a parameterless constructor, private or public; it throws if T
                         // has none.
-                        System.Reflection.ConstructorInfo ci = t.GetConstructor(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance, null, new System.Type[0], new System.Reflection.ParameterModifier[0]);
+                        System.Reflection.ConstructorInfo ci = typeof(T).GetConstructor(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance, null, new System.Type[0], new System.Reflection.ParameterModifier[0]);
                         _instance = (T)ci.Invoke(new object[0]);
                     }
                 }

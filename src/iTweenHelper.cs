@@ -68,8 +68,7 @@ public static class iTweenHelper
     /// </summary>
     public static void AttachiTweenStartEvent(this GameObject go, Action callback)
     {
-        iTweenEvent eve = new iTweenEvent() {EventAction = callback };
-        _addEventCore(go, eve, _startEvents);
+        _addEventCore(go, new iTweenEvent() {EventAction = callback }, _startEvents);
     }
 
     /// <summary>
@@ -77,8 +76,7 @@ public static class iTweenHelper
     /// </summary>
     public static void AttachiTweenStartEvent(this GameObject go, Action<System.Object> callback, System.Object param)
     {
-        iTweenEvent eve = new iTweenEvent() { EventActionWithParam = callback, Param = param };
-        _addEventCore(go, eve, _startEvents);
+        _addEventCore(go, new iTweenEvent() { EventActionWithParam = callback, Param = param }, _startEvents);
     }
 
     /// <summary>
@@ -86,8 +84,7 @@ public static class iTweenHelper
     /// </summary>
     public static void AttachiTweenUpdateEvent(this GameObject go, Action callback)
     {
-        iTweenEvent eve = new iTweenEvent() { EventAction = callback };
-        _addEventCore(go, eve, _updateEvents);
+        _addEventCore(go, new iTweenEvent() { EventAction = callback }, _updateEvents);
     }
 
     /// <summary>
@@ -95,8 +92,7 @@ public static class iTweenHelper
     /// </summary>
     public static void AttachiTweenUpdateEvent(this GameObject go, Action<System.Object> callback, System.Object param)
     {
-        iTweenEvent eve = new iTweenEvent() { EventActionWithParam = callback, Param = param };
-        _addEventCore(go, eve, _updateEvents);
+        _addEventCore(go, new iTweenEvent() { EventActionWithParam = callback, Param = param }, _updateEvents);
     }
 
     /// <summary>
@@ -104,8 +100,7 @@ public static class iTweenHelper
     /// </summary>
     public static void AttachiTweenCompleteEvent(this GameObject go, Action callback)
     {
-        iTweenEvent eve = new iTweenEvent() { EventAction = callback };
-        _addEventCore(go, eve, _completeEvents);
+        _addEventCore(go, new iTweenEvent() { EventAction = callback }, _completeEvents);
     }
 
     /// <summary>
@@ -113,8 +108,7 @@ public static class iTweenHelper
     /// </summary>
     public static void AttachiTweenCompleteEvent(this GameObject go, Action<System.Object> callback, System.Object param)
     {
-        iTweenEvent eve = new iTweenEvent() { EventActionWithParam = callback, Param = param };
-        _addEventCore(go, eve, _completeEvents);
+        _addEventCore(go, new iTweenEvent() { EventActionWithParam = callback, Param = param }, _completeEvents);
     }
 
     /// <summary>
@@ -432,10 +426,9 @@ public static class iTweenHelper
         goMask.transform.SetParent(parent.transform, false);
 
         //设置大小保持一致
-        RectTransform parents = parent.GetComponent<RectTransform>();
         // Needs a RectTransform on the parent; matching sizeDelta makes the mask cover the
         // parent's rect.
-        goMask.GetComponent<RectTransform>().sizeDelta = parents.sizeDelta;
+        goMask.GetComponent<RectTransform>().sizeDelta = parent.GetComponent<RectTransform>().sizeDelta;
 
         if (isDestroy)
         {
