@@ -208,7 +208,7 @@ public static partial class AlleriaUnity
         obj.SetActive(!obj.activeSelf);
     }
    
-    public static void SetActiveWithChiidren(this GameObject gameObject, bool active)
+    public static void SetActiveWithChildren(this GameObject gameObject, bool active)
     {
         // Only direct children are touched; deeper descendants keep their own active flag.
         for (int i = 0; i < gameObject.transform.childCount; i++)
@@ -269,17 +269,17 @@ public static partial class AlleriaUnity
     }
     public static string GetAddDayTime(int day, long unixTime)
     {
-        DateTime dtCurrentTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-        DateTime dtAddTime = dtCurrentTime.AddMilliseconds(unixTime).AddDays(day);
+        DateTime dtEpoch = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
+        DateTime dtAddTime = dtEpoch.AddMilliseconds(unixTime).AddDays(day);
         return dtAddTime.ToString("yyyy/MM/dd HH:mm:ss");
     }
     //可读时间 转unity时间戳
-    public static long GetUnixTime(DateTime dataTime)
+    public static long GetUnixTime(DateTime dateTime)
     {
-        DateTime dtCurrentTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
+        DateTime dtEpoch = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
         // Inverse of GetDataTime: a local DateTime becomes milliseconds since the local-time
         // epoch.
-        return (long)(dataTime - dtCurrentTime).TotalMilliseconds;
+        return (long)(dateTime - dtEpoch).TotalMilliseconds;
     }
 
 

@@ -124,7 +124,7 @@ public class DominationController : MonoBehaviour
 
     void _hide()
     {
-        AlleriaUnity.SetActiveWithChiidren(gameObject, false);
+        AlleriaUnity.SetActiveWithChildren(gameObject, false);
     }
 
 

@@ -53,7 +53,7 @@ public class ResultController : MonoBehaviour {
 	}
 
 	public void Hide() {
-		AlleriaUnity.SetActiveWithChiidren(gameObject, false);
+		AlleriaUnity.SetActiveWithChildren(gameObject, false);
 	}
 
 	public void ShowMessage(string message, Action nextAction) {
