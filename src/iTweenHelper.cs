@@ -68,8 +68,7 @@ public static class iTweenHelper
     /// </summary>
     public static void AttachiTweenStartEvent(this GameObject go, Action callback)
     {
-        iTweenEvent eve = new iTweenEvent() {EventAction = callback };
-        _addEventCore(go, eve, _startEvents);
+        _addEventCore(go, new iTweenEvent() {EventAction = callback }, _startEvents);
     }
 
     /// <summary>
@@ -77,8 +76,7 @@ public static class iTweenHelper
     /// </summary>
     public static void AttachiTweenStartEvent(this GameObject go, Action<System.Object> callback, System.Object param)
     {
-        iTweenEvent eve = new iTweenEvent() { EventActionWithParam = callback, Param = param };
-        _addEventCore(go, eve, _startEvents);
+        _addEventCore(go, new iTweenEvent() { EventActionWithParam = callback, Param = param }, _startEvents);
     }
 
     /// <summary>
@@ -86,8 +84,7 @@ public static class iTweenHelper
     /// </summary>
     public static void AttachiTweenUpdateEvent(this GameObject go, Action callback)
     {
-        iTweenEvent eve = new iTweenEvent() { EventAction = callback };
-        _addEventCore(go, eve, _updateEvents);
+        _addEventCore(go, new iTweenEvent() { EventAction = callback }, _updateEvents);
     }
 
     /// <summary>
@@ -95,8 +92,7 @@ public static class iTweenHelper
     /// </summary>
     public static void AttachiTweenUpdateEvent(this GameObject go, Action<System.Object> callback, System.Object param)
     {
-        iTweenEvent eve = new iTweenEvent() { EventActionWithParam = callback, Param = param };
-        _addEventCore(go, eve, _updateEvents);
+        _addEventCore(go, new iTweenEvent() { EventActionWithParam = callback, Param = param }, _updateEvents);
     }
 
     /// <summary>
@@ -104,8 +100,7 @@ public static class iTweenHelper
     /// </summary>
     public static void AttachiTweenCompleteEvent(this GameObject go, Action callback)
     {
-        iTweenEvent eve = new iTweenEvent() { EventAction = callback };
-        _addEventCore(go, eve, _completeEvents);
+        _addEventCore(go, new iTweenEvent() { EventAction = callback }, _completeEvents);
     }
 
     /// <summary>
@@ -113,8 +108,7 @@ public static class iTweenHelper
     /// </summary>
     public static void AttachiTweenCompleteEvent(this GameObject go, Action<System.Object> callback, System.Object param)
     {
-        iTweenEvent eve = new iTweenEvent() { EventActionWithParam = callback, Param = param };
-        _addEventCore(go, eve, _completeEvents);
+        _addEventCore(go, new iTweenEvent() { EventActionWithParam = callback, Param = param }, _completeEvents);
     }
 
     /// <summary>
@@ -312,9 +306,9 @@ public static class iTweenHelper
         iTween.MoveAdd(go, args);
     }
 
-    public static void LocalMoveTo(this GameObject go, Vector3 targetPostion, float time = 0.6f, float delay = 0f, bool pingpong = false, iTween.EaseType easetype = iTween.EaseType.easeOutCubic)
+    public static void LocalMoveTo(this GameObject go, Vector3 targetPosition, float time = 0.6f, float delay = 0f, bool pingpong = false, iTween.EaseType easetype = iTween.EaseType.easeOutCubic)
     {
-        Hashtable args = iTween.Hash("position", targetPostion, "time", time, "delay", delay, "islocal", true, "easetype", easetype);
+        Hashtable args = iTween.Hash("position", targetPosition, "time", time, "delay", delay, "islocal", true, "easetype", easetype);
         if (pingpong)
         {
             args.Add("looptype", iTween.LoopType.pingPong);
@@ -324,9 +318,9 @@ public static class iTweenHelper
         iTween.MoveTo(go, args);
     }
 
-    public static void LocalMoveFrom(this GameObject go, Vector3 targetPostion, float time = 0.6f, float delay = 0f, bool pingpong = false, iTween.EaseType easetype = iTween.EaseType.easeOutCubic)
+    public static void LocalMoveFrom(this GameObject go, Vector3 targetPosition, float time = 0.6f, float delay = 0f, bool pingpong = false, iTween.EaseType easetype = iTween.EaseType.easeOutCubic)
     {
-        Hashtable args = iTween.Hash("position", targetPostion, "time", time, "delay", delay, "islocal", true, "easetype", easetype);
+        Hashtable args = iTween.Hash("position", targetPosition, "time", time, "delay", delay, "islocal", true, "easetype", easetype);
         if (pingpong)
         {
             args.Add("looptype", iTween.LoopType.pingPong);
@@ -422,7 +416,7 @@ public static class iTweenHelper
         iTween.FadeFrom(mask, args);
     }
 
-    private static GameObject _addUIMask(GameObject parent, float time, bool isDestry = true)
+    private static GameObject _addUIMask(GameObject parent, float time, bool isDestroy = true)
     {
         GameObject goMask = new GameObject("iTweenMask");
         goMask.AddComponent(typeof(CanvasRenderer));
@@ -432,12 +426,11 @@ public static class iTweenHelper
         goMask.transform.SetParent(parent.transform, false);
 
         //设置大小保持一致
-        RectTransform parents = parent.GetComponent<RectTransform>();
         // Needs a RectTransform on the parent; matching sizeDelta makes the mask cover the
         // parent's rect.
-        goMask.GetComponent<RectTransform>().sizeDelta = parents.sizeDelta;
+        goMask.GetComponent<RectTransform>().sizeDelta = parent.GetComponent<RectTransform>().sizeDelta;
 
-        if (isDestry)
+        if (isDestroy)
         {
             // Destroyed slightly after the fade so the last frame of the fade is not cut off.
             GameObject.Destroy(goMask, time + 0.1f);
