@@ -134,7 +134,7 @@ public class CitiesController : MonoBehaviour
             {
                 // Order 10 is a scout: the city info is shown and selection stays active instead
                 // of finishing the command.
-                if (this._curentCommand.Order.Id == 10)
+                if ((OrdersType)this._curentCommand.Order.Id == OrdersType.ORDER_ZHENCHA)
                 {
                     this._main.UpdateHelp(GameData.GetText(10277), this._showScout);
                     this._domination.ShowInfo(city);
@@ -209,7 +209,7 @@ public class CitiesController : MonoBehaviour
             cityGo.GetComponent<Button>().interactable = ctrl.IsSelectable;
         }
 
-        if (command.Order.Id == 10)
+        if ((OrdersType)command.Order.Id == OrdersType.ORDER_ZHENCHA)
         {
             this._main.UpdateHelp(GameData.GetText(10276), this._exitScout);
         }

@@ -80,7 +80,7 @@ public class DominationController : MonoBehaviour
         if (Input.GetMouseButtonDown(1) && Enabled)
         {
             // Ready For Selecting City, Press Right button to move to base city selection
-            if (TargetCommand != null && TargetCommand.Order.Id == 10)
+            if (TargetCommand != null && (OrdersType)TargetCommand.Order.Id == OrdersType.ORDER_ZHENCHA)
             {
                 Hide();
                 _cities.StartSelectForCommand(TargetCommand);
@@ -325,7 +325,7 @@ public class DominationController : MonoBehaviour
                 var hasResult = TargetCommand.Result != null;
                 // For order 6, the result dialog opens only when Result is a GeneralResource. Any
                 // other result just advances.
-                if (TargetCommand.Order.Id == 6)
+                if ((OrdersType)TargetCommand.Order.Id == OrdersType.ORDER_SEARCH)
                     hasResult = TargetCommand.Result is GeneralResource;
                 if (hasResult)
                 {

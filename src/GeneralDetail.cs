@@ -74,8 +74,8 @@ public class GeneralDetail : MonoBehaviour
         Identify.text = general.IsKing ? GameData.GetText(10295) : GameData.GetText(10296);
         // The level is shown against a fixed cap of 12, and experience against a fixed cap of
         // 99900.
-        Level.text = string.Format("{0}/{1}", general.Level, 12);
-        Exp.text = string.Format("{0}/{1}", general.Experience, 99900);
+        Level.text = string.Format("{0}/{1}", general.Level, GameParams.GENERAL_MAX_LEVEL);
+        Exp.text = string.Format("{0}/{1}", general.Experience, GameParams.GENERAL_MAX_EXPERIENCE);
         GeneralTitle.text = general.IsSuper ? GameData.GetText(10297) : GameData.GetText(10298);
         GeneralType.text = GameData.GetText(10299);
         SkillNode1.SetActive(false);
@@ -97,7 +97,7 @@ public class GeneralDetail : MonoBehaviour
         Loyal.text = general.IsKing ? "--" : general.Loyal.ToString();
         LoyalProgress.fillAmount = general.IsKing ? 1f : general.Loyal / 100f;
         // The army maximum is a fixed 1000 with a full bar, whatever the general's army is.
-        ArmyMax.text = 1000.ToString();
+        ArmyMax.text = GameParams.GENERAL_MAX_ARMY.ToString();
         ArmyMaxProgress.fillAmount = 1f;
 
         WeaponName.text = weapon.Name;

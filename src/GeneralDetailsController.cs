@@ -213,10 +213,9 @@ public class GeneralDetailsController : MonoBehaviour {
     }
     void CreatcurrentGenerals(General _general, int i)
     {
-        Vector2 _topPositon = new Vector2(-37,105);
         // Each row sits HEIGHT units below the previous one, counted from the top slot: row 3
         // lands at y = 105 - 48 * 3 = -39.
-        GameObject obj = AlleriaUnity.Instantiate<GameObject>("Main/objGeneralDetail", ScrollViewcontent,_topPositon+new Vector2(0,-HEIGHT * i), true);
+        GameObject obj = AlleriaUnity.Instantiate<GameObject>("Main/objGeneralDetail", ScrollViewcontent,TOP_POSITION+new Vector2(0,-HEIGHT * i), true);
         GameObject button_face = obj.transform.Find("imgFace").gameObject;
         button_face.name = GENERAL_PREFIX + _general.Id;
         button_face.GetComponent<Image>().sprite = GameUI.GetGeneralImage(_general);
@@ -266,15 +265,13 @@ public class GeneralDetailsController : MonoBehaviour {
 
     void CreatCityHeroNull(int i)
     {
-        Vector2 _topPositon = new Vector2(-37, 105);
-        GameObject obj = AlleriaUnity.Instantiate<GameObject>("Main/GeneralNull", ScrollViewcontent, _topPositon + new Vector2(0, -HEIGHT * i), true);
+        GameObject obj = AlleriaUnity.Instantiate<GameObject>("Main/GeneralNull", ScrollViewcontent, TOP_POSITION + new Vector2(0, -HEIGHT * i), true);
         Text _title = obj.transform.Find("text").GetComponent<Text>();
         _title.text = GameData.GetText(10305);
     }
     void CreatCityTitle(City _city,int i)
     {
-        Vector2 _topPositon = new Vector2(-37, 105);
-        GameObject obj = AlleriaUnity.Instantiate<GameObject>("Main/GeneralTitle", ScrollViewcontent, _topPositon + new Vector2(0, -HEIGHT * i), true);
+        GameObject obj = AlleriaUnity.Instantiate<GameObject>("Main/GeneralTitle", ScrollViewcontent, TOP_POSITION + new Vector2(0, -HEIGHT * i), true);
         Text _title = obj.transform.Find("title").GetComponent<Text>();
            StringBuilder sb = new StringBuilder();
            // Spaces are put between the characters of the city name, so a two-character name

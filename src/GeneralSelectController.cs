@@ -167,8 +167,8 @@ public class GeneralSelectController : MonoBehaviour
                 var slider = button.transform.Find("sliderInt").GetComponent<SliderBar>();
                 // Slider moves in steps of 100 between 0 and 1000, starting at the general's
                 // current army.
-                slider.Step = 100;
-                slider.MaxValue = 1000;
+                slider.Step = GameParams.GENERAL_UNIT_AMOUNT;
+                slider.MaxValue = GameParams.GENERAL_MAX_ARMY;
                 slider.CurrentValue = g.Army;
                 slider.MinValue = 0;
                 slider.ValueChange = _changeGeneralArmy;

@@ -259,7 +259,7 @@ public class Main : MonoBehaviour
             // The index is advanced only after every event of this kingdom has been shown. The 0.6
             // second delay spaces out consecutive AI turns.
             _gamePlay.CurrentKingdomIndex++;
-            Invoke("PlayTurn", 0.6f);
+            Invoke("PlayTurn", GameParams.AI_KINGDOM_WAIT_TIME);
         }
         else
         {

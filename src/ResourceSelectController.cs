@@ -42,7 +42,7 @@ public class ResourceSelectController : MonoBehaviour
         // Each general holds up to 1000 troops, so the free capacity is 1000 times the number of
         // generals minus their current army. For example, 3 generals holding 2500 troops in total
         // leave 500 free. Subtracting the reserve troops gives the room left for recruits.
-        var armyTotalGeneral = gs.Length * 1000 - gs.Sum(g => g.Army);
+        var armyTotalGeneral = gs.Length * GameParams.GENERAL_MAX_ARMY - gs.Sum(g => g.Army);
         var armyTotal = armyTotalGeneral - _currentCommand.CurrentCity.Redif;
         _description.text = string.Format(GameData.GetText(10325), command.NeedArmy);      // 选择需要征兵的数量（募兵最大数量一般为{0}）
         if (armyTotal > 0)
@@ -55,7 +55,7 @@ public class ResourceSelectController : MonoBehaviour
         }
 
         _scrollerBars = new GameObject[1];
-        _addResourceSlider(new Vector3(0, 60), 0, GameData.GetText(10328), command.NeedArmy, 100);  // 兵力
+        _addResourceSlider(new Vector3(0, 60), 0, GameData.GetText(10328), command.NeedArmy, GameParams.GENERAL_UNIT_AMOUNT);  // 兵力
 
         GameUI.MoveIn(gameObject, OriginalPosition, Vector2.left);
     }
@@ -81,7 +81,7 @@ public class ResourceSelectController : MonoBehaviour
             _description.text = string.Format(GameData.GetText(10331), command.Order.Name);      // 请选择用于{0}的金钱数量
             _scrollerBars = new GameObject[1];
             // Order 27 caps the gold slider at 1000 even when the city holds more.
-            int value = command.Order.Id == 27 ? GameMath.Min(command.CurrentCity.Gold, 1000) : command.CurrentCity.Gold;    // 灾后政令包含了特殊情况
+            int value = command.Order.Id == 27 ? GameMath.Min(command.CurrentCity.Gold, GameParams.GENERAL_AWARD_MAX_GOLD) : command.CurrentCity.Gold;    // 灾后政令包含了特殊情况
             _addResourceSlider(new Vector3(0, 60), 0, GameData.GetText(10332), value, 10);          // 金钱
         }
 
@@ -90,7 +90,7 @@ public class ResourceSelectController : MonoBehaviour
             _description.text = string.Format(GameData.GetText(10333), command.Order.Name); // 请选择用于{0}的宝物数量
             _scrollerBars = new GameObject[1];
             // Order 28 caps the treasure slider at 10.
-            int value = command.Order.Id == 28 ? GameMath.Min(command.CurrentCity.Treasure, 10) : command.CurrentCity.Treasure;    // 外交政令包含了特殊情况
+            int value = command.Order.Id == 28 ? GameMath.Min(command.CurrentCity.Treasure, GameParams.GENERAL_AWARD_MAX_TREASURE) : command.CurrentCity.Treasure;    // 外交政令包含了特殊情况
             _addResourceSlider(new Vector3(0, 60), 0, GameData.GetText(10334), value, 1);           // 宝物
         }
 
