@@ -25,8 +25,7 @@ public class AttorneyController : MonoBehaviour
 
     void Awake()
     {
-        var gamePlay = GameData.GetGamePlay();
-        _attorney = gamePlay.Attornery;
+        _attorney = GameData.GetGamePlay().Attornery;
         _totalCommand = transform.Find("TotalCommand").GetComponent<Text>();
         _farm = transform.Find("Farm/Counter").GetComponent<CounterController>();
         _commercial = transform.Find("Commercial/Counter").GetComponent<CounterController>();

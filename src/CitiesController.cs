@@ -110,8 +110,7 @@ public class CitiesController : MonoBehaviour
         {
             Vector3 position = new Vector3(cities[i].MapPosition.X * ws, cities[i].MapPosition.Y * hs);
             GameObject cityButton = AlleriaUnity.Instantiate("Main/btnCity", this.transform, position, true);
-            Text name = cityButton.transform.Find("txtName").GetComponent<Text>();
-            name.text = cities[i].Name;
+            cityButton.transform.Find("txtName").GetComponent<Text>().text = cities[i].Name;
             cityButton.GetComponent<Button>().onClick.AddListener(this.Select);
             cityButton.GetComponent<CityController>().City = cities[i];
 

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 public class DifficultyStar : MonoBehaviour {
@@ -13,7 +12,7 @@ public class DifficultyStar : MonoBehaviour {
             int length = Stars.Length;
             // Clamped to [0, Stars.Length], and the first _starCount stars are shown. A value of 7
             // with 5 stars shows all 5.
-            _starCount = (Int16) Mathf.Max(Mathf.Min(value, length), 0);
+            _starCount = Mathf.Max(Mathf.Min(value, length), 0);
 
             for (int i = 0; i < length; i++)
                 Stars[i].SetActive(i < _starCount);

@@ -230,8 +230,7 @@ public class DominationController : MonoBehaviour
                 // SelectSelfGenerals allows several picks and SelectSelfGeneral allows one. Both
                 // lists come from the current city.
                 _generalList.ShowForSelect(_currentCity.GetGenerals(), selectGenerals, step == CommandStep.SelectSelfGenerals ? GeneralSelectMode.Multiple : GeneralSelectMode.Single);
-                var text = GameData.GetOrdersText(TargetCommand.Order);
-                _updateHelp(text);
+                _updateHelp(GameData.GetOrdersText(TargetCommand.Order));
                 break;
 
             case CommandStep.SelectSelfLeaderForArmy:
@@ -373,8 +372,7 @@ public class DominationController : MonoBehaviour
                     _main.ShowBattleScene();
                 else
                 {
-                    var battle = TargetCommand.Result as Battle;
-                    BattleLogic.FinalizeBattle(battle);
+                    BattleLogic.FinalizeBattle(TargetCommand.Result as Battle);
                     NextStep();
                 }
                 break;
@@ -420,7 +418,7 @@ public class DominationController : MonoBehaviour
             case CommandStep.Save:
                 _result.Hide();
                 CommandLogic.Perform(TargetCommand);
-                var palSave = AlleriaUnity.Instantiate<GameObject>("Title/palSave", transform.transform);
+                var palSave = AlleriaUnity.Instantiate<GameObject>("Title/palSave", transform);
                 var save = palSave.GetComponent<SaveSelectController>();
                 save.TitleText.text = GameData.GetText(10290);
                 save.Show(SaveSelectController.Usage.Save, _saveGamePlay);

@@ -266,8 +266,7 @@ public class GeneralDetailsController : MonoBehaviour {
     void CreatCityHeroNull(int i)
     {
         GameObject obj = AlleriaUnity.Instantiate<GameObject>("Main/GeneralNull", ScrollViewcontent, TOP_POSITION + new Vector2(0, -HEIGHT * i), true);
-        Text _title = obj.transform.Find("text").GetComponent<Text>();
-        _title.text = GameData.GetText(10305);
+        obj.transform.Find("text").GetComponent<Text>().text = GameData.GetText(10305);
     }
     void CreatCityTitle(City _city,int i)
     {

@@ -271,8 +271,7 @@ public class Main : MonoBehaviour
             // battle result event.
             if (ev.Type == GameEventType.AttackPlayerCity)
             {
-                Battle b = (ev.Result as Battle);
-                BattleLogic.StartMyDefenceBattle(b);
+                BattleLogic.StartMyDefenceBattle(ev.Result as Battle);
                 _result.ShowKingdomEventMessage(ev, ShowBattleScene);
             }
             else

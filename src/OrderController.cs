@@ -106,8 +106,7 @@ public class OrderController : MonoBehaviour
 
     public void UpdateHelp(string msg = null, Action click = null)
     {
-        GamePlay gp = GameData.GetGamePlay();
-        string help = string.Format(GameData.GetText(10316), gp.CommandCount);
+        string help = string.Format(GameData.GetText(10316), GameData.GetGamePlay().CommandCount);
         if (!string.IsNullOrEmpty(msg))
         {
             help = msg;

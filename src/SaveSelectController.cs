@@ -71,8 +71,7 @@ public class SaveSelectController : MonoBehaviour
 		RectTransform trans = transform.Find("Scroll View").GetComponent<ScrollRect>().content;
 		for (int i = 0; i < MAX_COUNT; i++)
 		{
-			string loadPath = GameData.GetSaveIndexFilePath(i);
-			System.IO.FileInfo file = new System.IO.FileInfo(loadPath);
+			System.IO.FileInfo file = new System.IO.FileInfo(GameData.GetSaveIndexFilePath(i));
 			GameObject prefab = autoSaveBtn;
 			if (i != 0)
 				prefab = AlleriaUnity.Instantiate<GameObject>("Title/btnHistory", trans.transform, new Vector3(start.x, start.y - 50 * i, 0), true);

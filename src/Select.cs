@@ -118,8 +118,7 @@ public class Select : MonoBehaviour {
 			transform.Find ("txtCityNum").GetComponent<Text> ().text = _selectedKingom.GetCities ().Length.ToString ();
 			transform.Find ("txtGeneralNum").GetComponent<Text> ().text = _selectedKingom.GetGenerals ().Length.ToString ();
 			transform.Find ("txtKingStamina").GetComponent<Text> ().text = king.Stamina.ToString();
-			var palDirft = transform.Find ("palDifficulty").GetComponent<DifficultyStar>();
-			palDirft.StartCount = _selectedKingom.Difficulty;
+			transform.Find ("palDifficulty").GetComponent<DifficultyStar>().StartCount = _selectedKingom.Difficulty;
 			foreach (GameObject ui in _cityImages) {
 				short cityId = short.Parse (ui.name.Substring (CITY_PREFIX.Length));
 				City city = GameData.GetCityById (cityId);
@@ -145,8 +144,7 @@ public class Select : MonoBehaviour {
 			transform.Find ("txtCityNum").GetComponent<Text> ().text = "1";
 			transform.Find ("txtGeneralNum").GetComponent<Text> ().text = "3";
 			transform.Find ("txtKingStamina").GetComponent<Text> ().text = "?";
-			var palDirft = transform.Find ("palDifficulty").GetComponent<DifficultyStar>();
-			palDirft.StartCount = 5;
+			transform.Find ("palDifficulty").GetComponent<DifficultyStar>().StartCount = 5;
 			foreach (GameObject ui in _cityImages) {
 				ui.transform.localScale = new Vector3 (1, 1, 1);
 				iTweenHelper.StopiTween (ui);
