@@ -27,7 +27,7 @@ public class GeneralDetailsController : MonoBehaviour {
             _generals = _cityInfo.GetGenerals();
             // Page count rounds up: 12 commanders at PAGE_SIZE 5 give 12 / 5 + 1 = 3 pages, 10
             // give exactly 2, and an empty city gives 0.
-            _pageSize = (_generals.Length % PAGE_SIZE == 0) ? _generals.Length / PAGE_SIZE : _generals.Length / PAGE_SIZE + 1;
+            _pageCount = (_generals.Length % PAGE_SIZE == 0) ? _generals.Length / PAGE_SIZE : _generals.Length / PAGE_SIZE + 1;
             _pageIndex = 0;
             _addGeneralButtons();
             // The reserves and treasury labels are filled in whenever a city is assigned, even
@@ -149,27 +149,27 @@ public class GeneralDetailsController : MonoBehaviour {
         SelectHeroType = HeroTitleType.LOSEHERO;
         SetHelpText();
         _clearAllButtons();
-        int _cishu = 0;
+        int row = 0;
         City[] _allcities = GameData.GetGamePlay().PlayerKingdom.GetCities();
         for (int i = 0; i < _allcities.Length; i++)
         {
             // One running row index covers city titles, commanders and empty placeholders alike,
             // so every element takes the next slot down and none overlap.
-            CreatCityTitle(_allcities[i], _cishu);
-            _cishu++;
+            CreatCityTitle(_allcities[i], row);
+            row++;
            
 
-            General[] _citysearch = CoreMethod.GetCitySearchGeneral(_allcities[i]);
-            for (int j = 0; j < _citysearch.Length; j++)
+            General[] searchGenerals = CoreMethod.GetCitySearchGeneral(_allcities[i]);
+            for (int j = 0; j < searchGenerals.Length; j++)
             {
-                CreatcurrentGenerals(_citysearch[j], _cishu);
-                _cishu++;
+                CreatcurrentGenerals(searchGenerals[j], row);
+                row++;
             }
             // A city with no commanders left to find still gets a placeholder row under its title.
-            if (_citysearch.Length == 0)
+            if (searchGenerals.Length == 0)
             {
-                CreatCityHeroNull(_cishu);
-                _cishu++;
+                CreatCityHeroNull(row);
+                row++;
             }
         }
     }
@@ -178,17 +178,17 @@ public class GeneralDetailsController : MonoBehaviour {
         SelectHeroType = HeroTitleType.OTHERCITY;
         SetHelpText();
         _clearAllButtons();
-        int _cishu = 0;
+        int row = 0;
         City[] _allcities = GameData.GetGamePlay().PlayerKingdom.GetCities();
         for (int i = 0; i < _allcities.Length; i++)
         {
-            CreatCityTitle(_allcities[i], _cishu);
-            _cishu++;
-            General[] _currentcities = _allcities[i].AllGenerals;
-            for (int j = 0; j < _currentcities.Length; j++)
+            CreatCityTitle(_allcities[i], row);
+            row++;
+            General[] cityGenerals = _allcities[i].AllGenerals;
+            for (int j = 0; j < cityGenerals.Length; j++)
             {
-                CreatcurrentGenerals(_currentcities[j], _cishu);
-                _cishu++;
+                CreatcurrentGenerals(cityGenerals[j], row);
+                row++;
             }
         }
 
@@ -207,9 +207,9 @@ public class GeneralDetailsController : MonoBehaviour {
         }
 
         _btnPageup.GetComponent<Button>().interactable = _pageIndex > 0;
-        // With zero pages _pageSize - 1 is -1, so page down stays disabled; page up is enabled
+        // With zero pages _pageCount - 1 is -1, so page down stays disabled; page up is enabled
         // only after leaving the first page.
-        _btnPagedown.GetComponent<Button>().interactable = _pageIndex < _pageSize - 1;
+        _btnPagedown.GetComponent<Button>().interactable = _pageIndex < _pageCount - 1;
     }
     void CreatcurrentGenerals(General _general, int i)
     {
@@ -335,6 +335,6 @@ public class GeneralDetailsController : MonoBehaviour {
     private const int HEIGHT = 48;
     private const int TitleHEIGHT = 24;
 
-    private int _pageSize;
+    private int _pageCount;
     private int _pageIndex;
 }

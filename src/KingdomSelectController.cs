@@ -57,13 +57,13 @@ public class KingdomSelectController : MonoBehaviour
                 king != null ? GameUI.GetGeneralImage(king) : AlleriaUnity.Load<Sprite>("Common/Empty");
             // Any diplomacy record targeting this kingdom counts as an alliance; its remaining
             // months are shown.
-            var isAlliance = playerKingdom.Diplomacies.Where(d => d.TagertKingdomId == kingdom.Id).FirstOrDefault();
+            var diplomacy = playerKingdom.Diplomacies.Where(d => d.TagertKingdomId == kingdom.Id).FirstOrDefault();
 
-            button.transform.Find("imgAlliance").gameObject.SetActive(isAlliance != null || playerKingdom == kingdom);
+            button.transform.Find("imgAlliance").gameObject.SetActive(diplomacy != null || playerKingdom == kingdom);
             button.transform.Find("imgAlliance/txtAlliance").GetComponent<Text>().text
-                = string.Format(Game.GameData.GetText(10309), isAlliance == null ? "--" : isAlliance.LeftMonths.ToString());
+                = string.Format(Game.GameData.GetText(10309), diplomacy == null ? "--" : diplomacy.LeftMonths.ToString());
             // The player's own kingdom and kingdoms it already has a record with cannot be chosen.
-            button.GetComponent<Button>().interactable = kingdom != playerKingdom && isAlliance == null;
+            button.GetComponent<Button>().interactable = kingdom != playerKingdom && diplomacy == null;
             button.GetComponent<Button>().onClick.AddListener(_selectKingdom);
             _kingdomButtoms[loop] = button;
         }

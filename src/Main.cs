@@ -371,13 +371,13 @@ public class Main : MonoBehaviour
         }
 
         // 更新同级别帮助
-        var btnBacks = new System.Collections.Generic.List<Transform>();
-        btnBacks.Add(transform.Find("palDomination/imgGeneralSelect/imgControl"));
-        btnBacks.Add(transform.Find("palDomination/imgKingdomSelect/imgControl"));
-        btnBacks.Add(transform.Find("palDomination/imgEquipmentSelect/imgControl"));
-        btnBacks.Add(transform.Find("palDomination/imgResourceSelect"));
+        var helpPanels = new System.Collections.Generic.List<Transform>();
+        helpPanels.Add(transform.Find("palDomination/imgGeneralSelect/imgControl"));
+        helpPanels.Add(transform.Find("palDomination/imgKingdomSelect/imgControl"));
+        helpPanels.Add(transform.Find("palDomination/imgEquipmentSelect/imgControl"));
+        helpPanels.Add(transform.Find("palDomination/imgResourceSelect"));
 
-        foreach (var b in btnBacks)
+        foreach (var b in helpPanels)
         {
             if (b && b.gameObject.activeInHierarchy)
             {

@@ -45,18 +45,18 @@ public class ScenarioSelectController : MonoBehaviour
 		var start = new Vector2(0, 140);
 		for (int i = 0; i < scenarios.Length; i++)
 		{
-			GameScenario sid = scenarios[i];
+			GameScenario scenario = scenarios[i];
 			GameObject prefab = AlleriaUnity.Instantiate<GameObject>("Title/btnSave", trans.transform, new Vector3(start.x, start.y - 50 * i, 0), true);
 			// The name carries the scenario Id, not the list index. _select parses it as a short,
 			// so ids must fit that range.
-			prefab.name = SCENARIO_PREFIX + sid.Id;
-			prefab.GetComponent<Button>().interactable = sid.Available;
+			prefab.name = SCENARIO_PREFIX + scenario.Id;
+			prefab.GetComponent<Button>().interactable = scenario.Available;
 			prefab.GetComponent<Button>().onClick.AddListener(_select);
-			prefab.GetComponentInChildren<Text>().text = string.Format(GameData.GetText(10346), sid.StartYear, sid.LongName);
+			prefab.GetComponentInChildren<Text>().text = string.Format(GameData.GetText(10346), scenario.StartYear, scenario.LongName);
 			// Unavailable scenarios stay clickable but use the disabled colour in every state.
 			// Their old listener is removed, so a click only shows a tip and never starts the
 			// scenario.
-			if (!sid.Available)
+			if (!scenario.Available)
 			{
 				var btn = prefab.GetComponent<Button>();
 				btn.interactable = true;
@@ -77,8 +77,8 @@ public class ScenarioSelectController : MonoBehaviour
 	private void _select()
 	{
 		GameObject go = EventSystem.current.currentSelectedGameObject;
-		short i = short.Parse(go.name.Substring(SCENARIO_PREFIX.Length));
-		GetComponentInParent<Title>().StartScenario(GameData.GetScenarioById(i));
+		short scenarioId = short.Parse(go.name.Substring(SCENARIO_PREFIX.Length));
+		GetComponentInParent<Title>().StartScenario(GameData.GetScenarioById(scenarioId));
 
 		GameUI.PlaySound(gameObject, "Common/ButtonEnter");
 	}
