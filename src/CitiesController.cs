@@ -110,8 +110,7 @@ public class CitiesController : MonoBehaviour
         {
             Vector3 position = new Vector3(cities[i].MapPosition.X * ws, cities[i].MapPosition.Y * hs);
             GameObject cityButton = AlleriaUnity.Instantiate("Main/btnCity", this.transform, position, true);
-            Text name = cityButton.transform.Find("txtName").GetComponent<Text>();
-            name.text = cities[i].Name;
+            cityButton.transform.Find("txtName").GetComponent<Text>().text = cities[i].Name;
             cityButton.GetComponent<Button>().onClick.AddListener(this.Select);
             cityButton.GetComponent<CityController>().City = cities[i];
 
@@ -134,7 +133,7 @@ public class CitiesController : MonoBehaviour
             {
                 // Order 10 is a scout: the city info is shown and selection stays active instead
                 // of finishing the command.
-                if (this._curentCommand.Order.Id == 10)
+                if ((OrdersType)this._curentCommand.Order.Id == OrdersType.ORDER_ZHENCHA)
                 {
                     this._main.UpdateHelp(GameData.GetText(10277), this._showScout);
                     this._domination.ShowInfo(city);
@@ -209,7 +208,7 @@ public class CitiesController : MonoBehaviour
             cityGo.GetComponent<Button>().interactable = ctrl.IsSelectable;
         }
 
-        if (command.Order.Id == 10)
+        if ((OrdersType)command.Order.Id == OrdersType.ORDER_ZHENCHA)
         {
             this._main.UpdateHelp(GameData.GetText(10276), this._exitScout);
         }

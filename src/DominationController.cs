@@ -80,7 +80,7 @@ public class DominationController : MonoBehaviour
         if (Input.GetMouseButtonDown(1) && Enabled)
         {
             // Ready For Selecting City, Press Right button to move to base city selection
-            if (TargetCommand != null && TargetCommand.Order.Id == 10)
+            if (TargetCommand != null && (OrdersType)TargetCommand.Order.Id == OrdersType.ORDER_ZHENCHA)
             {
                 Hide();
                 _cities.StartSelectForCommand(TargetCommand);
@@ -230,8 +230,7 @@ public class DominationController : MonoBehaviour
                 // SelectSelfGenerals allows several picks and SelectSelfGeneral allows one. Both
                 // lists come from the current city.
                 _generalList.ShowForSelect(_currentCity.GetGenerals(), selectGenerals, step == CommandStep.SelectSelfGenerals ? GeneralSelectMode.Multiple : GeneralSelectMode.Single);
-                var text = GameData.GetOrdersText(TargetCommand.Order);
-                _updateHelp(text);
+                _updateHelp(GameData.GetOrdersText(TargetCommand.Order));
                 break;
 
             case CommandStep.SelectSelfLeaderForArmy:
@@ -325,7 +324,7 @@ public class DominationController : MonoBehaviour
                 var hasResult = TargetCommand.Result != null;
                 // For order 6, the result dialog opens only when Result is a GeneralResource. Any
                 // other result just advances.
-                if (TargetCommand.Order.Id == 6)
+                if ((OrdersType)TargetCommand.Order.Id == OrdersType.ORDER_SEARCH)
                     hasResult = TargetCommand.Result is GeneralResource;
                 if (hasResult)
                 {
@@ -373,8 +372,7 @@ public class DominationController : MonoBehaviour
                     _main.ShowBattleScene();
                 else
                 {
-                    var battle = TargetCommand.Result as Battle;
-                    BattleLogic.FinalizeBattle(battle);
+                    BattleLogic.FinalizeBattle(TargetCommand.Result as Battle);
                     NextStep();
                 }
                 break;
@@ -420,7 +418,7 @@ public class DominationController : MonoBehaviour
             case CommandStep.Save:
                 _result.Hide();
                 CommandLogic.Perform(TargetCommand);
-                var palSave = AlleriaUnity.Instantiate<GameObject>("Title/palSave", transform.transform);
+                var palSave = AlleriaUnity.Instantiate<GameObject>("Title/palSave", transform);
                 var save = palSave.GetComponent<SaveSelectController>();
                 save.TitleText.text = GameData.GetText(10290);
                 save.Show(SaveSelectController.Usage.Save, _saveGamePlay);

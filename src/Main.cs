@@ -259,7 +259,7 @@ public class Main : MonoBehaviour
             // The index is advanced only after every event of this kingdom has been shown. The 0.6
             // second delay spaces out consecutive AI turns.
             _gamePlay.CurrentKingdomIndex++;
-            Invoke("PlayTurn", 0.6f);
+            Invoke("PlayTurn", GameParams.AI_KINGDOM_WAIT_TIME);
         }
         else
         {
@@ -271,8 +271,7 @@ public class Main : MonoBehaviour
             // battle result event.
             if (ev.Type == GameEventType.AttackPlayerCity)
             {
-                Battle b = (ev.Result as Battle);
-                BattleLogic.StartMyDefenceBattle(b);
+                BattleLogic.StartMyDefenceBattle(ev.Result as Battle);
                 _result.ShowKingdomEventMessage(ev, ShowBattleScene);
             }
             else
@@ -372,13 +371,13 @@ public class Main : MonoBehaviour
         }
 
         // 更新同级别帮助
-        var btnBacks = new System.Collections.Generic.List<Transform>();
-        btnBacks.Add(transform.Find("palDomination/imgGeneralSelect/imgControl"));
-        btnBacks.Add(transform.Find("palDomination/imgKingdomSelect/imgControl"));
-        btnBacks.Add(transform.Find("palDomination/imgEquipmentSelect/imgControl"));
-        btnBacks.Add(transform.Find("palDomination/imgResourceSelect"));
+        var helpPanels = new System.Collections.Generic.List<Transform>();
+        helpPanels.Add(transform.Find("palDomination/imgGeneralSelect/imgControl"));
+        helpPanels.Add(transform.Find("palDomination/imgKingdomSelect/imgControl"));
+        helpPanels.Add(transform.Find("palDomination/imgEquipmentSelect/imgControl"));
+        helpPanels.Add(transform.Find("palDomination/imgResourceSelect"));
 
-        foreach (var b in btnBacks)
+        foreach (var b in helpPanels)
         {
             if (b && b.gameObject.activeInHierarchy)
             {
