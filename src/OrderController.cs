@@ -143,7 +143,7 @@ public class OrderController : MonoBehaviour
     }
 
     /// <summary>
-    /// The parameter name is inverted: the default false makes buttons non-interactable, and true
+    /// The method name is inverted: the default false makes buttons non-interactable, and true
     /// re-enables them.
     /// </summary>
     public void DisableButtons(bool enable = false)

@@ -97,8 +97,8 @@ namespace Game {
 
         public const int FIGHT_MAX_UNIT = 10;
         /// <summary>
-        /// The fight field is 16 by 10 cells, unlike the 32 by 20 battle map hard-coded in
-        /// BattleFieldLogic.
+        /// The fight field is 16 by 10 cells, unlike the 32 by 20 battle map (BattleField.WIDTH and
+        /// HEIGHT).
         /// </summary>
         public const int FIGHT_FIELD_WIDTH = 16;
         public const int FIGHT_FIELD_HEIGHT = 10;
